@@ -1,0 +1,9 @@
+/// <summary>
+/// Jewel kinds; standart is the default zero value.
+/// </summary>
+public enum JewelTypes
+{
+	standart,
+	amulet,
+	colorbox
+}

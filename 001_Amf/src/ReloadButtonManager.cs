@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class ReloadButtonManager : MonoBehaviour
+{
+	private void OnClick()
+	{
+		// Clears state before destroying the Controllers object, so the start scene rebuilds it
+		// from scratch.
+		GameController.Instance.levelFinishedStatus = string.Empty;
+		GameController.Instance.controllerInited = false;
+		GameObject gameObject = GameObject.Find("Controllers");
+		if (gameObject != null)
+		{
+			Destroy(gameObject);
+		}
+		Application.LoadLevel("StartScene");
+	}
+}

@@ -1,0 +1,47 @@
+/// <summary>
+/// Values are grouped in hundreds: UI from 1, game 100, monkey 200, use 300. Each member after an
+/// explicit value counts up by one from it, so add new members at the end of a group.
+/// </summary>
+public enum soundEffectsTypes
+{
+	ui_openClosePanel = 1,
+	ui_select,
+	ui_collectCoin,
+	ui_prelevel_booster_select,
+	ui_start_game,
+	ui_add_moves,
+	ui_no_moves,
+	game_break_ice = 100,
+	game_lock,
+	game_create_bomb,
+	game_create_hypercube,
+	game_create_star_bomb,
+	game_buying_extra_moves,
+	game_charging_weapon,
+	game_flying_amulet_part,
+	game_match3_p1,
+	game_match3_p2,
+	game_match3_p3,
+	game_match3_p4,
+	game_match3_p5,
+	game_match3_p6,
+	game_hummer_booster_bomb,
+	game_hyper_cube_lightning,
+	game_level_complete,
+	game_level_fail,
+	game_monkey_bomb = 200,
+	game_monkey_happy,
+	game_monkey_idle,
+	game_monkey_throw_bomb,
+	game_no_match,
+	game_select_booster,
+	game_swap,
+	game_touch_stone,
+	game_unlock,
+	game_use_bomb = 300,
+	game_use_dynamite,
+	game_use_hand,
+	game_use_hypercube,
+	game_use_star_bomb,
+	game_add_boosters
+}

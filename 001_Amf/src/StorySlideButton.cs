@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StorySlideButton : MonoBehaviour {
+	
+	public StoryManager sm;
+	public int direction;
+	
+	private void OnClick() {
+		sm.SlideBy(direction);
+	}
+}
