@@ -142,7 +142,7 @@ public class CoinsButtonManager : MonoBehaviour
 		// from showing twice.
 		if(tooltip != null && touchStarted > 0 && tooltip.panel.enabled == false && Time.time - touchStarted > touchTime) //show tooltip
 		{
-			tooltip.SetText("coin_icon");
+			tooltip.SetText("coin_icon", new string[]{});
 			tooltip.Show(transform.localPosition + new Vector3(80,-40,0) * GameController.Instance.dialogsMulty, "bottom", 2.5f);
 		}
 	}

@@ -341,7 +341,7 @@ public class JewelsController : MonoBehaviour
 					// Only plain pieces that are neither new nor already used are hit.
 					// JewelLayerKill returning true means a layer absorbed the hit, and the piece
 					// survives.
-					if (jewelNeigb != null && jewelNeigb.jewelType == JewelTypes.jewel && jewelNeigb.jManager != null && !jewelNeigb.isNew && !jewelNeigb.isUsed)
+					if (jewelNeigb != null && jewelNeigb.jewelType == JewelTypes.standart && jewelNeigb.jManager != null && !jewelNeigb.isNew && !jewelNeigb.isUsed)
 					{
 						if (!levelMap.JewelLayerKill(jewelNeigb, string.Empty))
 						{
@@ -482,7 +482,7 @@ public class JewelsController : MonoBehaviour
 		for (int i = 0; i < neighbors.Count; ++i)
 		{
 			Jewel jewelNeigb = levelMap.GetJewelByFieldId(neighbors[i]);
-			if (jewelNeigb != null && jewelNeigb.jewelType == JewelTypes.jewel && jewelNeigb.jManager != null && !jewelNeigb.isNew)
+			if (jewelNeigb != null && jewelNeigb.jewelType == JewelTypes.standart && jewelNeigb.jManager != null && !jewelNeigb.isNew)
 			{
 				if (!levelMap.JewelLayerKill(jewelNeigb, string.Empty))
 				{
@@ -506,7 +506,7 @@ public class JewelsController : MonoBehaviour
 		for (int i = 0; i < jewelsToKill.Count; ++i)
 		{
 			Jewel jewel = jewelsToKill[i];
-			if (jewel != null && jewel.jewelType == JewelTypes.jewel && jewel.jManager != null && !jewel.isNew)
+			if (jewel != null && jewel.jewelType == JewelTypes.standart && jewel.jManager != null && !jewel.isNew)
 			{
 				jewel.jManager.KillByBomb();
 			}
@@ -543,12 +543,12 @@ public class JewelsController : MonoBehaviour
 		// one preferred. If neither is plain, the colour stays -1, and KillByColor matches no
 		// piece unless one has visualType -1.
 		int color = -1;
-		if (jFirst != null && jFirst.jewelType == JewelTypes.jewel)
+		if (jFirst != null && jFirst.jewelType == JewelTypes.standart)
 		{
 			color = jFirst.visualType;
 		}
 		
-		if (color == -1 && jColorBox != null && jColorBox.jewelType == JewelTypes.jewel)
+		if (color == -1 && jColorBox != null && jColorBox.jewelType == JewelTypes.standart)
 		{
 			color = jColorBox.visualType;
 		}
@@ -599,7 +599,7 @@ public class JewelsController : MonoBehaviour
 			if (field != null && field.exists && field.JewelId() > -1 && !selectedFields.Contains(field.id))
 			{
 				Jewel jewel = levelMap.GetJewelById(field.JewelId());
-				if (jewel != null && jewel.jewelType == JewelTypes.jewel)
+				if (jewel != null && jewel.jewelType == JewelTypes.standart)
 				{
 					selectedFields.Add(field.id);
 				}
@@ -714,7 +714,7 @@ public class JewelsController : MonoBehaviour
 			}
 
 			Jewel jewel = levelMap.GetJewelById(levelMap.fields[i].JewelId());
-			if (jewel != null && jewel.jewelType == JewelTypes.jewel && jewel.visualType == color && jewel.jManager != null)
+			if (jewel != null && jewel.jewelType == JewelTypes.standart && jewel.visualType == color && jewel.jManager != null)
 			{
 				if (!levelMap.JewelLayerKill(jewel, "bycolorbox"))
 				{
@@ -1052,7 +1052,7 @@ public class JewelsController : MonoBehaviour
 					jewel.jewelType = JewelTypes.colorbox;
 				}
 				
-				if (entry.Value == JewelTypes.jewel)
+				if (entry.Value == JewelTypes.standart)
 				{
 					startPosition = new Vector3(-Screen.width * 0.5f * GameController.Instance.pixelSize, Screen.height * 0.3f * GameController.Instance.pixelSize, 0f);
 					jewel.bomb = true;
@@ -1114,7 +1114,7 @@ public class JewelsController : MonoBehaviour
 				{
 					entry.Value.jManager.StartHintBoosterAnimation();
 				}
-				else if (selectType == JewelTypes.jewel && entry.Value.jewelType == selectType)
+				else if (selectType == JewelTypes.standart && entry.Value.jewelType == selectType)
 				{
 					if (booster == Boosters.breakice && entry.Value.frozen)
 					{
@@ -1156,7 +1156,7 @@ public class JewelsController : MonoBehaviour
 				{
 					entry.Value.jManager.StopHintBoosterAnimation();
 				}
-				else if (selectType == JewelTypes.jewel && entry.Value.jewelType == selectType)
+				else if (selectType == JewelTypes.standart && entry.Value.jewelType == selectType)
 				{
 					if (booster == Boosters.breakice && entry.Value.frozen)
 					{
@@ -1190,7 +1190,7 @@ public class JewelsController : MonoBehaviour
 		List<Field> s = new List<Field>();
 		foreach (var entry in levelMap.jewels)
 		{
-			if (entry.Value.jManager != null && entry.Value.jewelType == JewelTypes.jewel && entry.Value.locks == 0 && !entry.Value.fiery && !entry.Value.frozen && !entry.Value.bomb)
+			if (entry.Value.jManager != null && entry.Value.jewelType == JewelTypes.standart && entry.Value.locks == 0 && !entry.Value.fiery && !entry.Value.frozen && !entry.Value.bomb)
 			{
 				s.Add(levelMap.GetFieldById(entry.Value.fieldId));
 			}
