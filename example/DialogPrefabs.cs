@@ -92,6 +92,7 @@ namespace Example
 		{
 			LevelDialog d = Root<LevelDialog>("LevelDialogPhone");
 			d.title = Loc(d, "title");
+			d.title.value = "Level {0}";
 
 			PlayLevelButtonManager play = Add<PlayLevelButtonManager>(d, "Play");
 			play.levelDialog = d;
@@ -135,6 +136,7 @@ namespace Example
 
 			LevelResultsManager results = Add<LevelResultsManager>(d, "resultsPanel");
 			results.scores = Loc(results, "scores");
+			results.scores.value = "{0}";
 			d.resultsPanel = results;
 			d.tooltip = Tooltip(d);
 			InviteAllInLevelManager invite = Add<InviteAllInLevelManager>(d, "fbButton");

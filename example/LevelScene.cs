@@ -65,7 +65,6 @@ namespace Example
 			area.weaponSprite = SceneKit.Obj<UISprite>("WeaponSprite", board);
 			area.weaponSpriteAnim = area.weaponSprite.gameObject.AddComponent<UISpriteAnimation>();
 			area.tutorialsManager = Tutorial(board);
-
 		}
 
 		static TooltipManager Tooltip(string name, GameObject parent)

@@ -23,12 +23,12 @@ namespace Example
 			Scenes.Register();
 			Application.LoadLevel("StartScene");
 			Frames(1.5f);
-			Console.WriteLine(Help);
+			System.Console.WriteLine(Help);
 			string line;
 			while(true)
 			{
-				Console.Write("> ");
-				line = Console.ReadLine();
+				System.Console.Write("> ");
+				line = System.Console.ReadLine();
 				if(line == null) break;
 				string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 				if(words.Length == 0) continue;
@@ -39,7 +39,7 @@ namespace Example
 				}
 				catch(Exception e)
 				{
-					Console.WriteLine("! " + OneLine(e));
+					System.Console.WriteLine("! " + OneLine(e));
 				}
 			}
 			return 0;
@@ -50,10 +50,10 @@ namespace Example
 			int port = StandInSettings.GetInt("serverPort", 8765);
 			GameServer server = new GameServer();
 			server.Start(port);
-			Console.WriteLine("game server stand-in on 127.0.0.1:" + port + " (close input or Ctrl-C to stop)");
+			System.Console.WriteLine("game server stand-in on 127.0.0.1:" + port + " (close input or Ctrl-C to stop)");
 			ManualResetEvent done = new ManualResetEvent(false);
-			Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
-			Thread reader = new Thread(() => { while(Console.ReadLine() != null) { } done.Set(); });
+			System.Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
+			Thread reader = new Thread(() => { while(System.Console.ReadLine() != null) { } done.Set(); });
 			reader.IsBackground = true;
 			reader.Start();
 			done.WaitOne();
@@ -90,7 +90,7 @@ namespace Example
 					Show();
 					return false;
 			}
-			Console.WriteLine("? " + Help);
+			System.Console.WriteLine("? " + Help);
 			return false;
 		}
 
@@ -129,7 +129,7 @@ namespace Example
 			}
 			catch(Exception e)
 			{
-				Console.WriteLine("! " + OneLine(e));
+				System.Console.WriteLine("! " + OneLine(e));
 			}
 		}
 
@@ -156,8 +156,8 @@ namespace Example
 			List<GameObject> found = new List<GameObject>();
 			foreach(GameObject root in Engine.Roots) Collect(root, Name(root, null), path, found);
 			if(found.Count == 1) return found[0];
-			if(found.Count == 0) Console.WriteLine("no object " + path);
-			else Console.WriteLine("ambiguous " + path + ": " + Name(found[0], null) + " ... " + found.Count + " objects (use a longer path or #n)");
+			if(found.Count == 0) System.Console.WriteLine("no object " + path);
+			else System.Console.WriteLine("ambiguous " + path + ": " + Name(found[0], null) + " ... " + found.Count + " objects (use a longer path or #n)");
 			return null;
 		}
 
@@ -190,13 +190,16 @@ namespace Example
 		/// <summary>The open dialogs, then each active object's visible label text, sprite and click.</summary>
 		private static void Show()
 		{
+			List<string> roots = new List<string>();
+			foreach(GameObject root in Engine.Roots) if(!roots.Contains(root.name)) roots.Add(root.name);
+			System.Console.WriteLine("scene: " + Application.loadedLevelName + " (" + string.Join(", ", roots) + ")");
 			try
 			{
-				Console.WriteLine("dialogs: " + string.Join(", ", DialogsController.Instance.openedDialogs));
+				System.Console.WriteLine("dialogs: " + string.Join(", ", DialogsController.Instance.openedDialogs));
 			}
 			catch(Exception)
 			{
-				Console.WriteLine("dialogs: (no DialogsController)");
+				System.Console.WriteLine("dialogs: (no DialogsController)");
 			}
 			foreach(GameObject root in Engine.Roots) ShowObject(root, root.name);
 		}
@@ -210,7 +213,7 @@ namespace Example
 			UISprite sprite = go.GetComponent<UISprite>();
 			if(sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [" + sprite.spriteName + "]");
 			if(Clickable(go)) sb.Append(" (click)");
-			if(sb.Length > 0) Console.WriteLine(path + ":" + sb);
+			if(sb.Length > 0) System.Console.WriteLine(path + ":" + sb);
 			Transform t = go.transform;
 			for(int i = 0; i < t.childCount; i++)
 			{

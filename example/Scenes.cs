@@ -163,6 +163,7 @@ namespace Example
 			story.leftButton = SlideButton("leftButton", story, -1);
 			story.rightButton = SlideButton("rightButton", story, 1);
 			SceneKit.Obj<CloseStoryButtonManager>("CloseStory", story.gameObject).storyManager = story;
+			story.gameObject.SetActive(false);
 			StoryIconManager storyIcon = SceneKit.Obj<StoryIconManager>("ButtonStory", root);
 			storyIcon.story = story;
 			storyIcon.tooltipManager = tips;

@@ -76,6 +76,7 @@ public class Loader : MonoBehaviour
 		}
 		
 		StartCoroutine(ResetLevelFinishedStatus());
+		MakePixelPerfect();
 	}
 	
 	/// <summary>
