@@ -30,19 +30,25 @@ namespace Example
 				System.Console.Write("> ");
 				line = System.Console.ReadLine();
 				if(line == null) break;
-				string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-				if(words.Length == 0) continue;
-				if(words[0] == "quit") break;
-				try
-				{
-					if(Command(words)) Frames(1.5f);
-				}
-				catch(Exception e)
-				{
-					System.Console.WriteLine("! " + OneLine(e));
-				}
+				if(line.Trim() == "quit") break;
+				Execute(line);
 			}
 			return 0;
+		}
+
+		/// <summary>Runs one typed line as a person types it, with the frames that follow.</summary>
+		public static void Execute(string line)
+		{
+			string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if(words.Length == 0) return;
+			try
+			{
+				if(Command(words)) Frames(1.5f);
+			}
+			catch(Exception e)
+			{
+				System.Console.WriteLine("! " + OneLine(e));
+			}
 		}
 
 		private static void RunServer()
@@ -115,7 +121,7 @@ namespace Example
 		}
 
 		/// <summary>Runs frames for that much simulated time; a game exception is one line.</summary>
-		private static void Frames(float seconds)
+		public static void Frames(float seconds)
 		{
 			int count = Mathf.Max(1, Mathf.RoundToInt(seconds * 30f));
 			for(int i = 0; i < count; i++) Frame();

@@ -1,0 +1,69 @@
+// Test helper: a server stand-in on a free port, the settings pointed at it and at a new data
+// folder, and the example's scenes started from StartScene, driven by the same typed commands.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class GameSession : IDisposable
+{
+	public readonly GameServer server = new GameServer();
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	public GameSession()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		server.Start(port);
+		Environment.SetEnvironmentVariable("GAME_serverAMFURL", "http://127.0.0.1:" + port + "/gateway.php");
+		Environment.SetEnvironmentVariable("GAME_dataPath", dataPath);
+		Engine.Reset();
+		PlayerPrefs.Reload();
+		Scenes.Register();
+		Application.LoadLevel("StartScene");
+		Program.Frames(1.5f);
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Engine.Reset();
+	}
+
+	/// <summary>Typed commands, one per line, as a player types them.</summary>
+	public void Type(params string[] lines)
+	{
+		foreach(string line in lines) Program.Execute(line);
+	}
+
+	public GameObject Find(string path)
+	{
+		return Program.Resolve(path);
+	}
+
+	public void RunUntil(Func<bool> done, float maxSeconds = 30f)
+	{
+		for(float t = 0; t < maxSeconds && !done(); t += 0.1f) Program.Frames(0.1f);
+		Assert.True(done());
+	}
+
+	/// <summary>Plays as a guest in English up to the map.</summary>
+	public void StartAsGuest()
+	{
+		Type("click guest", "click flag_en");
+		RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
+		Program.Frames(2f);
+	}
+
+	public bool IsOpen(string dialog)
+	{
+		return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+	}
+}
