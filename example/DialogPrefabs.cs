@@ -10,7 +10,11 @@ namespace Example
 	{
 		static GameObject[] all;
 
-		/// <summary>The dialog prefabs for Dialogs.dialogsWindows, built once (again after an Engine.Reset).</summary>
+		/// <summary>
+		/// The dialog prefabs for Dialogs.dialogsWindows, built on the first call, which must come
+		/// from a scene builder (the engine then fills their blank fields). Prefabs are outside the
+		/// scenes, so they outlive scene loads and Engine.Reset.
+		/// </summary>
 		public static GameObject[] All()
 		{
 			if(all != null && all[0] != null) return all;
@@ -286,9 +290,11 @@ namespace Example
 		{
 			SettingsDialog d = Root<SettingsDialog>("SettingsDialog");
 			UILocalize languageName = Loc(d, "languageName");
-			Add<ChangeLanguageButtonManager>(d, "languagePrev").direction = -1;
-			Add<ChangeLanguageButtonManager>(d, "languageNext").direction = 1;
-			foreach(ChangeLanguageButtonManager b in d.GetComponentsInChildren<ChangeLanguageButtonManager>()) b.languageName = languageName;
+			ChangeLanguageButtonManager prev = Add<ChangeLanguageButtonManager>(d, "languagePrev");
+			ChangeLanguageButtonManager next = Add<ChangeLanguageButtonManager>(d, "languageNext");
+			prev.direction = -1;
+			next.direction = 1;
+			prev.languageName = next.languageName = languageName;
 			Close(d);
 			return d.gameObject;
 		}
@@ -320,7 +326,7 @@ namespace Example
 			BuyCoinsDialog d = Root<BuyCoinsDialog>("BuyCoinsDialog");
 			d.title = Loc(d, "title");
 			d.description = Loc(d, "description");
-			d.extraBoxes = new CoinsExtraBoxManager[5];
+			d.extraBoxes = new CoinsExtraBoxManager[4];
 			for(int i = 0; i < d.extraBoxes.Length; i++) d.extraBoxes[i] = WithCollider(Add<CoinsExtraBoxManager>(d, "coins" + (i + 2)));
 			Close(d);
 			return d.gameObject;
@@ -344,7 +350,7 @@ namespace Example
 			BuyExtraDialog d = Root<BuyExtraDialog>("BuyExtraDialog");
 			d.title = Loc(d, "title");
 			d.description = Loc(d, "description");
-			d.extraBoxes = new ExtraBoxManager[6];
+			d.extraBoxes = new ExtraBoxManager[5];
 			for(int i = 0; i < d.extraBoxes.Length; i++) d.extraBoxes[i] = Add<ExtraBoxManager>(d, "box" + i);
 			d.checkBoxes = new UIToggle[5];
 			for(int i = 0; i < d.checkBoxes.Length; i++) d.checkBoxes[i] = Add<UIToggle>(d, "check" + i);

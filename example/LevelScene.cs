@@ -32,6 +32,20 @@ namespace Example
 			settings.tooltip = Tooltip("SettingsTooltip", hud);
 			settings.settingsPanel = SceneKit.Obj("SettingsPanel", settings.gameObject);
 			SceneKit.Obj<EndLevelButtonManager>("ButtonClose", settings.settingsPanel).settingsButton = settings;
+			// The wheel's other buttons: sound, music, language (flag per language), contact us, and the debug console switch.
+			foreach(string type in new string[] { "sound", "music" })
+			{
+				SoundAndMusicButtonsManager b = SceneKit.Obj<SoundAndMusicButtonsManager>(type == "sound" ? "ButtonSound" : "ButtonMusic", settings.settingsPanel);
+				b.type = type;
+				b.settingsButton = settings;
+			}
+			settings.languageButton = SceneKit.Obj<LanguageButtonManager>("ButtonLanguage", settings.settingsPanel);
+			settings.languageButton.settingsButton = settings;
+			System.Collections.Generic.List<Material> flags = new System.Collections.Generic.List<Material>();
+			foreach(string language in GameController.languages.Values) flags.Add(new Material(Shader.Find("Unlit/Transparent Colored")) { name = language });
+			settings.languageButton.flagMaterials = flags.ToArray();
+			SceneKit.Obj<ContactUsButtonManager>("ButtonContactUs", settings.settingsPanel).settingsButton = settings;
+			SceneKit.Obj<ConsoleButtonManager>("ButtonConsole", settings.settingsPanel).settingsButton = settings;
 
 			// The in-game booster bar, in the order the tutorials index it.
 			OnDemandBoostersManager onDemand = SceneKit.Obj<OnDemandBoostersManager>("OnDemandBoosters", SceneKit.Obj("Boosters", root));

@@ -169,6 +169,12 @@ namespace Example
 			storyIcon.tooltipManager = tips;
 			SceneKit.Obj<TrophiesIconManager>("ButtonTrophies", root).tooltipManager = tips;
 			SceneKit.Obj<MoreGamesButtonManager>("ButtonMoreGames", root).tooltip = tip;
+			SceneKit.Obj<RateButtonManager>("ButtonRate", root);
+			SceneKit.Obj<LikeButtonManager>("ButtonLike", root);
+			// Debug: the log console (off until its button) and the buttons that switch it and log out of Facebook.
+			root.AddComponent<Console>().enabled = false;
+			SceneKit.Obj<DebugConsoleButton>("DebugConsoleButton", root);
+			SceneKit.Obj<DebugFBlogoutButton>("DebugFBlogoutButton", root);
 		}
 
 		private static GameObject SlideButton(string name, StoryManager story, int direction)

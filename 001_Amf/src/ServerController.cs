@@ -117,9 +117,13 @@ public class ServerController : MonoBehaviour
 		gc.levelsPositions = new JSONObject((string)data["levelsPositions"]);
 
 		// Friends go in after the levels: setting highScores adds each friend to its levels.
+		// The player is among them too (me): Friend keeps every avatar on its entry here.
 		gc.friends = new Dictionary<string, Friend>();
-		if (fids.Count > 0)
+		if (UserController.Instance.isFB)
 		{
+			Friend me = new Friend(UserController.Instance.fbID, UserController.Instance.fbNAME);
+			me.me = me.installed = true;
+			gc.friends[me.fid] = me;
 			foreach (KeyValuePair<string, string> pair in FacebookController.Instance.friends)
 			{
 				gc.friends[pair.Key] = new Friend(pair.Key, pair.Value);
@@ -131,6 +135,8 @@ public class ServerController : MonoBehaviour
 				friend.installed = true;
 				friend.highScores = (string)item["highScores"];
 			}
+			// The gifts read before the friends were known get their senders now.
+			FacebookController.Instance.GetActualGifts();
 		}
 		gameDataLoaded = true;
 	}

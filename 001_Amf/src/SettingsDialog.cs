@@ -67,7 +67,7 @@ public class SettingsDialog : DialogsParent {
 			GameObject go = GameObject.Find("Controllers");
 			if (go != null)
 			Destroy(go);
-			Application.LoadLevel("Start");
+			Application.LoadLevel("StartScene");
 		}
 
 		EventDelegate.Remove(scrollBarMusic.onChange, new EventDelegate.Callback(OnMusicScrollBarChange));

@@ -320,6 +320,9 @@ public class GameServer
 			player.results[level] = best;
 		}
 		int oldScore = best[1];
+		// The client sends no coins for a win; stars beyond the best pay game_starCoins (totals for 1, 2, 3 stars).
+		int[] starCoins = Array.ConvertAll(((string)Data("config")["game_starCoins"]).Split(','), int.Parse);
+		if (success && stars > best[0]) coins += starCoins[stars - 1] - (best[0] > 0 ? starCoins[best[0] - 1] : 0);
 		best[0] = Math.Max(best[0], stars);
 		best[1] = Math.Max(best[1], points);
 		player.coins = Math.Max(0, player.coins + coins);
