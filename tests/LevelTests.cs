@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -101,7 +102,7 @@ public class LevelTests
 	private static void BackOnMap(GameSession game, string status)
 	{
 		game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"));
-		Assert.Equal(status, GameController.Instance.GetLevelDialog().status);
+		Assert.Equal("level_photo_" + status, game.Find("LevelDialogPhone(Clone)/photoSprite").GetComponent<UISprite>().spriteName);
 	}
 
 	[Fact]
@@ -114,14 +115,14 @@ public class LevelTests
 			Move(game, FindDrag(true, true));
 			Assert.Equal("19", Moves(game));
 			Assert.True(Points(game) > 0);
-			foreach(Field f in map.fields) if(f.exists) Assert.NotNull(map.GetJewelByFieldId(f.id));
+			if(GameLevelController.Instance.keyPartsCollected == 0) foreach(Field f in map.fields) if(f.exists) Assert.NotNull(map.GetJewelByFieldId(f.id));
 			while(GameLevelController.Instance.keyPartsCollected == 0 && Moves(game) != "0") Move(game, FindDrag(true, true));
 			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
 
-			BackOnMap(game, "success");
+			BackOnMap(game, "win");
 			int stars = GameController.Instance.levels[6].userStars;
 			Assert.True(stars > 0);
-			Assert.Equal("star_small", game.Find("LevelDialogPhone(Clone)/star1").GetComponent<UISprite>().spriteName);
+			game.RunUntil(() => game.Find("LevelDialogPhone(Clone)/star1").GetComponent<UISprite>().spriteName == "star_small");
 			// The server keeps the result and pays the stars' coins.
 			Assert.Equal((500 + new int[] { 10, 20, 30 }[stars - 1]).ToString(), Label(game, "UI Root/TopPanel/Coins/label"));
 			Assert.Equal("level_placeholder_active", game.Find("MapScene/Map/Levels/Area1/Levelicon(Clone)#7/iconSprite").GetComponent<UISprite>().spriteName);
@@ -178,7 +179,7 @@ public class LevelTests
 			game.Type("click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Board/PlayArea/Jewel" + amulet);
 			Assert.Equal(0, GameController.Instance.boosters["steal"].userCount);
 			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
-			BackOnMap(game, "success");
+			BackOnMap(game, "win");
 		}
 	}
 

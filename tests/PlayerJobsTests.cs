@@ -39,7 +39,7 @@ public class PlayerJobsTests
 
 	static void PlayLevel1(GameSession game)
 	{
-		game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/play");
+		game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/Play");
 		game.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance != null && GameLevelController.Instance.inited);
 	}
 
@@ -64,7 +64,7 @@ public class PlayerJobsTests
 			game.StartAsGuest();
 			Assert.Equal("0", Text(game, "UI Root/TopPanel/Lives/counter"));
 			Assert.Contains(":", Text(game, "UI Root/TopPanel/Lives/timerCounterText"));
-			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/play");
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/Play");
 			Assert.True(game.IsOpen("BuyLivesDialog"));
 			Assert.Equal("MapScene", Application.loadedLevelName);
 		}
@@ -133,14 +133,185 @@ public class PlayerJobsTests
 			game.RunUntil(() => Application.loadedLevelName == "Promo");
 		}
 	}
-}
-public class DbgTwo
-{
+
 	[Fact]
-	public void Two()
+	public void TrophiesShowWhatTheProgressOpenedAndPage()
 	{
-		using(GameSession g = new GameSession()) { g.StartAsGuest(); }
-		Localization.language = null;
-		using(GameSession g = new GameSession()) { g.Type("click guest", "click flag_en", "wait 5", "show"); }
+		using(GameSession game = WithServerData("start.maxLevel", 12))
+		{
+			game.StartAsGuest();
+			game.Type("click ButtonTrophies");
+			Assert.True(game.IsOpen("TrophiesDialog"));
+			TrophiesDialog trophies = game.Find("TrophiesDialog(Clone)").GetComponent<TrophiesDialog>();
+			Assert.True(trophies.holders[0].icon.enabled);
+			Assert.False(trophies.holders[0].backgroundDescription.gameObject.activeSelf);
+			Assert.Equal("trophy_2_pre", trophies.holders[1].backgroundDescription.key);
+			game.Type("click TrophiesDialog(Clone)/rightArrow");
+			Assert.Equal("2/4", trophies.pageCounter.text);
+			game.Type("drag TrophiesDialog(Clone)/mainBack -200 0");
+			Assert.Equal("3/4", trophies.pageCounter.text);
+			game.Type("click TrophiesDialog(Clone)/leftArrow", "click TrophiesDialog(Clone)/close");
+			Assert.Equal(2, trophies.currentScreen);
+			Assert.False(game.IsOpen("TrophiesDialog"));
+		}
+	}
+
+	[Fact]
+	public void StoryShowsTheDownloadedSlidesAndCloses()
+	{
+		using(GameSession game = WithServerData())
+		{
+			game.StartAsGuest();
+			game.Type("click ButtonStory");
+			StoryManager story = game.Find("MapScene/Story").GetComponent<StoryManager>();
+			game.RunUntil(() => story.currentSlide == 1 && story.background.gameObject.activeSelf);
+			Assert.NotNull(story.background.mainTexture);
+			game.Type("click MapScene/Story/rightButton", "wait 2");
+			Assert.Equal(2, story.currentSlide);
+			game.Type("click MapScene/Story/CloseStory");
+			Assert.False(story.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void DailyBonusShowsPastLevel2AndTakeAddsIt()
+	{
+		using(GameSession game = WithServerData("start.maxLevel", 3))
+		{
+			game.StartAsGuest();
+			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
+			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+			Assert.False(game.IsOpen("DailyBonusDialog"));
+			Assert.Equal("550", Text(game, "UI Root/TopPanel/Coins/label"));
+			ServerController.Instance.UpdateProfile();
+			game.RunUntil(() => game.IsOpen("DailyBonusDialog") == false && UserController.Instance.Coins == 550);
+		}
+	}
+
+	[Fact]
+	public void FreeCoinsOpenWhenTheTimerRunsOutAndAddTheCoins()
+	{
+		using(GameSession game = WithServerData("config.free_coins_timer", 20))
+		{
+			game.StartAsGuest();
+			Assert.False(game.IsOpen("FreeCoinsDialog"));
+			game.RunUntil(() => game.IsOpen("FreeCoinsDialog"), 25f);
+			game.Type("click FreeCoinsDialog(Clone)/ok", "wait 2");
+			Assert.False(game.IsOpen("FreeCoinsDialog"));
+			game.RunUntil(() => Text(game, "UI Root/TopPanel/Coins/label") == "550");
+		}
+	}
+
+	[Fact]
+	public void DebugButtonsSwitchTheConsoleAndLogOutOfFacebook()
+	{
+		using(GameSession game = WithServerData())
+		{
+			game.StartAsGuest();
+			Console console = game.Find("MapScene").GetComponent<Console>();
+			game.Type("click DebugConsoleButton");
+			Assert.True(console.enabled);
+			Assert.False(console.visible);
+			PlayLevel1(game);
+			game.Type("click SettingsButton", "click ButtonConsole");
+			Assert.Equal(1, PlayerPrefs.GetInt("console_enabled"));
+			UserController.Instance.fbID = "100001";
+			PlayerPrefs.SetInt("isFB", 1);
+			game.Type("click ButtonClose", "click ExitDialog(Clone)/exit");
+			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.Find("DebugFBlogoutButton") != null);
+			game.Type("click DebugFBlogoutButton");
+			Assert.Equal("", UserController.Instance.fbID);
+			Assert.Equal(0, PlayerPrefs.GetInt("isFB"));
+		}
+	}
+
+	[Fact]
+	public void Level1TutorialRunsItsStepsOnItsCells()
+	{
+		using(GameSession game = WithServerData())
+		{
+			game.StartAsGuest();
+			PlayLevel1(game);
+			TutorialPanelManager tutorial = game.Find("LevelScene/Board/TutorialPanel").GetComponent<TutorialPanelManager>();
+			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step2");
+			Assert.Equal(31, tutorial.tutorial1Boxes.targetField);
+			game.Type("drag Tutorial1Boxes -80 0");
+			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step3");
+			Assert.Equal(50, tutorial.tutorial1Boxes.targetField);
+			Assert.Equal("19", Text(game, "LevelScene/LevelPanel/Moves/counter"));
+			game.RunUntil(() => JewelsController.Instance.allowPlayerSwap && GameLevelController.Instance.touchAllowed && !JewelsController.Instance.inReposition);
+			game.Type("drag Tutorial1Boxes -80 0");
+			game.RunUntil(() => tutorial.tutorialCircle.actionStep == "close");
+			Assert.Equal("18", Text(game, "LevelScene/LevelPanel/Moves/counter"));
+			game.Type("click LevelScene/Board/TutorialPanel");
+			Assert.Null(game.Find("LevelScene/Board/TutorialPanel"));
+		}
+	}
+
+	/// <summary>The colour at x, y; 0 for a hole, an amulet or a piece that can't be dragged.</summary>
+	static int Colour(LevelMap map, int x, int y)
+	{
+		Field f = map.GetFieldByCoordinates(x, y);
+		Jewel j = f == null || f.JewelId() < 0 ? null : map.GetJewelById(f.JewelId(), true);
+		return j == null || j.jewelType != JewelTypes.standart || j.locks > 0 || j.frozen ? 0 : j.visualType;
+	}
+
+	static bool InLine(LevelMap map, int[,] c, int x, int y)
+	{
+		int k = c[x, y], a = x, b = x, u = y, d = y;
+		while(a > 0 && c[a - 1, y] == k) a--;
+		while(b < map.mapWidth - 1 && c[b + 1, y] == k) b++;
+		while(u > 0 && c[x, u - 1] == k) u--;
+		while(d < map.mapHeight - 1 && c[x, d + 1] == k) d++;
+		return k != 0 && (b - a >= 2 || d - u >= 2);
+	}
+
+	/// <summary>A typed drag making a line, one through the cell under the amulet when there is one.</summary>
+	static string LineDrag()
+	{
+		LevelMap map = JewelsController.Instance.levelMap;
+		int[,] c = new int[map.mapWidth, map.mapHeight];
+		for(int x = 0; x < map.mapWidth; x++) for(int y = 0; y < map.mapHeight; y++) c[x, y] = Colour(map, x, y);
+		Field amulet = map.GetFieldById(map.GetFieldIdWithAmulet());
+		string found = null;
+		for(int y = map.mapHeight - 1; y >= 0; y--) for(int x = 0; x < map.mapWidth; x++) for(int v = 0; v < 2; v++)
+		{
+			int nx = x + 1 - v, ny = y - v;
+			if(nx >= map.mapWidth || ny < 0 || c[x, y] == 0 || c[nx, ny] == 0 || c[x, y] == c[nx, ny]) continue;
+			int t = c[x, y]; c[x, y] = c[nx, ny]; c[nx, ny] = t;
+			bool line = InLine(map, c, x, y) || InLine(map, c, nx, ny), under = line && amulet.y + 1 < map.mapHeight && InLine(map, c, amulet.x, amulet.y + 1);
+			c[nx, ny] = c[x, y]; c[x, y] = t;
+			string drag = "drag LevelScene/Board/PlayArea/Jewel" + map.GetFieldByCoordinates(x, y).JewelId() + (v == 0 ? " 80 0" : " 0 80");
+			if(under) return drag;
+			if(line && found == null) found = drag;
+		}
+		return found;
+	}
+
+	[Fact]
+	public void WinningLevel1StartsTheMapTutorial()
+	{
+		using(GameSession game = WithServerData())
+		{
+			game.StartAsGuest();
+			PlayLevel1(game);
+			TutorialPanelManager tutorial = game.Find("LevelScene/Board/TutorialPanel").GetComponent<TutorialPanelManager>();
+			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step2");
+			game.Type("drag Tutorial1Boxes -80 0");
+			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step3");
+			game.RunUntil(() => JewelsController.Instance.allowPlayerSwap && !JewelsController.Instance.inReposition);
+			game.Type("drag Tutorial1Boxes -80 0");
+			game.RunUntil(() => tutorial.tutorialCircle.actionStep == "close");
+			game.Type("click LevelScene/Board/TutorialPanel");
+			while(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0)
+			{
+				game.RunUntil(() => Application.loadedLevelName != "LevelScene" || GameLevelController.Instance.keyPartsCollected > 0 || (JewelsController.Instance.allowPlayerSwap && GameLevelController.Instance.touchAllowed && !JewelsController.Instance.inReposition));
+				if(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0) game.Type(LineDrag());
+			}
+			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"), 60f);
+			PreLevelTutorialPanelManager mapTutorial = DialogsController.Instance.dialogs.prelevelTutorial;
+			game.RunUntil(() => mapTutorial.gameObject.activeSelf && mapTutorial.tutorialCircle.actionStep == "Tutorial2mapStep1Action");
+			Assert.Equal(2, UserController.Instance.maxLevel);
+		}
 	}
 }

@@ -1,20 +1,172 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class SocialTests
 {
+	const string Map = "MapScene/Map/Levels/Area1/Levelicon(Clone)";
+
+	static void LogInWithFacebook(GameSession game)
+	{
+		game.Type("click facebook");
+		game.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
+		game.Type("wait 2");
+	}
+
+	static string Text(GameSession game, string path)
+	{
+		GameObject go = game.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
 	[Fact]
-	public void Explore()
+	public void FacebookChoiceAtStartMakesAFacebookPlayer()
 	{
 		using(GameSession game = new GameSession())
 		{
-			game.Type("click facebook");
-			game.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
+			LogInWithFacebook(game);
+
+			Assert.True(UserController.Instance.isFB);
+			Assert.Equal(1, PlayerPrefs.GetInt("isFB"));
+			Assert.Equal("100001", UserController.Instance.fbID);
+			Assert.False(game.Find("UI Root/TopPanel/Facebook").activeSelf);
+		}
+	}
+
+	[Fact]
+	public void FacebookButtonOnTheMapTurnsAGuestIntoAFacebookPlayer()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			Assert.False(UserController.Instance.isFB);
+
+			game.Type("click UI Root/TopPanel/Facebook");
+			game.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.friends.ContainsKey("100002"));
+
+			Assert.True(UserController.Instance.isFB);
+			Assert.Equal(1, PlayerPrefs.GetInt("isFB"));
+			Assert.False(game.Find("UI Root/TopPanel/Facebook").activeSelf);
+		}
+	}
+
+	[Fact]
+	public void FriendsShowInTheLevelDialogAndOnTheMap()
+	{
+		using(GameSession game = new GameSession())
+		{
+			LogInWithFacebook(game);
+			game.Type("click " + Map);
+			string lines = "UI Root/DialogsPanel/LevelDialogPhone(Clone)/topPlayersPanel/";
+			game.RunUntil(() => Text(game, lines + "Player3/score") == "0");
+			Assert.Equal("Anna", Text(game, lines + "Player1/nameText"));
+			Assert.Equal("1 500", Text(game, lines + "Player1/score"));
+			Assert.Equal("Bob", Text(game, lines + "Player2/nameText"));
+			Assert.Equal("Player", Text(game, lines + "Player3/nameText"));
+
+			// Further on, the friends' avatars sit by the levels they reached and the player's by level 6.
 			UserController.Instance.maxLevel = 6;
 			GameController.Instance.LoadLevel("MapScene");
-			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.Find("MapScene/Map/Levels/Area1/Levelicon(Clone)#6") != null);
-			game.Type("wait 3", "click DailyBonusDialog(Clone)/take", "wait 2", "click MapScene/Map/Levels/Area1/Levelicon(Clone)#1", "wait 2", "show", "click UI Root/TopPanel/Gifts", "click receivedTab", "wait 2", "show");
+			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.Find(Map + "#6") != null);
+			game.Type("wait 2");
+			List<string> shown = new List<string>();
+			foreach(Transform t in game.Find("MapScene/Map").transform)
+			{
+				LeveliconFriendManager avatar = t.GetComponent<LeveliconFriendManager>();
+				if(avatar != null && t.gameObject.activeInHierarchy) shown.Add(avatar.friendData.fid);
+			}
+			shown.Sort();
+			Assert.Equal(new string[] { "100001", "100002", "100003" }, shown.ToArray());
 		}
+	}
+
+	[Fact]
+	public void AcceptingABoosterGiftAddsItAndRemovesTheGift()
+	{
+		FacebookSdk.requests.Clear();
+		using(GameSession game = new GameSession())
+		{
+			LogInWithFacebook(game);
+			int before = GameController.Instance.boosters["addmoves"].userCount;
+			game.Type("click UI Root/TopPanel/Gifts", "click receivedTab", "wait 2");
+			Assert.Equal("gift_addmoves_icon", game.Find("GiftLine(Clone)#2/giftSprite").GetComponent<UISprite>().spriteName);
+
+			game.Type("click GiftLine(Clone)#2/button");
+			game.RunUntil(() => GameController.Instance.boosters["addmoves"].userCount == before + 1);
+			Assert.DoesNotContain(GiftsController.Instance.gifts, g => g.name == "addmoves");
+			Assert.DoesNotContain(FacebookSdk.GetAppRequests(), r => r.data == "addmoves");
+			Assert.Equal("1", Text(game, "UI Root/TopPanel/Gifts/num"));
+		}
+	}
+
+	[Fact]
+	public void SendingAGiftToFriendsRecordsItAndStartsItsCooldown()
+	{
+		FacebookSdk.requests.Clear();
+		using(GameSession game = new GameSession())
+		{
+			LogInWithFacebook(game);
+			for(int i = 0; i < 2; i++)
+			{
+				game.Type("click UI Root/TopPanel/Gifts", "click gift0/send", "wait 2");
+				Assert.True(game.IsOpen("SelectFriendsDialog"));
+				game.Type("click SelectFriendsDialog(Clone)/Send");
+			}
+
+			foreach(string fid in new string[] { "100002", "100003" })
+			{
+				// Sent once: the second send waits for the cooldown.
+				FacebookAppRequest gift = Assert.Single(FacebookSdk.requests[fid]);
+				Assert.Equal("100001", gift.fromId);
+				Assert.Equal("addmoves", gift.data);
+				Assert.True(GiftsController.Instance.giftsTimer[fid + "_addmoves"] > GameController.Instance.GetTime());
+			}
+		}
+	}
+
+	[Fact]
+	public void BuyingCoinsEndsUnpaidAndSaysSo()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			game.Type("click UI Root/TopPanel/CoinsPlus", "click BuyCoinsDialog(Clone)/coins3");
+			game.RunUntil(() => game.IsOpen("SimpleMessageDialog"));
+
+			Assert.Equal("payment_error_title", Text(game, "SimpleMessageDialog(Clone)/title"));
+			Assert.False(game.IsOpen("BuyCoinsDialog"));
+			game.Type("wait 2");
+			Assert.Equal(500, UserController.Instance.Coins);
+			Assert.Equal("500", Text(game, "UI Root/TopPanel/Coins/label"));
+		}
+	}
+
+	[Fact]
+	public void APlayedLevelLogsItsStats()
+	{
+		TextWriter stderr = System.Console.Error;
+		StringWriter log = new StringWriter();
+		Environment.SetEnvironmentVariable("GAME_logLevel", "all");
+		System.Console.SetError(log);
+		try
+		{
+			using(GameSession game = new GameSession())
+			{
+				game.StartAsGuest();
+				game.Type("click " + Map, "click LevelDialogPhone(Clone)/Play");
+				game.RunUntil(() => Application.loadedLevelName == "LevelScene" && log.ToString().Contains("[Stats] level_start"));
+				game.Type("wait 3", "click LevelScene/LevelPanel/SettingsButton", "click LevelScene/LevelPanel/SettingsButton/SettingsPanel/ButtonClose", "click ExitDialog(Clone)/exit");
+				game.RunUntil(() => log.ToString().Contains("[Stats] level_fail"));
+			}
+		}
+		finally
+		{
+			System.Console.SetError(stderr);
+			Environment.SetEnvironmentVariable("GAME_logLevel", null);
+		}
+		Assert.Contains("[Stats] level_start level=1 boosters=", log.ToString());
+		Assert.Contains("[Stats] level_fail level=1 reason=endExit", log.ToString());
 	}
 }

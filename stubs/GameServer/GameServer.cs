@@ -380,7 +380,7 @@ public class GameServer
 			player.coins = (int)start["coins"];
 			player.cash = (int)start["cash"];
 			player.lives = (int)start["lives"];
-			player.maxLevel = 1;
+			player.maxLevel = start.ContainsKey("maxLevel") ? (int)start["maxLevel"] : 1;
 			player.refillStart = DateTime.UtcNow;
 			foreach (Dictionary<string, object> booster in (List<object>)data["boosters"])
 			{

@@ -62,6 +62,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// A new game: the old scripts count as destroyed, so cached singletons look them up anew.
+			foreach(MonoBehaviour mb in behaviours) mb.destroyed = true;
 			roots.Clear();
 			behaviours.Clear();
 			coroutines.Clear();

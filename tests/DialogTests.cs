@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+
+public class DialogTests
+{
+	static string Text(GameSession game, string path)
+	{
+		return game.Find(path).GetComponent<UILabel>().text;
+	}
+
+	/// <summary>Clicks the opener, checks the dialog opened, clicks the closer, checks it closed.</summary>
+	static void OpenAndClose(GameSession game, string opener, string dialog, string closer)
+	{
+		game.Type("click " + opener);
+		Assert.True(game.IsOpen(dialog), dialog);
+		game.Type("click " + dialog + "(Clone)/" + closer);
+		Assert.False(game.IsOpen(dialog), dialog);
+	}
+
+	/// <summary>Opens a level from the map as if the player had reached it.</summary>
+	static void PlayLevel(GameSession game, int level)
+	{
+		UserController.Instance.maxLevel = level;
+		GameController.Instance.LoadLevel("MapScene");
+		string icon = "MapScene/Map/Levels/Area1/Levelicon(Clone)#" + level;
+		game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.Find(icon) != null);
+		game.Type("click " + icon, "click LevelDialogPhone(Clone)/Play");
+		game.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance != null && GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap);
+	}
+
+	[Fact]
+	public void MapButtonsOpenTheirDialogsWithTheirValuesAndCloseThem()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			game.Type("click UI Root/TopPanel/Coins");
+			Assert.Equal("250", Text(game, "BuyCoinsDialog(Clone)/coins2/value"));
+			game.Type("click BuyCoinsDialog(Clone)/Close");
+			Assert.False(game.IsOpen("BuyCoinsDialog"));
+
+			// A lives pack goes to the store, which never pays: the error message closes with ok.
+			game.Type("click UI Root/TopPanel/LivesPlus");
+			Assert.Equal("$0.99", Text(game, "BuyLivesDialog(Clone)/lives14/price"));
+			game.Type("click BuyLivesDialog(Clone)/lives14", "wait 1");
+			Assert.False(game.IsOpen("BuyLivesDialog"));
+			Assert.True(game.IsOpen("SimpleMessageDialog"));
+			game.Type("click SimpleMessageDialog(Clone)/ok");
+			Assert.False(game.IsOpen("SimpleMessageDialog"));
+			Assert.Equal(500, UserController.Instance.Coins);
+
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)");
+			Assert.Equal("Level 1", Text(game, "LevelDialogPhone(Clone)/title"));
+			game.Type("click LevelDialogPhone(Clone)/Close");
+			Assert.False(game.IsOpen("LevelDialogPhone"));
+			OpenAndClose(game, "UI Root/TopPanel/Gifts", "FBloginDialog", "Close");
+			OpenAndClose(game, "UI Root/TopPanel/Settings", "SettingsDialog", "Close");
+			OpenAndClose(game, "MapScene/ButtonTrophies", "TrophiesDialog", "close");
+			Assert.Equal("MapScene", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void ADialogRefusedWhileAnotherIsOpenShowsAfterItCloses()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			// A guest's invite button asks for the Facebook login over the open level dialog.
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/fbButton");
+			Assert.False(game.IsOpen("FBloginDialog"));
+			game.Type("click LevelDialogPhone(Clone)/Close");
+			game.RunUntil(() => game.IsOpen("FBloginDialog"));
+			game.Type("click FBloginDialog(Clone)/facebook");
+			game.RunUntil(() => UserController.Instance.isFB && Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
+
+			// Signed in, the gifts button opens the gifts and a gift's send button the friends' list.
+			game.Type("wait 2", "click UI Root/TopPanel/Gifts", "click GiftsDialog(Clone)/gift0/send");
+			Assert.False(game.IsOpen("GiftsDialog"));
+			Assert.True(game.IsOpen("SelectFriendsDialog"));
+			game.Type("click SelectFriendsDialog(Clone)/Close");
+			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+		}
+	}
+
+	[Fact]
+	public void AnInLevelBoosterWithoutCoinsLeadsToNeedCoinsAndBuyCoinsAndBack()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			PlayLevel(game, 12);
+			UserController.Instance.Coins = 50;
+			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal");
+			Assert.True(game.IsOpen("BuyBoosterDialog"));
+			Assert.Equal("100", game.Find("BuyBoosterDialog(Clone)").GetComponent<BuyBoosterDialog>().priceText.text);
+			game.Type("click BuyBoosterDialog(Clone)/purchase");
+			Assert.True(game.IsOpen("NeedCoinsDialog"));
+			game.Type("click NeedCoinsDialog(Clone)/buy");
+			Assert.False(game.IsOpen("NeedCoinsDialog"));
+			game.Type("click BuyCoinsDialog(Clone)/Close", "click BuyBoosterDialog(Clone)/cancel");
+			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+			Assert.Equal(50, UserController.Instance.Coins);
+		}
+	}
+}
