@@ -210,7 +210,10 @@ namespace Example
 
 		static GameObject MapLoadingDialog()
 		{
-			return Root<MapLoadingDialog>("MapLoadingDialog").gameObject;
+			// Nothing in the code closes it: the player does, with its cross.
+			MapLoadingDialog d = Root<MapLoadingDialog>("MapLoadingDialog");
+			Close(d);
+			return d.gameObject;
 		}
 
 		/// <summary>The daily bonus with an avatar per friend who plays.</summary>

@@ -149,6 +149,10 @@ namespace Example
 
 			MapBackgroundInit map = SceneKit.Obj<MapBackgroundInit>("Map", root);
 			map.mapBackgroundHolder = SceneKit.Obj("Backgrounds", map.gameObject);
+			// The map drags itself; its collider is sized to the map by the code.
+			map.mapCollider = map.gameObject.AddComponent<BoxCollider>();
+			map.mapBackgroundUIDrag = map.gameObject.AddComponent<UIDragObject>();
+			map.mapBackgroundUIDrag.target = map.transform;
 			GameObject levels = SceneKit.Obj("Levels", map.gameObject);
 			map.levelsHolder = levels.transform;
 			map.levelsAreas = new GameObject[50];

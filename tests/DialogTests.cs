@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +20,13 @@ public class DialogTests
 		Assert.False(game.IsOpen(dialog), dialog);
 	}
 
+	/// <summary>Plays the level of the open level dialog.</summary>
+	static void Play(GameSession game)
+	{
+		game.Type("click LevelDialogPhone(Clone)/Play");
+		game.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance != null && GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap);
+	}
+
 	/// <summary>Opens a level from the map as if the player had reached it.</summary>
 	static void PlayLevel(GameSession game, int level)
 	{
@@ -24,8 +34,38 @@ public class DialogTests
 		GameController.Instance.LoadLevel("MapScene");
 		string icon = "MapScene/Map/Levels/Area1/Levelicon(Clone)#" + level;
 		game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.Find(icon) != null);
-		game.Type("click " + icon, "click LevelDialogPhone(Clone)/Play");
-		game.RunUntil(() => Application.loadedLevelName == "LevelScene" && GameLevelController.Instance != null && GameLevelController.Instance.inited && JewelsController.Instance.allowPlayerSwap);
+		game.Type("click " + icon);
+		Play(game);
+	}
+
+	/// <summary>A session whose player starts at maxLevel and whose steal booster works from level 1.</summary>
+	static GameSession StealSession(int maxLevel)
+	{
+		string dir = AppContext.BaseDirectory;
+		while(!File.Exists(Path.Combine(dir, "stubs", "GameServer", "gamedata.json"))) dir = Path.GetDirectoryName(dir);
+		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "stubs", "GameServer", "gamedata.json")));
+		data["start"]["maxLevel"] = maxLevel;
+		foreach(JsonNode b in data["boosters"].AsArray()) if((string)b["name"] == "steal") b["level"] = 1;
+		string path = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(path, data.ToJsonString());
+		Environment.SetEnvironmentVariable("GAME_serverData", path);
+		try { return new GameSession(); }
+		finally { Environment.SetEnvironmentVariable("GAME_serverData", null); }
+	}
+
+	static void GiftSteal(GameSession game)
+	{
+		ServerController.Instance.GetGift("steal", "100002");
+		game.RunUntil(() => GameController.Instance.boosters["steal"].userCount == 1);
+	}
+
+	/// <summary>Plays the open level dialog's level and wins it at once by stealing the amulet.</summary>
+	static void WinWithSteal(GameSession game)
+	{
+		Play(game);
+		int amulet = JewelsController.Instance.levelMap.GetFieldById(JewelsController.Instance.levelMap.GetFieldIdWithAmulet()).JewelId();
+		game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Board/PlayArea/Jewel" + amulet);
+		game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"));
 	}
 
 	[Fact]
@@ -101,6 +141,68 @@ public class DialogTests
 			game.Type("click BuyCoinsDialog(Clone)/Close", "click BuyBoosterDialog(Clone)/cancel");
 			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
 			Assert.Equal(50, UserController.Instance.Coins);
+		}
+	}
+
+	[Fact]
+	public void ClosingTheFirstWinOfLevel9ShowsTheUnlockedBoosterAfterIt()
+	{
+		using(GameSession game = StealSession(9))
+		{
+			game.StartAsGuest();
+			GiftSteal(game);
+			// The level dialog asked for over the daily bonus shows once the bonus is taken.
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#9");
+			Assert.False(game.IsOpen("LevelDialogPhone"));
+			game.Type("click DailyBonusDialog(Clone)/take");
+			game.RunUntil(() => game.IsOpen("LevelDialogPhone"));
+			game.Type("wait 1");
+			WinWithSteal(game);
+			game.Type("wait 1", "click LevelDialogPhone(Clone)/Close");
+			game.RunUntil(() => game.IsOpen("UnlockedItemDialog"));
+			Assert.Equal("ingame_steal", game.Find("UnlockedItemDialog(Clone)").GetComponent<UnlockedItemDialog>().guiItemSprite.spriteName);
+			game.Type("click UnlockedItemDialog(Clone)/Close");
+			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+		}
+	}
+
+	[Fact]
+	public void BeatingAFriendsScoreShowsThePassedFriendAfterTheResult()
+	{
+		using(GameSession game = StealSession(1))
+		{
+			game.Type("click facebook");
+			game.RunUntil(() => UserController.Instance.isFB && Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
+			GiftSteal(game);
+			game.Type("wait 2", "click MapScene/Map/Levels/Area1/Levelicon(Clone)");
+			WinWithSteal(game);
+			Assert.False(game.IsOpen("PassFriendDialog"));
+			game.Type("wait 1", "click LevelDialogPhone(Clone)/Close");
+			game.RunUntil(() => game.IsOpen("PassFriendDialog"));
+			game.Type("wait 1");
+			// Anna's 1500 is the best score the player's 2500 passed on level 1.
+			Assert.Equal("Anna", Text(game, "PassFriendDialog(Clone)/name2"));
+			Assert.Equal("1500", Text(game, "PassFriendDialog(Clone)/scores2"));
+			game.Type("click PassFriendDialog(Clone)/Close");
+			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+		}
+	}
+
+	[Fact]
+	public void DraggingTheMapOntoSlicesNotYetDownloadedShowsMapLoading()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			// As if the slices had not been downloaded yet.
+			foreach(string f in Directory.GetFiles(Path.Combine(Application.persistentDataPath, "MapBackgrounds"), "*", SearchOption.AllDirectories)) File.Delete(f);
+			game.Type("drag MapScene/Map -3000 0");
+			Assert.True(game.IsOpen("MapLoadingDialog"));
+			// Each missing slice asked for it: the second request waited in the queue.
+			game.Type("click MapLoadingDialog(Clone)/Close", "wait 1");
+			Assert.True(game.IsOpen("MapLoadingDialog"));
+			game.Type("click MapLoadingDialog(Clone)/Close", "wait 1");
+			Assert.False(game.IsOpen("MapLoadingDialog"));
 		}
 	}
 }

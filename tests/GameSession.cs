@@ -25,6 +25,8 @@ public class GameSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_serverAMFURL", "http://127.0.0.1:" + port + "/gateway.php");
 		Environment.SetEnvironmentVariable("GAME_dataPath", dataPath);
 		Engine.Reset();
+		// The same boards each run.
+		UnityEngine.Random.seed = 1;
 		// A new process has no language yet; the static one of a former session would stay.
 		Localization.language = null;
 		PlayerPrefs.Reload();

@@ -152,13 +152,13 @@ public class LevelTests
 			PlayLevel(game, 6, "MapScene/Map/Levels/Area1/Levelicon(Clone)#6", 1);
 			Move(game, FindDrag(true));
 			game.RunUntil(() => game.IsOpen("BuyMovesDialog"));
-			game.Type("click BuyMovesDialog(Clone)/buy");
+			game.Type("wait 1", "click BuyMovesDialog(Clone)/buy");
 			game.RunUntil(() => !game.IsOpen("BuyMovesDialog") && Ready());
 			Assert.Equal("5", Moves(game));
 			Assert.Equal("10", Label(game, "UI Root/TopPanel/Cash/label"));
 			while(Moves(game) != "0") Move(game, FindDrag(true));
 			game.RunUntil(() => game.IsOpen("BuyMovesDialog"));
-			game.Type("click BuyMovesDialog(Clone)/cancel");
+			game.Type("wait 1", "click BuyMovesDialog(Clone)/cancel");
 
 			BackOnMap(game, "fail");
 			Assert.Equal("4", Label(game, "UI Root/TopPanel/Lives/counter"));
@@ -176,7 +176,7 @@ public class LevelTests
 			game.RunUntil(() => GameController.Instance.boosters["steal"].userCount == 1);
 			PlayLevel(game, 12, "MapScene/Map/Levels/Area1/Levelicon(Clone)#12");
 			int amulet = JewelsController.Instance.levelMap.GetFieldById(JewelsController.Instance.levelMap.GetFieldIdWithAmulet()).JewelId();
-			game.Type("click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Board/PlayArea/Jewel" + amulet);
+			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Board/PlayArea/Jewel" + amulet);
 			Assert.Equal(0, GameController.Instance.boosters["steal"].userCount);
 			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
 			BackOnMap(game, "win");

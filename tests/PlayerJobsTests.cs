@@ -71,7 +71,7 @@ public class PlayerJobsTests
 	}
 
 	[Fact]
-	public void SoundAndMusicButtonsSwitchAndAreKept()
+	public void SettingsWheelSwitchesSoundMusicAndLanguageAndMailsUs()
 	{
 		using(GameSession game = WithServerData())
 		{
@@ -81,55 +81,38 @@ public class PlayerJobsTests
 			game.RunUntil(() => music.isPlaying);
 			game.Type("click SettingsButton", "click ButtonMusic", "click ButtonSound");
 			Assert.False(music.isPlaying);
-			Assert.Equal(0, PlayerPrefs.GetInt("music"));
 			Assert.Equal(0, GameController.Instance.sound);
 			PlayerPrefs.Reload();
+			Assert.Equal(0, PlayerPrefs.GetInt("music"));
 			Assert.Equal(0, PlayerPrefs.GetInt("sound"));
 			game.Type("click ButtonMusic");
 			Assert.True(music.isPlaying);
 			Assert.Equal(1, PlayerPrefs.GetInt("music"));
-		}
-	}
 
-	[Fact]
-	public void LanguagePanelChangesTheLanguage()
-	{
-		using(GameSession game = WithServerData())
-		{
-			game.StartAsGuest();
-			PlayLevel1(game);
-			game.Type("click SettingsButton", "click ButtonLanguage");
+			game.Type("click ButtonLanguage");
 			Assert.True(game.IsOpen("SettingsDialogNew"));
 			game.Type("click flag_de");
 			Assert.Equal("de", Localization.language);
-			Assert.False(game.IsOpen("SettingsDialogNew"));
 			Assert.Equal("de", PlayerPrefs.GetString("language"));
-		}
-	}
+			Assert.False(game.IsOpen("SettingsDialogNew"));
 
-	[Fact]
-	public void ContactRateLikeAndMoreGamesReachTheirStandIns()
-	{
-		using(GameSession game = WithServerData())
-		{
-			game.StartAsGuest();
-			game.Type("click ButtonRate", "click ButtonLike");
-			Assert.True(EtceteraAndroid.reviewAsked);
-			Assert.Equal("http://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, Application.lastOpenedURL);
-			PlayLevel1(game);
-			game.Type("click SettingsButton", "click ButtonContactUs");
+			EtceteraAndroid.lastEmailTo = null;
+			game.Type("click ButtonContactUs");
 			Assert.Equal(Config.SUPPORT_EMAIL, EtceteraAndroid.lastEmailTo);
 			Assert.Contains("Guest (" + UserController.Instance.mobileID + ")", EtceteraAndroid.lastEmailSubject);
 		}
 	}
 
 	[Fact]
-	public void MoreGamesLoadsThePromo()
+	public void MapButtonsAskForAReviewOpenThePageAndLoadThePromo()
 	{
 		using(GameSession game = WithServerData())
 		{
 			game.StartAsGuest();
-			game.Type("click ButtonMoreGames");
+			EtceteraAndroid.reviewAsked = false;
+			game.Type("click ButtonRate", "click ButtonLike", "click ButtonMoreGames");
+			Assert.True(EtceteraAndroid.reviewAsked);
+			Assert.Equal("http://www.facebook.com/" + Config.FACEBOOK_PAGE_ID, Application.lastOpenedURL);
 			game.RunUntil(() => Application.loadedLevelName == "Promo");
 		}
 	}
@@ -225,29 +208,6 @@ public class PlayerJobsTests
 		}
 	}
 
-	[Fact]
-	public void Level1TutorialRunsItsStepsOnItsCells()
-	{
-		using(GameSession game = WithServerData())
-		{
-			game.StartAsGuest();
-			PlayLevel1(game);
-			TutorialPanelManager tutorial = game.Find("LevelScene/Board/TutorialPanel").GetComponent<TutorialPanelManager>();
-			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step2");
-			Assert.Equal(31, tutorial.tutorial1Boxes.targetField);
-			game.Type("drag Tutorial1Boxes -80 0");
-			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step3");
-			Assert.Equal(50, tutorial.tutorial1Boxes.targetField);
-			Assert.Equal("19", Text(game, "LevelScene/LevelPanel/Moves/counter"));
-			game.RunUntil(() => JewelsController.Instance.allowPlayerSwap && GameLevelController.Instance.touchAllowed && !JewelsController.Instance.inReposition);
-			game.Type("drag Tutorial1Boxes -80 0");
-			game.RunUntil(() => tutorial.tutorialCircle.actionStep == "close");
-			Assert.Equal("18", Text(game, "LevelScene/LevelPanel/Moves/counter"));
-			game.Type("click LevelScene/Board/TutorialPanel");
-			Assert.Null(game.Find("LevelScene/Board/TutorialPanel"));
-		}
-	}
-
 	/// <summary>The colour at x, y; 0 for a hole, an amulet or a piece that can't be dragged.</summary>
 	static int Colour(LevelMap map, int x, int y)
 	{
@@ -289,7 +249,7 @@ public class PlayerJobsTests
 	}
 
 	[Fact]
-	public void WinningLevel1StartsTheMapTutorial()
+	public void Level1TutorialRunsOnItsCellsAndWinningItStartsTheMapTutorial()
 	{
 		using(GameSession game = WithServerData())
 		{
@@ -297,12 +257,17 @@ public class PlayerJobsTests
 			PlayLevel1(game);
 			TutorialPanelManager tutorial = game.Find("LevelScene/Board/TutorialPanel").GetComponent<TutorialPanelManager>();
 			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step2");
-			game.Type("drag Tutorial1Boxes -80 0");
+			Assert.Equal(31, tutorial.tutorial1Boxes.targetField);
+			game.Type("wait 1", "drag Tutorial1Boxes -80 0");
 			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step3");
+			Assert.Equal(50, tutorial.tutorial1Boxes.targetField);
+			Assert.Equal("19", Text(game, "LevelScene/LevelPanel/Moves/counter"));
 			game.RunUntil(() => JewelsController.Instance.allowPlayerSwap && !JewelsController.Instance.inReposition);
 			game.Type("drag Tutorial1Boxes -80 0");
 			game.RunUntil(() => tutorial.tutorialCircle.actionStep == "close");
+			Assert.Equal("18", Text(game, "LevelScene/LevelPanel/Moves/counter"));
 			game.Type("click LevelScene/Board/TutorialPanel");
+			Assert.Null(game.Find("LevelScene/Board/TutorialPanel"));
 			while(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0)
 			{
 				game.RunUntil(() => Application.loadedLevelName != "LevelScene" || GameLevelController.Instance.keyPartsCollected > 0 || (JewelsController.Instance.allowPlayerSwap && GameLevelController.Instance.touchAllowed && !JewelsController.Instance.inReposition));
@@ -310,6 +275,7 @@ public class PlayerJobsTests
 			}
 			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"), 60f);
 			PreLevelTutorialPanelManager mapTutorial = DialogsController.Instance.dialogs.prelevelTutorial;
+			game.Type("wait 2", "click LevelDialogPhone(Clone)/Close");
 			game.RunUntil(() => mapTutorial.gameObject.activeSelf && mapTutorial.tutorialCircle.actionStep == "Tutorial2mapStep1Action");
 			Assert.Equal(2, UserController.Instance.maxLevel);
 		}
