@@ -94,8 +94,17 @@ public class DialogTests
 			game.Type("click LevelDialogPhone(Clone)/Close");
 			Assert.False(game.IsOpen("LevelDialogPhone"));
 			OpenAndClose(game, "UI Root/TopPanel/Gifts", "FBloginDialog", "Close");
-			OpenAndClose(game, "UI Root/TopPanel/Settings", "SettingsDialog", "Close");
+			// The settings' volume bars set the volumes the player drags them to.
+			game.Type("click UI Root/TopPanel/Settings", "drag SettingsDialog(Clone)/scrollBarMusic 40 0", "drag SettingsDialog(Clone)/scrollBarSound 70 0");
+			Assert.Equal("40%", Text(game, "SettingsDialog(Clone)/musicVol"));
+			Assert.Equal(0.7f, PlayerPrefs.GetFloat("soundVol"), 3);
+			game.Type("click SettingsDialog(Clone)/Close");
+			Assert.False(game.IsOpen("SettingsDialog"));
 			OpenAndClose(game, "MapScene/ButtonTrophies", "TrophiesDialog", "close");
+			game.Type("click UI Root/TopPanel/Cash");
+			Assert.Equal("$0.99", Text(game, "BuyExtraDialog(Clone)/box0/price"));
+			game.Type("click BuyExtraDialog(Clone)/Close");
+			Assert.False(game.IsOpen("BuyExtraDialog"));
 			Assert.Equal("MapScene", Application.loadedLevelName);
 		}
 	}

@@ -106,5 +106,9 @@ public class CashButtonManager : MonoBehaviour
 		{
 			return;
 		}
+		
+		BuyExtraDialog dialog = DialogsController.Instance.GetDialog("BuyExtraDialog") as BuyExtraDialog;
+		dialog.buyType = "cash";
+		DialogsController.Instance.Show(dialog.gameObject);
 	}
 }

@@ -28,6 +28,12 @@ public class UIScrollBar : MonoBehaviour
 			EventDelegate.Execute(onChange);
 		}
 	}
+
+	// A drag along the bar: 100 pixels of it are the whole range.
+	void OnDrag(Vector2 delta)
+	{
+		value += delta.x / 100f;
+	}
 }
 
 [StandIn]
