@@ -56,12 +56,9 @@ namespace Example
 			int port = StandInSettings.GetInt("serverPort", 8765);
 			GameServer server = new GameServer();
 			server.Start(port);
-			System.Console.WriteLine("game server stand-in on 127.0.0.1:" + port + " (close input or Ctrl-C to stop)");
+			System.Console.WriteLine("game server stand-in on 127.0.0.1:" + port + " (Ctrl-C or kill to stop)");
 			ManualResetEvent done = new ManualResetEvent(false);
 			System.Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
-			Thread reader = new Thread(() => { while(System.Console.ReadLine() != null) { } done.Set(); });
-			reader.IsBackground = true;
-			reader.Start();
 			done.WaitOne();
 			server.Stop();
 		}
