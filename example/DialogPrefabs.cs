@@ -21,9 +21,12 @@ namespace Example
 			all = new GameObject[] {
 				LevelDialogPhone(), LevelOverDialog(), BuyCoinsDialog(), BuyLivesDialog(), BuyExtraDialog(),
 				GiftsDialog(), SettingsDialog(), SimpleMessageDialog(), SelectFriendsDialog(), FBloginDialog(),
-				NeedCoinsDialog(), PauseDialog(), ExitDialog(), TrophiesDialog(), BuyBoosterDialog(),
+				Actions<NeedCoinsDialog>("NeedCoinsDialog", "buy", "cancel"), Actions<PauseDialog>("PauseDialog", "resume"),
+				Actions<ExitDialog>("ExitDialog", "exit", "resume"), TrophiesDialog(), BuyBoosterDialog(),
 				SettingsDialogNew(), MapLoadingDialog(), GametypeDialog(), FreeCoinsDialog(),
-				UnlockedItemDialog(), PassFriendDialog(), BuyMovesDialog(), DailyBonusDialog(),
+				UnlockedItemDialog(), PassFriendDialog(), DailyBonusDialog(),
+				// Out of moves: buy more for cash or give up the level.
+				Actions<BuyMovesDialog>("BuyMovesDialog", "buy", "cancel"),
 			};
 			return all;
 		}
@@ -58,6 +61,14 @@ namespace Example
 			b.dialog = dialog;
 			b.actionName = action;
 			return b;
+		}
+
+		/// <summary>A dialog whose only buttons are its actions.</summary>
+		static GameObject Actions<T>(string name, params string[] actions) where T : DialogsParent
+		{
+			T d = Root<T>(name);
+			foreach(string action in actions) Action(d, action);
+			return d.gameObject;
 		}
 
 		/// <summary>The dialog's close cross.</summary>
@@ -163,30 +174,6 @@ namespace Example
 			return d.gameObject;
 		}
 
-		/// <summary>Out of moves: buy more for cash or give up the level.</summary>
-		static GameObject BuyMovesDialog()
-		{
-			BuyMovesDialog d = Root<BuyMovesDialog>("BuyMovesDialog");
-			Action(d, "buy");
-			Action(d, "cancel");
-			return d.gameObject;
-		}
-
-		static GameObject PauseDialog()
-		{
-			PauseDialog d = Root<PauseDialog>("PauseDialog");
-			Action(d, "resume");
-			return d.gameObject;
-		}
-
-		static GameObject ExitDialog()
-		{
-			ExitDialog d = Root<ExitDialog>("ExitDialog");
-			Action(d, "exit");
-			Action(d, "resume");
-			return d.gameObject;
-		}
-
 		/// <summary>An in-level booster offer (BoosterIngameIconManager, MovesPromptManager).</summary>
 		static GameObject BuyBoosterDialog()
 		{
@@ -196,14 +183,6 @@ namespace Example
 			coins.tooltip = Tooltip(coins);
 			d.coinsButton = coins;
 			Action(d, "purchase");
-			Action(d, "cancel");
-			return d.gameObject;
-		}
-
-		static GameObject NeedCoinsDialog()
-		{
-			NeedCoinsDialog d = Root<NeedCoinsDialog>("NeedCoinsDialog");
-			Action(d, "buy");
 			Action(d, "cancel");
 			return d.gameObject;
 		}
