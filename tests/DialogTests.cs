@@ -214,4 +214,23 @@ public class DialogTests
 			Assert.False(game.IsOpen("MapLoadingDialog"));
 		}
 	}
+	/// <summary>Nothing in the game opens the level over dialog; shown, it acts as its code says.</summary>
+	[Fact]
+	public void TheLevelOverDialogShowsTheResultAndItsExitLeavesForTheMapAsAFail()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)");
+			Play(game);
+			GameController.Instance.levelFinishedStatus = "success";
+			DialogsController.Instance.Show(DialogsController.Instance.GetLevelOverDialog().gameObject);
+			game.Type("wait 1");
+			Assert.Equal("Dialogs.LevelOver.Success", game.Find("LevelOverDialog(Clone)/title").GetComponent<UILocalize>().key);
+			game.Type("click LevelOverDialog(Clone)/exit");
+			game.RunUntil(() => Application.loadedLevelName == "MapScene");
+			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+			Assert.False(game.IsOpen("LevelOverDialog"));
+		}
+	}
 }
