@@ -26,7 +26,7 @@ namespace Example
 				SettingsDialogNew(), MapLoadingDialog(), GametypeDialog(), FreeCoinsDialog(),
 				UnlockedItemDialog(), PassFriendDialog(), DailyBonusDialog(),
 				// Out of moves: buy more for cash or give up the level.
-				Actions<BuyMovesDialog>("BuyMovesDialog", "buy", "cancel"),
+				Actions<BuyMovesDialog>("BuyMovesDialog", "buy", "cancel"), ConnectionProblemDialog(),
 			};
 			return all;
 		}
@@ -212,6 +212,14 @@ namespace Example
 			d.descriptionLoc = Loc(d, "description");
 			Action(d, "ok");
 			return d.gameObject;
+		}
+
+		/// <summary>The server can't be reached: a message and a button to try again.</summary>
+		static GameObject ConnectionProblemDialog()
+		{
+			GameObject d = Actions<ConnectionProblemDialog>("ConnectionProblemDialog", "retry");
+			Loc(d.transform, "description").key = "connection_problem";
+			return d;
 		}
 
 		static GameObject UnlockedItemDialog()
@@ -416,6 +424,7 @@ namespace Example
 			d.scrollBar = SceneKit.Obj("scrollBar", d.gameObject);
 			UIScrollBar bar = d.scrollBar.AddComponent<UIScrollBar>();
 			d.friendsListArea = SceneKit.Obj("friendsListArea", d.gameObject);
+			d.friendsListArea.AddComponent<UIPanel>();
 			d.friendsListArea.AddComponent<UIScrollView>();
 			d.grid = Add<UIGrid>(d.friendsListArea.transform, "grid");
 			SliderArrowButtonManager up = Add<SliderArrowButtonManager>(d, "topArrow");

@@ -94,8 +94,10 @@ public class DialogTests
 			game.Type("click LevelDialogPhone(Clone)/Close");
 			Assert.False(game.IsOpen("LevelDialogPhone"));
 			OpenAndClose(game, "UI Root/TopPanel/Gifts", "FBloginDialog", "Close");
-			// The settings' volume bars set the volumes the player drags them to.
-			game.Type("click UI Root/TopPanel/Settings", "drag SettingsDialog(Clone)/scrollBarMusic 40 0", "drag SettingsDialog(Clone)/scrollBarSound 70 0");
+			// The settings open on the volumes set, and the bars move them from there.
+			game.Type("click UI Root/TopPanel/Settings");
+			Assert.Equal("100%", Text(game, "SettingsDialog(Clone)/musicVol"));
+			game.Type("drag SettingsDialog(Clone)/scrollBarMusic -60 0", "drag SettingsDialog(Clone)/scrollBarSound -30 0", "click SettingsDialog(Clone)/Close", "click UI Root/TopPanel/Settings");
 			Assert.Equal("40%", Text(game, "SettingsDialog(Clone)/musicVol"));
 			Assert.Equal(0.7f, PlayerPrefs.GetFloat("soundVol"), 3);
 			game.Type("click SettingsDialog(Clone)/Close");
@@ -194,6 +196,43 @@ public class DialogTests
 			Assert.Equal("1500", Text(game, "PassFriendDialog(Clone)/scores2"));
 			game.Type("click PassFriendDialog(Clone)/Close");
 			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
+		}
+	}
+
+	[Fact]
+	public void TwoWonLevelsAddUpOnTheMapsScore()
+	{
+		using(GameSession game = StealSession(2))
+		{
+			game.StartAsGuest();
+			int total = 0;
+			for(int i = 0; i < 2; i++)
+			{
+				GiftSteal(game);
+				game.Type("wait 1", "click MapScene/Map/Levels/Area1/Levelicon(Clone)#2");
+				WinWithSteal(game);
+				game.Type("wait 2");
+				total += game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
+				Assert.Equal(total.ToString(), Text(game, "UI Root/TopPanel/Score/label"));
+				game.Type("click LevelDialogPhone(Clone)/Close", "wait 1");
+				if(i > 0) break;
+				// Level 3 is open now, so the day's bonus follows the first result.
+				game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
+				game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+			}
+		}
+	}
+
+	[Fact]
+	public void ABoosterBoughtInALevelLowersTheTopPanelsCoins()
+	{
+		using(GameSession game = new GameSession())
+		{
+			game.StartAsGuest();
+			PlayLevel(game, 12);
+			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click BuyBoosterDialog(Clone)/purchase", "wait 1");
+			Assert.Equal("400", Text(game, "UI Root/TopPanel/Coins/label"));
+			Assert.Equal("400", Text(game, "BuyBoosterDialog(Clone)/coinsButton/label"));
 		}
 	}
 

@@ -15,13 +15,16 @@ public class GameSession : IDisposable
 	public readonly GameServer server = new GameServer();
 	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-	public GameSession()
+	public readonly int port;
+
+	/// <summary>serverUp false starts the game with its server down (server.Start(port) brings it up).</summary>
+	public GameSession(bool serverUp = true)
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		server.Start(port);
+		if(serverUp) server.Start(port);
 		Environment.SetEnvironmentVariable("GAME_serverAMFURL", "http://127.0.0.1:" + port + "/gateway.php");
 		Environment.SetEnvironmentVariable("GAME_dataPath", dataPath);
 		Engine.Reset();

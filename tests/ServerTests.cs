@@ -53,9 +53,18 @@ public class ServerTests : IDisposable
 	/// </summary>
 	private void Sync()
 	{
-		RunUntil(() => sc.transform.childCount == 0);
+		RunUntil(NoCallInFlight);
 		sc.UpdateProfile();
-		RunUntil(() => sc.transform.childCount == 0);
+		RunUntil(NoCallInFlight);
+	}
+
+	private bool NoCallInFlight()
+	{
+		foreach (Transform call in sc.transform)
+		{
+			if (call.name.StartsWith("ServerCall_")) return false;
+		}
+		return true;
 	}
 
 	[Fact]

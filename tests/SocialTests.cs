@@ -98,6 +98,9 @@ public class SocialTests
 			Assert.DoesNotContain(GiftsController.Instance.gifts, g => g.name == "addmoves");
 			Assert.DoesNotContain(FacebookSdk.GetAppRequests(), r => r.data == "addmoves");
 			Assert.Equal("1", Text(game, "UI Root/TopPanel/Gifts/num"));
+			// After the tab switch the dialog still closes.
+			game.Type("click GiftsDialog(Clone)/Close");
+			Assert.False(game.IsOpen("GiftsDialog"));
 		}
 	}
 

@@ -17,4 +17,19 @@ public class StartTests
 			Assert.True(game.IsOpen("LevelDialogPhone"));
 		}
 	}
+
+	[Fact]
+	public void WithTheServerDownTheGameSaysSoAndTriesAgain()
+	{
+		using(GameSession game = new GameSession(false))
+		{
+			game.Type("click guest", "click flag_en");
+			game.RunUntil(() => game.IsOpen("ConnectionProblemDialog"));
+			Assert.Equal("StartScene", Application.loadedLevelName);
+			game.server.Start(game.port);
+			game.Type("click ConnectionProblemDialog(Clone)/retry");
+			game.RunUntil(() => Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
+			Assert.Equal(500, UserController.Instance.Coins);
+		}
+	}
 }

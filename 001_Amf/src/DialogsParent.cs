@@ -1,7 +1,8 @@
 /*
  * Base of every dialog. DialogsController broadcasts InitPosition and InitDialog when it shows a
  * dialog, DialogOpened when the slide-in ends and DialogClosed when the slide-out ends. Clicks are
- * refused from InitDialog until DialogOpened, so a button cannot act while the dialog moves. The
+ * refused from DialogClosed (and before the first open) until DialogOpened, so a button cannot act
+ * while the dialog slides in; an open dialog that runs InitDialog again keeps taking them. The
  * first InitDialog fits the dialog to the screen once; DialogClosed hides it and lets the dialog
  * reset itself.
  */
@@ -21,8 +22,6 @@ public class DialogsParent : MonoBehaviour
 	
 	public virtual void InitDialog()
 	{
-		this.dialogClickAllowed = false;
-		
 		if(!this.sizeInited)
 		{
 			this.sizeInited = true;

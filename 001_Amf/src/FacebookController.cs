@@ -12,15 +12,10 @@ public class FacebookController : MonoBehaviour {
 	public static FacebookController Instance {
 		get {
 			if (instance == null) {
-				GameObject holder = GameObject.Find("Controllers");
-				if (holder != null) {
-					instance = holder.GetComponent<FacebookController>();
-				}
-				if (instance == null) {
-					GameObject go = new GameObject("FacebookController");
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<FacebookController>();
-				}
+				GameObject go = new GameObject("FacebookController");
+				DontDestroyOnLoad(go);
+				instance = go.AddComponent<FacebookController>();
+				go.transform.parent = Common.GetControllerHolder();
 			}
 			return instance;
 		}
@@ -31,10 +26,6 @@ public class FacebookController : MonoBehaviour {
 	
 	public event EventHandler OnLoginSuccess;
 	public event EventHandler OnLoginFail;
-	
-	void Awake() {
-		instance = this;
-	}
 	
 	void OnDestroy() {
 		if (instance == this) {

@@ -184,7 +184,8 @@ public class GameController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Loads the player's data from the server, then opens the map.
+	/// Loads the player's data from the server, then opens the map; when the server can't be
+	/// reached, shows ConnectionProblemDialog instead.
 	/// </summary>
 	public void InitGame()
 	{
@@ -196,8 +197,16 @@ public class GameController : MonoBehaviour
 		DialogsController.Instance.ShowLoader(string.Empty);
 		yield return StartCoroutine(ServerController.Instance.LoadGameData());
 		
-		controllerInited = true;
 		DialogsController.Instance.HideFirstLoading();
+		if(!ServerController.Instance.gameDataLoaded)
+		{
+			// No server: the player tries again from the dialog, which calls InitGame.
+			DialogsController.Instance.HideLoading();
+			DialogsParent dialog = DialogsController.Instance.GetDialog("ConnectionProblemDialog") as DialogsParent;
+			DialogsController.Instance.Show(dialog.gameObject, true);
+			yield break;
+		}
+		controllerInited = true;
 		LoadLevel("MapScene");
 	}
 	
@@ -388,7 +397,7 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public int GetTime()
 	{
-		return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		return (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 	}
 	
 	public void OnBoostersInitedFake()

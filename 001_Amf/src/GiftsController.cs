@@ -14,15 +14,10 @@ public class GiftsController : MonoBehaviour {
 	public static GiftsController Instance {
 		get {
 			if (instance == null) {
-				GameObject holder = GameObject.Find("Controllers");
-				if (holder != null) {
-					instance = holder.GetComponent<GiftsController>();
-				}
-				if (instance == null) {
-					GameObject go = new GameObject("GiftsController");
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<GiftsController>();
-				}
+				GameObject go = new GameObject("GiftsController");
+				DontDestroyOnLoad(go);
+				instance = go.AddComponent<GiftsController>();
+				go.transform.parent = Common.GetControllerHolder();
 			}
 			return instance;
 		}
@@ -34,7 +29,6 @@ public class GiftsController : MonoBehaviour {
 	public bool getGiftResponce = false;
 	
 	void Awake() {
-		instance = this;
 		// The accept cooldowns survive a restart through the prefs GiftLineManager saves.
 		List<string> names = new List<string>(Enum.GetNames(typeof(Boosters)));
 		names.Add("lives");

@@ -24,7 +24,14 @@ public class ScoreManager : MonoBehaviour
 
 	private void Start()
 	{
+		_counter = GameController.Instance.scores;
 		label.text = GameController.Instance.scores.ToString();
+	}
+
+	// The label follows the session score, which a finished level's dialog raises on the map.
+	private void Update()
+	{
+		Counter = GameController.Instance.scores;
 	}
 
 	private IEnumerator UpdateCountTo(int newValue)

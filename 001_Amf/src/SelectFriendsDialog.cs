@@ -135,7 +135,7 @@ public class SelectFriendsDialog : DialogsParent {
 			gridInited = true;
 			grid.cellWidth *= GameController.Instance.dialogsMulty;
 			grid.cellHeight *= GameController.Instance.dialogsMulty;
-			
+			InitSpecialElements();
 		}
 
 		// With more than maxFriends candidates the list is shuffled and trimmed, so each rebuild

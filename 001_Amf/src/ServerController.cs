@@ -32,10 +32,6 @@ public class ServerController : MonoBehaviour
 	{
 		Instance = this;
 		isAlive = true;
-		if (string.IsNullOrEmpty(serverAMFURL))
-		{
-			serverAMFURL = StandInSettings.Get("serverAMFURL");
-		}
 	}
 
 	void OnDestroy()
@@ -112,6 +108,7 @@ public class ServerController : MonoBehaviour
 			Dictionary<string, Extra> extras = extra.name == "coins" ? gc.extraCoins : (extra.name == "lives" ? gc.extraLives : gc.extraCash);
 			extras[extra.name + extra.id] = extra;
 		}
+		StoreController.Instance.RequestProductList();
 
 		gc.dailyBonus = Fill(new DailyBonus(), (Dictionary<string, object>)data["dailyBonus"]);
 		gc.levelsPositions = new JSONObject((string)data["levelsPositions"]);
@@ -279,7 +276,8 @@ public class ServerController : MonoBehaviour
 		string folder = Path.Combine(Path.Combine(Application.persistentDataPath, "MapBackgrounds"), device);
 		string link = serverAMFURL.Replace("/gateway.php", Config.RESOURCES_PART_URL) + "/map_backgrounds/" + device + "/";
 		Directory.CreateDirectory(folder);
-		for (int i = first; i <= last && mapBackgroundDownloadInProcess; i++)
+		int i = first;
+		for (; i <= last && mapBackgroundDownloadInProcess; i++)
 		{
 			string path = Path.Combine(folder, "map_" + i + ".jpg");
 			if (File.Exists(path))
@@ -294,6 +292,12 @@ public class ServerController : MonoBehaviour
 				break;
 			}
 			File.WriteAllBytes(path, request.bytes);
+		}
+		// The whole map is on disk: MapBackgroundInit stops holding the map at the loaded slices.
+		if (i > last && first == 2 && last == 50)
+		{
+			PlayerPrefs.SetInt("map_backgrounds_ready", 1);
+			PlayerPrefs.Save();
 		}
 		mapBackgroundDownloadInProcess = false;
 	}

@@ -19,6 +19,7 @@ public class SettingsDialog : DialogsParent {
 
 	public override void InitDialog() {
 		base.InitDialog();
+		InitSpecialElements();
 	
 		username.text = UserController.Instance.fbNAME;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Game statistics: each event is written as one line through UDebug, "[Stats] event key=value ...".
-/// Lives on the Controllers object; Instance finds it there or makes one.
+/// Instance makes it on first use, under the Controllers object.
 /// </summary>
 public class StatsController : MonoBehaviour {
 	private static StatsController instance;
@@ -11,22 +11,13 @@ public class StatsController : MonoBehaviour {
 	public static StatsController Instance {
 		get {
 			if (instance == null) {
-				GameObject holder = GameObject.Find("Controllers");
-				if (holder != null) {
-					instance = holder.GetComponent<StatsController>();
-				}
-				if (instance == null) {
-					GameObject go = new GameObject("StatsController");
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<StatsController>();
-				}
+				GameObject go = new GameObject("StatsController");
+				DontDestroyOnLoad(go);
+				instance = go.AddComponent<StatsController>();
+				go.transform.parent = Common.GetControllerHolder();
 			}
 			return instance;
 		}
-	}
-	
-	void Awake() {
-		instance = this;
 	}
 	
 	void OnDestroy() {

@@ -1,7 +1,7 @@
 /*
  * The player's profile as the game server last sent it: coins, cash, lives and the refill timer,
- * progress and the login. ServerController keeps it in step with every answer. Coins and Cash also
- * update the HUD counters once those have registered on GameController.
+ * progress and the login. ServerController keeps it in step with every answer. Coins also updates
+ * every coins counter on screen, and Cash the HUD's once it has registered on GameController.
  */
 using UnityEngine;
 
@@ -36,9 +36,10 @@ public class UserController : MonoBehaviour
 		set
 		{
 			_coins = value;
-			if (GameController.Instance != null && GameController.Instance.coinsButton != null)
+			// Every shown counter follows: the top panel's and an open dialog's own.
+			foreach (CoinsButtonManager counter in FindObjectsOfType<CoinsButtonManager>())
 			{
-				GameController.Instance.coinsButton.Counter = value;
+				counter.Counter = value;
 			}
 		}
 	}

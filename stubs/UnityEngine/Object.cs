@@ -76,6 +76,17 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The active objects' components of that type.
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> found = new List<T>();
+			foreach(GameObject root in Engine.Roots)
+			{
+				foreach(Component c in root.GetComponentsInChildren(typeof(T), false)) found.Add(c as T);
+			}
+			return found.ToArray();
+		}
+
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			Object copy = Instantiate(original);

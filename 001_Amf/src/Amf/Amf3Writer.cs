@@ -1,5 +1,4 @@
 using System;
-using System.Buffers.Binary;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -104,18 +103,14 @@ namespace Amf
         public void WriteDouble(double value)
         {
             WriteTypeCode(Amf3TypeCode.Number);
-            byte[] b = new byte[8];
-            BinaryPrimitives.WriteDoubleBigEndian(b, value);
-            stream.Write(b, 0, 8);
+            new AmfWriter(stream).WriteDouble(value);
         }
 
         public void WriteDate(DateTime value)
         {
             WriteTypeCode(Amf3TypeCode.Date);
             WriteUInt29(1);
-            byte[] b = new byte[8];
-            BinaryPrimitives.WriteDoubleBigEndian(b, (value.ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds);
-            stream.Write(b, 0, 8);
+            new AmfWriter(stream).WriteDouble((value.ToUniversalTime() - AmfReader.Epoch).TotalMilliseconds);
         }
 
         public void WriteByteArray(byte[] value)

@@ -1,5 +1,4 @@
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -19,6 +18,11 @@ namespace Amf
             public string[] Members;
             public bool Dynamic;
         }
+
+        /// <summary>
+        /// Dates are milliseconds from this moment.
+        /// </summary>
+        public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         private readonly Stream stream;
         private List<string> strings;
@@ -82,7 +86,7 @@ namespace Amf
                 case AmfTypeCode.Undefined:
                     return null;
                 case AmfTypeCode.Date:
-                    DateTime date = DateTime.UnixEpoch.AddMilliseconds(ReadDouble());
+                    DateTime date = Epoch.AddMilliseconds(ReadDouble());
                     ReadUInt16();
                     return date;
                 case AmfTypeCode.Array:
@@ -139,7 +143,7 @@ namespace Amf
                     {
                         return objects[reference >> 1];
                     }
-                    DateTime date = DateTime.UnixEpoch.AddMilliseconds(ReadDouble());
+                    DateTime date = Epoch.AddMilliseconds(ReadDouble());
                     objects.Add(date);
                     return date;
                 case Amf3TypeCode.Array:
@@ -265,7 +269,15 @@ namespace Amf
         private byte[] ReadBytes(int count)
         {
             byte[] bytes = new byte[count];
-            stream.ReadExactly(bytes, 0, count);
+            for (int read = 0; read < count; )
+            {
+                int n = stream.Read(bytes, read, count - read);
+                if (n <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
             return bytes;
         }
 
@@ -276,17 +288,30 @@ namespace Amf
 
         private ushort ReadUInt16()
         {
-            return BinaryPrimitives.ReadUInt16BigEndian(ReadBytes(2));
+            return (ushort)ReadBigEndian(2);
         }
 
         private uint ReadUInt32()
         {
-            return BinaryPrimitives.ReadUInt32BigEndian(ReadBytes(4));
+            return (uint)ReadBigEndian(4);
         }
 
         private double ReadDouble()
         {
-            return BinaryPrimitives.ReadDoubleBigEndian(ReadBytes(8));
+            return BitConverter.Int64BitsToDouble((long)ReadBigEndian(8));
+        }
+
+        /// <summary>
+        /// count bytes, most significant first.
+        /// </summary>
+        private ulong ReadBigEndian(int count)
+        {
+            ulong value = 0;
+            foreach (byte b in ReadBytes(count))
+            {
+                value = (value << 8) | b;
+            }
+            return value;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Buffers.Binary;
 using System.IO;
 using System.Text;
 
@@ -123,23 +122,28 @@ namespace Amf
 
         public void WriteUInt16(ushort value)
         {
-            byte[] b = new byte[2];
-            BinaryPrimitives.WriteUInt16BigEndian(b, value);
-            stream.Write(b, 0, 2);
+            WriteBigEndian(value, 2);
         }
 
         public void WriteUInt32(uint value)
         {
-            byte[] b = new byte[4];
-            BinaryPrimitives.WriteUInt32BigEndian(b, value);
-            stream.Write(b, 0, 4);
+            WriteBigEndian(value, 4);
         }
 
         public void WriteDouble(double value)
         {
-            byte[] b = new byte[8];
-            BinaryPrimitives.WriteDoubleBigEndian(b, value);
-            stream.Write(b, 0, 8);
+            WriteBigEndian((ulong)BitConverter.DoubleToInt64Bits(value), 8);
+        }
+
+        /// <summary>
+        /// The count low bytes of value, most significant first.
+        /// </summary>
+        private void WriteBigEndian(ulong value, int count)
+        {
+            for (int i = count - 1; i >= 0; i--)
+            {
+                stream.WriteByte((byte)(value >> (8 * i)));
+            }
         }
     }
 }
