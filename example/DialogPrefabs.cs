@@ -47,7 +47,7 @@ namespace Example
 		}
 
 		/// <summary>A localized label: UILocalize writes its text into the UILabel beside it.</summary>
-		static UILocalize Loc(Component parent, string name)
+		internal static UILocalize Loc(Component parent, string name)
 		{
 			GameObject go = SceneKit.Obj(name, parent.gameObject);
 			go.AddComponent<UILabel>();
@@ -90,9 +90,13 @@ namespace Example
 			return t;
 		}
 
-		static TooltipManager Tooltip(Component parent)
+		/// <summary>A hidden tooltip with its localized texts.</summary>
+		internal static TooltipManager Tooltip(Component parent, string name = "tooltip")
 		{
-			TooltipManager t = Add<TooltipManager>(parent, "tooltip");
+			TooltipManager t = Add<TooltipManager>(parent, name);
+			// Hidden as Hide leaves it: the panel off (the long-press handlers show it only then).
+			t.panel = t.gameObject.AddComponent<UIPanel>();
+			t.panel.enabled = false;
 			t.text = Loc(t, "text");
 			t.title = Loc(t, "title");
 			t.description = Loc(t, "description");
@@ -342,7 +346,8 @@ namespace Example
 			d.description = Loc(d, "description");
 			d.extraBoxes = new ExtraBoxManager[5];
 			for(int i = 0; i < d.extraBoxes.Length; i++) d.extraBoxes[i] = Add<ExtraBoxManager>(d, "box" + i);
-			d.checkBoxes = new UIToggle[5];
+			// The dialog's code reads six toggles (ExtraBoxManager picks the sixth for packs 15 and 16).
+			d.checkBoxes = new UIToggle[6];
 			for(int i = 0; i < d.checkBoxes.Length; i++) d.checkBoxes[i] = Add<UIToggle>(d, "check" + i);
 			d.button = Add<BuyExtraButtonManager>(d, "Buy");
 			d.button.dialog = d;

@@ -29,7 +29,7 @@ namespace Example
 			SceneKit.Obj<PauseButtonManager>("PauseButton", hud);
 			SettingsPanelSwitcher settings = SceneKit.Obj<SettingsPanelSwitcher>("SettingsButton", hud);
 			settings.gameObject.AddComponent<BoxCollider>();
-			settings.tooltip = Tooltip("SettingsTooltip", hud);
+			settings.tooltip = DialogPrefabs.Tooltip(hud.transform, "SettingsTooltip");
 			settings.settingsPanel = SceneKit.Obj("SettingsPanel", settings.gameObject);
 			SceneKit.Obj<EndLevelButtonManager>("ButtonClose", settings.settingsPanel).settingsButton = settings;
 			// The wheel's other buttons: sound, music, language (flag per language), contact us, and the debug console switch.
@@ -49,7 +49,7 @@ namespace Example
 
 			// The in-game booster bar, in the order the tutorials index it.
 			OnDemandBoostersManager onDemand = SceneKit.Obj<OnDemandBoostersManager>("OnDemandBoosters", SceneKit.Obj("Boosters", root));
-			TooltipManager tooltip = Tooltip("BoosterTooltip", onDemand.gameObject), tooltipHover = Tooltip("BoosterTooltipHover", onDemand.gameObject);
+			TooltipManager tooltip = DialogPrefabs.Tooltip(onDemand, "BoosterTooltip"), tooltipHover = DialogPrefabs.Tooltip(onDemand, "BoosterTooltipHover");
 			Boosters[] kinds = { Boosters.bomb, Boosters.breakice, Boosters.steal, Boosters.swap, Boosters.unlock };
 			onDemand.boosters = new BoosterIngameIconManager[kinds.Length];
 			for(int i = 0; i < kinds.Length; i++)
@@ -81,13 +81,6 @@ namespace Example
 			area.tutorialsManager = Tutorial(board);
 		}
 
-		static TooltipManager Tooltip(string name, GameObject parent)
-		{
-			TooltipManager tooltip = SceneKit.Obj<TooltipManager>(name, parent);
-			tooltip.gameObject.SetActive(false);
-			return tooltip;
-		}
-
 		/// <summary>The tutorial overlay (inactive until GameLevelController.Tutorials opens it).</summary>
 		static TutorialPanelManager Tutorial(GameObject parent)
 		{
@@ -97,9 +90,9 @@ namespace Example
 			go.AddComponent<BoxCollider>().enabled = false;
 			tutorial.background = SceneKit.Obj<UISprite>("Background", go);
 			tutorial.background.gameObject.AddComponent<BoxCollider>();
-			tutorial.girlPanelTablet = SceneKit.Obj<TutorialGirlPanelManager>("GirlPanelTablet", go);
+			tutorial.girlPanelTablet = SceneKit.GirlPanel("GirlPanelTablet", go);
 			tutorial.girlPanelTablet.mode = "tablet";
-			tutorial.girlPanelPhone = SceneKit.Obj<TutorialGirlPanelManager>("GirlPanelPhone", go);
+			tutorial.girlPanelPhone = SceneKit.GirlPanel("GirlPanelPhone", go);
 			tutorial.girlPanelPhone.mode = "phone";
 			tutorial.tutorialCircle = Circle("TutorialCircle", tutorial);
 			tutorial.tutorialCircle2 = Circle("TutorialCircle2", tutorial);

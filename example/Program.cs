@@ -11,7 +11,8 @@ namespace Example
 {
 	public static class Program
 	{
-		private const string Help = "commands: click <path> | drag <path> <dx> <dy> | wait <seconds> | show | quit";
+		private const string Help = "commands: click <path> | drag <path> <dx> <dy> | hold <path> <seconds> | wait <seconds> | show | quit";
+
 
 		public static int Main(string[] args)
 		{
@@ -70,7 +71,7 @@ namespace Example
 			{
 				case "click":
 					if(w.Length < 2) break;
-					GameObject go = Resolve(Rest(w, 1, w.Length));
+					GameObject go = Touched(Rest(w, 1, w.Length));
 					if(go == null) return false;
 					// As NGUI's UICamera does for a tap: press, release, click.
 					go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -80,9 +81,21 @@ namespace Example
 				case "drag":
 					float dx, dy;
 					if(w.Length < 4 || !float.TryParse(w[w.Length - 2], out dx) || !float.TryParse(w[w.Length - 1], out dy)) break;
-					GameObject target = Resolve(Rest(w, 1, w.Length - 2));
+					GameObject target = Touched(Rest(w, 1, w.Length - 2));
 					if(target == null) return false;
 					Drag(target, new Vector2(dx, dy));
+					return true;
+				case "hold":
+					float held;
+					if(w.Length < 3 || !float.TryParse(w[w.Length - 1], out held)) break;
+					GameObject pressed = Touched(Rest(w, 1, w.Length - 1));
+					if(pressed == null) return false;
+					// A long press: the release after it is still a click, as NGUI sends it.
+					pressed.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+					Frames(held);
+					if(pressed == null) return true;
+					pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+					pressed.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 					return true;
 				case "wait":
 					float seconds;
@@ -117,7 +130,7 @@ namespace Example
 			if(go != null) go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>Runs frames for that much simulated time; a game exception is one line.</summary>
+		/// <summary>Runs frames for that much game time; a game exception is one line.</summary>
 		public static void Frames(float seconds)
 		{
 			int count = Mathf.Max(1, Mathf.RoundToInt(seconds * 30f));
@@ -146,6 +159,39 @@ namespace Example
 				at = " " + first;
 			}
 			return e.GetType().Name + ": " + e.Message.Replace('\n', ' ') + at;
+		}
+
+		/// <summary>
+		/// The object at path if a touch reaches it; else null, and why.
+		/// </summary>
+		private static GameObject Touched(string path)
+		{
+			GameObject go = Resolve(path);
+			if(go != null && !Touchable(go))
+			{
+				System.Console.WriteLine(path + " takes no touch (its collider is off, or an open dialog covers it)");
+				return null;
+			}
+			return go;
+		}
+
+		/// <summary>
+		/// As NGUI's UICamera finds what a touch hits: not an object whose collider is off, and while
+		/// a dialog is open, only the top dialog and the overlays of the dialogs panel (tutorials),
+		/// as the dialogs' backdrop covers the rest.
+		/// </summary>
+		private static bool Touchable(GameObject go)
+		{
+			Collider collider = go.GetComponent<Collider>();
+			if(collider != null && !collider.enabled) return false;
+			if(GameObject.Find("DialogsController") == null || DialogsController.Instance.OpenedDialogs == 0) return true;
+			List<string> open = DialogsController.Instance.openedDialogs;
+			Transform panel = DialogsController.Instance.dialogs.transform;
+			for(Transform t = go.transform; t != null; t = t.parent)
+			{
+				if(t.parent == panel) return !open.Contains(t.name) || t.name == open[open.Count - 1];
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -190,7 +236,10 @@ namespace Example
 			return n > 1 ? go.name + "#" + index : go.name;
 		}
 
-		/// <summary>The open dialogs, then each active object's visible label text, sprite and click.</summary>
+		/// <summary>
+		/// The open dialogs, the debug console's lines while it is on screen, then each active
+		/// object's visible label text, sprite, jewel place and click.
+		/// </summary>
 		private static void Show()
 		{
 			List<string> roots = new List<string>();
@@ -204,6 +253,8 @@ namespace Example
 			{
 				System.Console.WriteLine("dialogs: (no DialogsController)");
 			}
+			Console console = UnityEngine.Object.FindObjectOfType<Console>();
+			if(console != null && console.visible) foreach(string line in console.Lines) System.Console.WriteLine("console: " + line);
 			foreach(GameObject root in Engine.Roots) ShowObject(root, root.name);
 		}
 
@@ -215,7 +266,10 @@ namespace Example
 			if(label != null && label.enabled && !string.IsNullOrEmpty(label.text)) sb.Append(" \"" + label.text.Replace("\n", "\\n") + "\"");
 			UISprite sprite = go.GetComponent<UISprite>();
 			if(sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append(" [" + sprite.spriteName + "]");
-			if(Clickable(go)) sb.Append(" (click)");
+			JewelManager jewel = go.GetComponent<JewelManager>();
+			Field field = jewel == null ? null : JewelsController.Instance.levelMap.GetFieldByJewelId(jewel.jewelId);
+			if(field != null) sb.Append(" at column " + field.x + ", row " + field.y);
+			if(Clickable(go) && Touchable(go)) sb.Append(" (click)");
 			if(sb.Length > 0) System.Console.WriteLine(path + ":" + sb);
 			Transform t = go.transform;
 			for(int i = 0; i < t.childCount; i++)

@@ -19,6 +19,14 @@ namespace Example
 			return Obj(name, parent).AddComponent<T>();
 		}
 
+		/// <summary>A tutorial's girl panel with its localized description.</summary>
+		public static TutorialGirlPanelManager GirlPanel(string name, GameObject parent)
+		{
+			TutorialGirlPanelManager girl = Obj<TutorialGirlPanelManager>(name, parent);
+			girl.description = DialogPrefabs.Loc(girl, "description");
+			return girl;
+		}
+
 		/// <summary>A prefab: an object outside the scene that Instantiate copies.</summary>
 		public static GameObject Prefab(string name)
 		{

@@ -54,8 +54,7 @@ namespace Example
 			d.finishLevelAnimationManager = SceneKit.Obj<FinishLevelAnimationManager>("FinishLevelAnimation", d.gameObject);
 			d.finishLevelAnimationManager.board = SceneKit.Obj<FinishLevelBoardManager>("board", d.finishLevelAnimationManager.gameObject);
 			SceneKit.Obj<MusicManager>("Music", root);
-			TooltipManager tip = SceneKit.Obj<TooltipManager>("Tooltip", root);
-			tip.gameObject.SetActive(false);
+			TooltipManager tip = DialogPrefabs.Tooltip(root.transform, "Tooltip");
 			d.anchorTop = BuildTopPanel(root, tip);
 			return root;
 		}
@@ -87,12 +86,15 @@ namespace Example
 			PreLevelTutorialPanelManager t = SceneKit.Obj<PreLevelTutorialPanelManager>("PrelevelTutorial", parent);
 			t.gameObject.AddComponent<BoxCollider>();
 			t.arrowBoxBooster = SceneKit.Obj<ArrowPointerAnimator>("arrowBoxBooster", t.gameObject).transform;
-			t.girlPanelTablet = SceneKit.Obj<TutorialGirlPanelManager>("girlPanelTablet", t.gameObject);
-			t.girlPanelPhone = SceneKit.Obj<TutorialGirlPanelManager>("girlPanelPhone", t.gameObject);
+			t.girlPanelTablet = SceneKit.GirlPanel("girlPanelTablet", t.gameObject);
+			t.girlPanelPhone = SceneKit.GirlPanel("girlPanelPhone", t.gameObject);
 			t.tutorial1Boxes = SceneKit.Obj<TutorialBoxesManager>("tutorial1Boxes", t.gameObject);
 			t.tutorial1Boxes.panelManager = t;
 			t.tutorialCircle = SceneKit.Obj<TutorialPrelevelCircleManager>("tutorialCircle", t.gameObject);
 			t.tutorialCircle.panelManager = t;
+			// As in the level's tutorial, the highlights wait inactive until a tutorial places them.
+			t.tutorial1Boxes.gameObject.SetActive(false);
+			t.tutorialCircle.gameObject.SetActive(false);
 			t.gameObject.SetActive(false);
 			return t;
 		}
@@ -192,7 +194,12 @@ namespace Example
 			GameObject friend = SceneKit.Prefab("LeveliconFriend");
 			LeveliconFriendManager fm = friend.AddComponent<LeveliconFriendManager>();
 			fm.defMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+			// The picture, its frame and the button's sprite show once the picture is in.
+			fm.avatar = SceneKit.Obj<UITexture>("avatar", friend);
+			fm.avatarHolder = SceneKit.Obj<UISprite>("avatarHolder", friend);
 			fm.button = SceneKit.Obj<FriendIconButtonManager>("button", friend);
+			fm.button.sprite = SceneKit.Obj<UISprite>("sprite", fm.button.gameObject);
+			fm.avatar.enabled = fm.avatarHolder.enabled = fm.button.sprite.enabled = false;
 
 			GameObject icon = SceneKit.Prefab("Levelicon");
 			icon.AddComponent<BoxCollider>();

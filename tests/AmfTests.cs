@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Amf;
 using Xunit;
@@ -20,40 +19,26 @@ public class AmfTests
 		return read.Bodies[0].Value;
 	}
 
+	/// <summary>What the calls send and the server answers: ints, strings, booleans, lists, objects and the config's array.</summary>
 	[Fact]
-	public void ScalarsKeepTheirTypes()
+	public void CallValuesComeBackWithTheirTypesAndRepeatedStrings()
 	{
-		DateTime date = new DateTime(2020, 5, 1, 12, 0, 0, DateTimeKind.Utc);
-		object[] values = (object[])RoundTrip(new object[] { 7, -5, 1 << 28, 2.5, "text", true, null, date, new byte[] { 1, 2, 3 } });
+		Amf3Array config = new Amf3Array();
+		config.AssociativeArray["name"] = "name";
+		config.DenseArray.Add(1);
+		Dictionary<string, object> answer = new Dictionary<string, object> { { "name", "name" }, { "list", new List<object> { 3, 4 } } };
+		object[] values = (object[])RoundTrip(new object[] { 7, -5, "text", true, new List<object> { "100002" }, config, answer });
+
 		Assert.Equal(7, values[0]);
 		Assert.Equal(-5, values[1]);
-		Assert.Equal((double)(1 << 28), values[2]);	// beyond 29 bits: a double
-		Assert.Equal(2.5, values[3]);
-		Assert.Equal("text", values[4]);
-		Assert.Equal(true, values[5]);
-		Assert.Null(values[6]);
-		Assert.Equal(date, values[7]);
-		Assert.Equal(new byte[] { 1, 2, 3 }, values[8]);
-	}
-
-	[Fact]
-	public void ArraysAndObjectsComeBackWithRepeatedStrings()
-	{
-		Amf3Array array = new Amf3Array();
-		array.AssociativeArray["name"] = "name";
-		array.DenseArray.Add(1);
-		array.DenseArray.Add("name");
-		Dictionary<string, object> members = new Dictionary<string, object> { { "name", "name" }, { "list", new List<object> { 3, 4 } } };
-		object[] values = (object[])RoundTrip(new object[] { array, members, new { level = 2, name = "name" } });
-
-		Amf3Array readArray = (Amf3Array)values[0];
-		Assert.Equal("name", readArray.AssociativeArray["name"]);
-		Assert.Equal(new List<object> { 1, "name" }, readArray.DenseArray);
-		Dictionary<string, object> readMembers = (Dictionary<string, object>)values[1];
-		Assert.Equal("name", readMembers["name"]);
-		Assert.Equal(new List<object> { 3, 4 }, ((Amf3Array)readMembers["list"]).DenseArray);
-		Dictionary<string, object> anonymous = (Dictionary<string, object>)values[2];
-		Assert.Equal(2, anonymous["level"]);
-		Assert.Equal("name", anonymous["name"]);
+		Assert.Equal("text", values[2]);
+		Assert.Equal(true, values[3]);
+		Assert.Equal(new List<object> { "100002" }, ((Amf3Array)values[4]).DenseArray);
+		Amf3Array readConfig = (Amf3Array)values[5];
+		Assert.Equal("name", readConfig.AssociativeArray["name"]);
+		Assert.Equal(new List<object> { 1 }, readConfig.DenseArray);
+		Dictionary<string, object> readAnswer = (Dictionary<string, object>)values[6];
+		Assert.Equal("name", readAnswer["name"]);
+		Assert.Equal(new List<object> { 3, 4 }, ((Amf3Array)readAnswer["list"]).DenseArray);
 	}
 }

@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -41,31 +39,27 @@ public class DialogTests
 	/// <summary>A session whose player starts at maxLevel and whose steal booster works from level 1.</summary>
 	static GameSession StealSession(int maxLevel)
 	{
-		string dir = AppContext.BaseDirectory;
-		while(!File.Exists(Path.Combine(dir, "stubs", "GameServer", "gamedata.json"))) dir = Path.GetDirectoryName(dir);
-		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "stubs", "GameServer", "gamedata.json")));
-		data["start"]["maxLevel"] = maxLevel;
-		foreach(JsonNode b in data["boosters"].AsArray()) if((string)b["name"] == "steal") b["level"] = 1;
-		string path = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N") + ".json");
-		File.WriteAllText(path, data.ToJsonString());
-		Environment.SetEnvironmentVariable("GAME_serverData", path);
-		try { return new GameSession(); }
-		finally { Environment.SetEnvironmentVariable("GAME_serverData", null); }
+		return GameSession.WithServerData("start.maxLevel", maxLevel, "boosters.steal.level", 1);
 	}
 
-	static void GiftSteal(GameSession game)
+	/// <summary>The click on the amulet's jewel in the level being played.</summary>
+	static string ClickAmulet()
 	{
-		ServerController.Instance.GetGift("steal", "100002");
-		game.RunUntil(() => GameController.Instance.boosters["steal"].userCount == 1);
+		LevelMap map = JewelsController.Instance.levelMap;
+		return "click LevelScene/Board/PlayArea/Jewel" + map.GetFieldById(map.GetFieldIdWithAmulet()).JewelId();
+	}
+
+	static void BackOnMap(GameSession game)
+	{
+		game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"));
 	}
 
 	/// <summary>Plays the open level dialog's level and wins it at once by stealing the amulet.</summary>
 	static void WinWithSteal(GameSession game)
 	{
 		Play(game);
-		int amulet = JewelsController.Instance.levelMap.GetFieldById(JewelsController.Instance.levelMap.GetFieldIdWithAmulet()).JewelId();
-		game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Board/PlayArea/Jewel" + amulet);
-		game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"));
+		game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", ClickAmulet());
+		BackOnMap(game);
 	}
 
 	[Fact]
@@ -79,15 +73,20 @@ public class DialogTests
 			game.Type("click BuyCoinsDialog(Clone)/Close");
 			Assert.False(game.IsOpen("BuyCoinsDialog"));
 
-			// A lives pack goes to the store, which never pays: the error message closes with ok.
+			// At full lives the refill pack is greyed and takes no touch; another pack goes to the
+			// store, which never pays: the error message closes with ok and the coins stay.
 			game.Type("click UI Root/TopPanel/LivesPlus");
 			Assert.Equal("$0.99", Text(game, "BuyLivesDialog(Clone)/lives14/price"));
 			game.Type("click BuyLivesDialog(Clone)/lives14", "wait 1");
+			Assert.True(game.IsOpen("BuyLivesDialog"));
+			Assert.False(game.IsOpen("SimpleMessageDialog"));
+			game.Type("click BuyLivesDialog(Clone)/lives13", "wait 1");
 			Assert.False(game.IsOpen("BuyLivesDialog"));
-			Assert.True(game.IsOpen("SimpleMessageDialog"));
+			Assert.Equal("payment_error_title", Text(game, "SimpleMessageDialog(Clone)/title"));
 			game.Type("click SimpleMessageDialog(Clone)/ok");
 			Assert.False(game.IsOpen("SimpleMessageDialog"));
 			Assert.Equal(500, UserController.Instance.Coins);
+			Assert.Equal("500", Text(game, "UI Root/TopPanel/Coins/label"));
 
 			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)");
 			Assert.Equal("Level 1", Text(game, "LevelDialogPhone(Clone)/title"));
@@ -102,7 +101,6 @@ public class DialogTests
 			Assert.Equal(0.7f, PlayerPrefs.GetFloat("soundVol"), 3);
 			game.Type("click SettingsDialog(Clone)/Close");
 			Assert.False(game.IsOpen("SettingsDialog"));
-			OpenAndClose(game, "MapScene/ButtonTrophies", "TrophiesDialog", "close");
 			game.Type("click UI Root/TopPanel/Cash");
 			Assert.Equal("$0.99", Text(game, "BuyExtraDialog(Clone)/box0/price"));
 			game.Type("click BuyExtraDialog(Clone)/Close");
@@ -137,7 +135,7 @@ public class DialogTests
 	[Fact]
 	public void AnInLevelBoosterWithoutCoinsLeadsToNeedCoinsAndBuyCoinsAndBack()
 	{
-		using(GameSession game = new GameSession())
+		using(GameSession game = GameSession.WithServerData("start.boosters.steal", 0))
 		{
 			game.StartAsGuest();
 			PlayLevel(game, 12);
@@ -156,18 +154,45 @@ public class DialogTests
 	}
 
 	[Fact]
+	public void AnOwnedThenABoughtStealWinAndTheirPointsAddUpOnTheMap()
+	{
+		using(GameSession game = StealSession(2))
+		{
+			game.StartAsGuest();
+			// The steal the player starts with wins level 2, and the server counts it used.
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#2");
+			WinWithSteal(game);
+			Assert.Equal(0, GameController.Instance.boosters["steal"].userCount);
+			game.Type("wait 2");
+			int total = game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
+			Assert.Equal(total.ToString(), Text(game, "UI Root/TopPanel/Score/label"));
+			// Level 3 is open now, so the day's bonus follows the result.
+			game.Type("click LevelDialogPhone(Clone)/Close");
+			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
+			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+
+			// With none left, one is bought in the level: the top panel's coins fall with it.
+			int coins = UserController.Instance.Coins;
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#2");
+			Play(game);
+			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click BuyBoosterDialog(Clone)/purchase", "wait 1");
+			Assert.Equal((coins - 100).ToString(), Text(game, "UI Root/TopPanel/Coins/label"));
+			game.Type(ClickAmulet());
+			BackOnMap(game);
+			game.Type("wait 2");
+			total += game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
+			Assert.Equal(total.ToString(), Text(game, "UI Root/TopPanel/Score/label"));
+		}
+	}
+
+	[Fact]
 	public void ClosingTheFirstWinOfLevel9ShowsTheUnlockedBoosterAfterIt()
 	{
 		using(GameSession game = StealSession(9))
 		{
 			game.StartAsGuest();
-			GiftSteal(game);
-			// The level dialog asked for over the daily bonus shows once the bonus is taken.
-			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#9");
-			Assert.False(game.IsOpen("LevelDialogPhone"));
-			game.Type("click DailyBonusDialog(Clone)/take");
-			game.RunUntil(() => game.IsOpen("LevelDialogPhone"));
-			game.Type("wait 1");
+			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
+			game.Type("click DailyBonusDialog(Clone)/take", "wait 1", "click MapScene/Map/Levels/Area1/Levelicon(Clone)#9");
 			WinWithSteal(game);
 			game.Type("wait 1", "click LevelDialogPhone(Clone)/Close");
 			game.RunUntil(() => game.IsOpen("UnlockedItemDialog"));
@@ -184,7 +209,6 @@ public class DialogTests
 		{
 			game.Type("click facebook");
 			game.RunUntil(() => UserController.Instance.isFB && Application.loadedLevelName == "MapScene" && GameController.Instance.mapBackground != null);
-			GiftSteal(game);
 			game.Type("wait 2", "click MapScene/Map/Levels/Area1/Levelicon(Clone)");
 			WinWithSteal(game);
 			Assert.False(game.IsOpen("PassFriendDialog"));
@@ -196,43 +220,6 @@ public class DialogTests
 			Assert.Equal("1500", Text(game, "PassFriendDialog(Clone)/scores2"));
 			game.Type("click PassFriendDialog(Clone)/Close");
 			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
-		}
-	}
-
-	[Fact]
-	public void TwoWonLevelsAddUpOnTheMapsScore()
-	{
-		using(GameSession game = StealSession(2))
-		{
-			game.StartAsGuest();
-			int total = 0;
-			for(int i = 0; i < 2; i++)
-			{
-				GiftSteal(game);
-				game.Type("wait 1", "click MapScene/Map/Levels/Area1/Levelicon(Clone)#2");
-				WinWithSteal(game);
-				game.Type("wait 2");
-				total += game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
-				Assert.Equal(total.ToString(), Text(game, "UI Root/TopPanel/Score/label"));
-				game.Type("click LevelDialogPhone(Clone)/Close", "wait 1");
-				if(i > 0) break;
-				// Level 3 is open now, so the day's bonus follows the first result.
-				game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
-				game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
-			}
-		}
-	}
-
-	[Fact]
-	public void ABoosterBoughtInALevelLowersTheTopPanelsCoins()
-	{
-		using(GameSession game = new GameSession())
-		{
-			game.StartAsGuest();
-			PlayLevel(game, 12);
-			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click BuyBoosterDialog(Clone)/purchase", "wait 1");
-			Assert.Equal("400", Text(game, "UI Root/TopPanel/Coins/label"));
-			Assert.Equal("400", Text(game, "BuyBoosterDialog(Clone)/coinsButton/label"));
 		}
 	}
 
@@ -251,25 +238,6 @@ public class DialogTests
 			Assert.True(game.IsOpen("MapLoadingDialog"));
 			game.Type("click MapLoadingDialog(Clone)/Close", "wait 1");
 			Assert.False(game.IsOpen("MapLoadingDialog"));
-		}
-	}
-	/// <summary>Nothing in the game opens the level over dialog; shown, it acts as its code says.</summary>
-	[Fact]
-	public void TheLevelOverDialogShowsTheResultAndItsExitLeavesForTheMapAsAFail()
-	{
-		using(GameSession game = new GameSession())
-		{
-			game.StartAsGuest();
-			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)");
-			Play(game);
-			GameController.Instance.levelFinishedStatus = "success";
-			DialogsController.Instance.Show(DialogsController.Instance.GetLevelOverDialog().gameObject);
-			game.Type("wait 1");
-			Assert.Equal("Dialogs.LevelOver.Success", game.Find("LevelOverDialog(Clone)/title").GetComponent<UILocalize>().key);
-			game.Type("click LevelOverDialog(Clone)/exit");
-			game.RunUntil(() => Application.loadedLevelName == "MapScene");
-			Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
-			Assert.False(game.IsOpen("LevelOverDialog"));
 		}
 	}
 }

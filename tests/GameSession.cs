@@ -2,8 +2,10 @@
 // folder, and the example's scenes started from StartScene, driven by the same typed commands.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -27,6 +29,8 @@ public class GameSession : IDisposable
 		if(serverUp) server.Start(port);
 		Environment.SetEnvironmentVariable("GAME_serverAMFURL", "http://127.0.0.1:" + port + "/gateway.php");
 		Environment.SetEnvironmentVariable("GAME_dataPath", dataPath);
+		// Frames back to back, faster than the wall clock.
+		Environment.SetEnvironmentVariable("GAME_realTimeFrames", "0");
 		Engine.Reset();
 		// The same boards each run.
 		UnityEngine.Random.seed = 1;
@@ -36,6 +40,36 @@ public class GameSession : IDisposable
 		Scenes.Register();
 		Application.LoadLevel("StartScene");
 		Program.Frames(1.5f);
+	}
+
+	/// <summary>
+	/// A session whose server reads a copy of gamedata.json with changes: path, value, ... A path
+	/// goes down by member names ("start.maxLevel"); in an array it takes the entry of that name
+	/// ("boosters.steal.level").
+	/// </summary>
+	public static GameSession WithServerData(params object[] changes)
+	{
+		string dir = AppContext.BaseDirectory;
+		while(!File.Exists(Path.Combine(dir, "stubs", "GameServer", "gamedata.json"))) dir = Path.GetDirectoryName(dir);
+		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "stubs", "GameServer", "gamedata.json")));
+		for(int i = 0; i < changes.Length; i += 2)
+		{
+			string[] keys = ((string)changes[i]).Split('.');
+			JsonNode node = data;
+			for(int k = 0; k < keys.Length - 1; k++) node = node is JsonArray ? node.AsArray().First(n => (string)n["name"] == keys[k]) : node[keys[k]];
+			node[keys[keys.Length - 1]] = (int)changes[i + 1];
+		}
+		string path = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(path, data.ToJsonString());
+		Environment.SetEnvironmentVariable("GAME_serverData", path);
+		try
+		{
+			return new GameSession();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_serverData", null);
+		}
 	}
 
 	public void Dispose()

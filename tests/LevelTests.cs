@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -58,7 +59,7 @@ public class LevelTests
 	/// A typed drag of one jewel onto its right or lower neighbour that makes a line or not; low
 	/// picks the lowest, preferring a line that takes the cell under the amulet, else the highest.
 	/// </summary>
-	private static string FindDrag(bool line, bool low = false)
+	internal static string FindDrag(bool line, bool low = false)
 	{
 		LevelMap map = JewelsController.Instance.levelMap;
 		int w = map.mapWidth, h = map.mapHeight;
@@ -112,10 +113,12 @@ public class LevelTests
 		{
 			PlayLevel(game, 6, "MapScene/Map/Levels/Area1/Levelicon(Clone)#6");
 			LevelMap map = JewelsController.Instance.levelMap;
-			Move(game, FindDrag(true, true));
+			// A line away from the amulet: it scores and the board refills.
+			Move(game, FindDrag(true));
 			Assert.Equal("19", Moves(game));
 			Assert.True(Points(game) > 0);
-			if(GameLevelController.Instance.keyPartsCollected == 0) foreach(Field f in map.fields) if(f.exists) Assert.NotNull(map.GetJewelByFieldId(f.id));
+			Assert.Equal(0, GameLevelController.Instance.keyPartsCollected);
+			foreach(Field f in map.fields) if(f.exists) Assert.NotNull(map.GetJewelByFieldId(f.id));
 			while(GameLevelController.Instance.keyPartsCollected == 0 && Moves(game) != "0") Move(game, FindDrag(true, true));
 			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
 
@@ -167,37 +170,40 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void AnOwnedStealBoosterTakesTheAmulet()
+	public void PauseResumesAndExitFailsBackToTheMapAndLogsTheStats()
 	{
-		using(GameSession game = new GameSession())
+		TextWriter stderr = System.Console.Error;
+		StringWriter log = new StringWriter();
+		Environment.SetEnvironmentVariable("GAME_logLevel", "all");
+		System.Console.SetError(log);
+		try
 		{
-			game.StartAsGuest();
-			ServerController.Instance.GetGift("steal", "100002");
-			game.RunUntil(() => GameController.Instance.boosters["steal"].userCount == 1);
-			PlayLevel(game, 12, "MapScene/Map/Levels/Area1/Levelicon(Clone)#12");
-			int amulet = JewelsController.Instance.levelMap.GetFieldById(JewelsController.Instance.levelMap.GetFieldIdWithAmulet()).JewelId();
-			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Board/PlayArea/Jewel" + amulet);
-			Assert.Equal(0, GameController.Instance.boosters["steal"].userCount);
-			Assert.Equal(1, GameLevelController.Instance.keyPartsCollected);
-			BackOnMap(game, "win");
+			using(GameSession game = new GameSession())
+			{
+				PlayLevel(game, 6, "MapScene/Map/Levels/Area1/Levelicon(Clone)#6");
+				game.Type("click LevelScene/LevelPanel/PauseButton");
+				Assert.True(game.IsOpen("PauseDialog"));
+				// The pause dialog's backdrop covers the board: a move under it does nothing.
+				LevelMap map = JewelsController.Instance.levelMap;
+				int[] before = map.fields.ConvertAll(f => f.JewelId()).ToArray();
+				game.Type(FindDrag(true), "wait 1");
+				Assert.Equal(before, map.fields.ConvertAll(f => f.JewelId()).ToArray());
+				game.Type("click PauseDialog(Clone)/resume");
+				Assert.False(game.IsOpen("PauseDialog"));
+				Assert.Equal("20", Moves(game));
+				game.Type("click LevelScene/LevelPanel/SettingsButton/SettingsPanel/ButtonClose");
+				Assert.True(game.IsOpen("ExitDialog"));
+				game.Type("click ExitDialog(Clone)/exit");
+				BackOnMap(game, "fail");
+				Assert.Equal("4", Label(game, "UI Root/TopPanel/Lives/counter"));
+			}
 		}
-	}
-
-	[Fact]
-	public void PauseResumesAndExitFailsBackToTheMap()
-	{
-		using(GameSession game = new GameSession())
+		finally
 		{
-			PlayLevel(game, 6, "MapScene/Map/Levels/Area1/Levelicon(Clone)#6");
-			game.Type("click LevelScene/LevelPanel/PauseButton");
-			Assert.True(game.IsOpen("PauseDialog"));
-			game.Type("click PauseDialog(Clone)/resume");
-			Assert.False(game.IsOpen("PauseDialog"));
-			game.Type("click LevelScene/LevelPanel/SettingsButton/SettingsPanel/ButtonClose");
-			Assert.True(game.IsOpen("ExitDialog"));
-			game.Type("click ExitDialog(Clone)/exit");
-			BackOnMap(game, "fail");
-			Assert.Equal("4", Label(game, "UI Root/TopPanel/Lives/counter"));
+			System.Console.SetError(stderr);
+			Environment.SetEnvironmentVariable("GAME_logLevel", null);
 		}
+		Assert.Contains("[Stats] level_start level=6 boosters=", log.ToString());
+		Assert.Contains("[Stats] level_fail level=6 reason=endExit", log.ToString());
 	}
 }

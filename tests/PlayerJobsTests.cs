@@ -1,37 +1,8 @@
-using System;
-using System.IO;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
 public class PlayerJobsTests
 {
-	/// <summary>A session whose server reads gamedata.json with the given changes ("section.key", value).</summary>
-	static GameSession WithServerData(params object[] changes)
-	{
-		string dir = AppContext.BaseDirectory;
-		while(!File.Exists(Path.Combine(dir, "stubs", "GameServer", "gamedata.json"))) dir = Path.GetDirectoryName(dir);
-		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "stubs", "GameServer", "gamedata.json")));
-		for(int i = 0; i < changes.Length; i += 2)
-		{
-			string[] key = ((string)changes[i]).Split('.');
-			data[key[0]][key[1]] = (int)changes[i + 1];
-		}
-		string path = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N") + ".json");
-		File.WriteAllText(path, data.ToJsonString());
-		Environment.SetEnvironmentVariable("GAME_serverData", path);
-		// The language a former session chose stays in the static Localization; a new player has none.
-		Localization.language = null;
-		try
-		{
-			return new GameSession();
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_serverData", null);
-		}
-	}
-
 	static string Text(GameSession game, string path)
 	{
 		return game.Find(path).GetComponent<UILabel>().text;
@@ -46,7 +17,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void PlayingUsesALifeAndTheTimerRefillsIt()
 	{
-		using(GameSession game = WithServerData("config.free_life_time", 3))
+		using(GameSession game = GameSession.WithServerData("config.free_life_time", 3))
 		{
 			game.StartAsGuest();
 			Assert.Equal("5", Text(game, "UI Root/TopPanel/Lives/counter"));
@@ -59,7 +30,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void WithNoLivesTheLevelDialogOffersLives()
 	{
-		using(GameSession game = WithServerData("start.lives", 0))
+		using(GameSession game = GameSession.WithServerData("start.lives", 0))
 		{
 			game.StartAsGuest();
 			Assert.Equal("0", Text(game, "UI Root/TopPanel/Lives/counter"));
@@ -73,7 +44,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void SettingsWheelSwitchesSoundMusicAndLanguageAndMailsUs()
 	{
-		using(GameSession game = WithServerData())
+		using(GameSession game = GameSession.WithServerData())
 		{
 			game.StartAsGuest();
 			PlayLevel1(game);
@@ -106,7 +77,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void MapButtonsAskForAReviewOpenThePageAndLoadThePromo()
 	{
-		using(GameSession game = WithServerData())
+		using(GameSession game = GameSession.WithServerData())
 		{
 			game.StartAsGuest();
 			EtceteraAndroid.reviewAsked = false;
@@ -120,9 +91,15 @@ public class PlayerJobsTests
 	[Fact]
 	public void TrophiesShowWhatTheProgressOpenedAndPage()
 	{
-		using(GameSession game = WithServerData("start.maxLevel", 12))
+		using(GameSession game = GameSession.WithServerData("start.maxLevel", 12))
 		{
 			game.StartAsGuest();
+			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
+			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+			// A long press shows the button's tooltip instead of the dialog.
+			game.Type("hold ButtonTrophies 1");
+			Assert.Equal("button_trophies", Text(game, "UI Root/Tooltip/text"));
+			Assert.False(game.IsOpen("TrophiesDialog"));
 			game.Type("click ButtonTrophies");
 			Assert.True(game.IsOpen("TrophiesDialog"));
 			TrophiesDialog trophies = game.Find("TrophiesDialog(Clone)").GetComponent<TrophiesDialog>();
@@ -142,7 +119,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void StoryShowsTheDownloadedSlidesAndCloses()
 	{
-		using(GameSession game = WithServerData())
+		using(GameSession game = GameSession.WithServerData())
 		{
 			game.StartAsGuest();
 			game.Type("click ButtonStory");
@@ -159,7 +136,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void DailyBonusShowsPastLevel2AndTakeAddsIt()
 	{
-		using(GameSession game = WithServerData("start.maxLevel", 3))
+		using(GameSession game = GameSession.WithServerData("start.maxLevel", 3))
 		{
 			game.StartAsGuest();
 			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
@@ -174,7 +151,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void FreeCoinsOpenWhenTheTimerRunsOutAndAddTheCoins()
 	{
-		using(GameSession game = WithServerData("config.free_coins_timer", 20))
+		using(GameSession game = GameSession.WithServerData("config.free_coins_timer", 20))
 		{
 			game.StartAsGuest();
 			Assert.False(game.IsOpen("FreeCoinsDialog"));
@@ -188,7 +165,7 @@ public class PlayerJobsTests
 	[Fact]
 	public void DebugButtonsSwitchTheConsoleAndLogOutOfFacebook()
 	{
-		using(GameSession game = WithServerData())
+		using(GameSession game = GameSession.WithServerData())
 		{
 			game.StartAsGuest();
 			Console console = game.Find("MapScene").GetComponent<Console>();
@@ -208,55 +185,16 @@ public class PlayerJobsTests
 		}
 	}
 
-	/// <summary>The colour at x, y; 0 for a hole, an amulet or a piece that can't be dragged.</summary>
-	static int Colour(LevelMap map, int x, int y)
-	{
-		Field f = map.GetFieldByCoordinates(x, y);
-		Jewel j = f == null || f.JewelId() < 0 ? null : map.GetJewelById(f.JewelId(), true);
-		return j == null || j.jewelType != JewelTypes.standart || j.locks > 0 || j.frozen ? 0 : j.visualType;
-	}
-
-	static bool InLine(LevelMap map, int[,] c, int x, int y)
-	{
-		int k = c[x, y], a = x, b = x, u = y, d = y;
-		while(a > 0 && c[a - 1, y] == k) a--;
-		while(b < map.mapWidth - 1 && c[b + 1, y] == k) b++;
-		while(u > 0 && c[x, u - 1] == k) u--;
-		while(d < map.mapHeight - 1 && c[x, d + 1] == k) d++;
-		return k != 0 && (b - a >= 2 || d - u >= 2);
-	}
-
-	/// <summary>A typed drag making a line, one through the cell under the amulet when there is one.</summary>
-	static string LineDrag()
-	{
-		LevelMap map = JewelsController.Instance.levelMap;
-		int[,] c = new int[map.mapWidth, map.mapHeight];
-		for(int x = 0; x < map.mapWidth; x++) for(int y = 0; y < map.mapHeight; y++) c[x, y] = Colour(map, x, y);
-		Field amulet = map.GetFieldById(map.GetFieldIdWithAmulet());
-		string found = null;
-		for(int y = map.mapHeight - 1; y >= 0; y--) for(int x = 0; x < map.mapWidth; x++) for(int v = 0; v < 2; v++)
-		{
-			int nx = x + 1 - v, ny = y - v;
-			if(nx >= map.mapWidth || ny < 0 || c[x, y] == 0 || c[nx, ny] == 0 || c[x, y] == c[nx, ny]) continue;
-			int t = c[x, y]; c[x, y] = c[nx, ny]; c[nx, ny] = t;
-			bool line = InLine(map, c, x, y) || InLine(map, c, nx, ny), under = line && amulet.y + 1 < map.mapHeight && InLine(map, c, amulet.x, amulet.y + 1);
-			c[nx, ny] = c[x, y]; c[x, y] = t;
-			string drag = "drag LevelScene/Board/PlayArea/Jewel" + map.GetFieldByCoordinates(x, y).JewelId() + (v == 0 ? " 80 0" : " 0 80");
-			if(under) return drag;
-			if(line && found == null) found = drag;
-		}
-		return found;
-	}
-
 	[Fact]
 	public void Level1TutorialRunsOnItsCellsAndWinningItStartsTheMapTutorial()
 	{
-		using(GameSession game = WithServerData())
+		using(GameSession game = GameSession.WithServerData())
 		{
 			game.StartAsGuest();
 			PlayLevel1(game);
 			TutorialPanelManager tutorial = game.Find("LevelScene/Board/TutorialPanel").GetComponent<TutorialPanelManager>();
 			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step2");
+			Assert.Equal("tut_lvl1", Text(game, "LevelScene/Board/TutorialPanel/GirlPanelPhone/description"));
 			Assert.Equal(31, tutorial.tutorial1Boxes.targetField);
 			game.Type("wait 1", "drag Tutorial1Boxes -80 0");
 			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step3");
@@ -271,7 +209,7 @@ public class PlayerJobsTests
 			while(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0)
 			{
 				game.RunUntil(() => Application.loadedLevelName != "LevelScene" || GameLevelController.Instance.keyPartsCollected > 0 || (JewelsController.Instance.allowPlayerSwap && GameLevelController.Instance.touchAllowed && !JewelsController.Instance.inReposition));
-				if(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0) game.Type(LineDrag());
+				if(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0) game.Type(LevelTests.FindDrag(true, true));
 			}
 			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.IsOpen("LevelDialogPhone"), 60f);
 			PreLevelTutorialPanelManager mapTutorial = DialogsController.Instance.dialogs.prelevelTutorial;

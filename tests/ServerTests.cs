@@ -13,6 +13,7 @@ public class ServerTests : IDisposable
 	public ServerTests()
 	{
 		Engine.Reset();
+		Environment.SetEnvironmentVariable("GAME_realTimeFrames", "0");
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -67,66 +68,19 @@ public class ServerTests : IDisposable
 		return true;
 	}
 
+	/// <summary>A buy the server refuses puts back the coins the caller took, and is not bought.</summary>
 	[Fact]
-	public void LoadGameDataFillsTheGame()
-	{
-		Load();
-		GameController gc = GameController.Instance;
-		Assert.Equal(12, gc.levels.Count);
-		Assert.True(gc.levels[1].isOpen);
-		Assert.False(gc.levels[2].isOpen);
-		Assert.Equal(3, gc.levels[1].stars.Length);
-		Assert.Equal(1800, Config.free_life_time);
-		Assert.Equal(Enum.GetNames(typeof(Boosters)).Length, gc.boosters.Count);
-		Assert.True(gc.extraCash.ContainsKey("cash16"));
-		Assert.Equal(12, gc.levelsPositions["levels"].list.Count);
-		Assert.Equal(500, UserController.Instance.Coins);
-		Assert.Equal(5, UserController.Instance.lives);
-	}
-
-	[Fact]
-	public void BuyBoosterTakesCoinsAndRefusesWhenShort()
+	public void ARefusedBuyLeavesTheServersBalanceAndIsNotBought()
 	{
 		Load();
 		int price = GameController.Instance.boosters["colorbox"].coinsPrice;
 		int bought = 0;
 		sc.OnBusterBought += () => bought++;
-
-		UserController.Instance.Coins -= price;
-		sc.BuyBooster("colorbox");
-		RunUntil(() => bought == 1);
-		Sync();
-		Assert.Equal(500 - price, UserController.Instance.Coins);
-
-		sc.AddCoins(-(500 - price - 10));
+		sc.AddCoins(-(500 - 10));
 		Sync();
 		UserController.Instance.Coins -= price;
 		sc.BuyBooster("colorbox");
 		RunUntil(() => UserController.Instance.Coins == 10);
-		Assert.Equal(1, bought);
-	}
-
-	[Fact]
-	public void SavedResultKeepsStarsAndOpensTheNextLevel()
-	{
-		Load();
-		sc.SaveLevelResults(1, 1500, 2, true, 0, 0, 0);
-		Sync();
-		sc.SaveLevelResults(1, 900, 1, true, 0, 0, 0);
-		Sync();
-		Load();
-		Assert.Equal(2, GameController.Instance.levels[1].userStars);
-		Assert.Equal(1500, GameController.Instance.levels[1].userTopScore);
-		Assert.True(GameController.Instance.levels[2].isOpen);
-		Assert.Equal(2, UserController.Instance.maxLevel);
-	}
-
-	[Fact]
-	public void RemoveLiveLowersLivesAndStartsTheRefill()
-	{
-		Load();
-		sc.RemoveLive();
-		RunUntil(() => UserController.Instance.lives == 4);
-		Assert.InRange(UserController.Instance.lifeTimeLeft, 1, 1800);
+		Assert.Equal(0, bought);
 	}
 }

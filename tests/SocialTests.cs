@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -19,20 +17,6 @@ public class SocialTests
 	{
 		GameObject go = game.Find(path);
 		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
-	[Fact]
-	public void FacebookChoiceAtStartMakesAFacebookPlayer()
-	{
-		using(GameSession game = new GameSession())
-		{
-			LogInWithFacebook(game);
-
-			Assert.True(UserController.Instance.isFB);
-			Assert.Equal(1, PlayerPrefs.GetInt("isFB"));
-			Assert.Equal("100001", UserController.Instance.fbID);
-			Assert.False(game.Find("UI Root/TopPanel/Facebook").activeSelf);
-		}
 	}
 
 	[Fact]
@@ -58,6 +42,10 @@ public class SocialTests
 		using(GameSession game = new GameSession())
 		{
 			LogInWithFacebook(game);
+			Assert.True(UserController.Instance.isFB);
+			Assert.Equal(1, PlayerPrefs.GetInt("isFB"));
+			Assert.Equal("100001", UserController.Instance.fbID);
+			Assert.False(game.Find("UI Root/TopPanel/Facebook").activeSelf);
 			game.Type("click " + Map);
 			string lines = "UI Root/DialogsPanel/LevelDialogPhone(Clone)/topPlayersPanel/";
 			game.RunUntil(() => Text(game, lines + "Player3/score") == "0");
@@ -71,32 +59,31 @@ public class SocialTests
 			GameController.Instance.LoadLevel("MapScene");
 			game.RunUntil(() => Application.loadedLevelName == "MapScene" && game.Find(Map + "#6") != null);
 			game.Type("wait 2");
+			// The friends' pictures come from the server; the player's own is Facebook's, not reached here.
 			List<string> shown = new List<string>();
 			foreach(Transform t in game.Find("MapScene/Map").transform)
 			{
 				LeveliconFriendManager avatar = t.GetComponent<LeveliconFriendManager>();
-				if(avatar != null && t.gameObject.activeInHierarchy) shown.Add(avatar.friendData.fid);
+				if(avatar != null && t.gameObject.activeInHierarchy && avatar.avatar.enabled) shown.Add(avatar.friendData.fid);
 			}
 			shown.Sort();
-			Assert.Equal(new string[] { "100001", "100002", "100003" }, shown.ToArray());
+			Assert.Equal(new string[] { "100002", "100003" }, shown.ToArray());
 		}
 	}
 
 	[Fact]
-	public void AcceptingABoosterGiftAddsItAndRemovesTheGift()
+	public void AcceptingALivesGiftAddsALifeAndRemovesTheGift()
 	{
 		FacebookSdk.requests.Clear();
-		using(GameSession game = new GameSession())
+		using(GameSession game = GameSession.WithServerData("start.lives", 4))
 		{
 			LogInWithFacebook(game);
-			int before = GameController.Instance.boosters["addmoves"].userCount;
 			game.Type("click UI Root/TopPanel/Gifts", "click receivedTab", "wait 2");
-			Assert.Equal("gift_addmoves_icon", game.Find("GiftLine(Clone)#2/giftSprite").GetComponent<UISprite>().spriteName);
-
-			game.Type("click GiftLine(Clone)#2/button");
-			game.RunUntil(() => GameController.Instance.boosters["addmoves"].userCount == before + 1);
-			Assert.DoesNotContain(GiftsController.Instance.gifts, g => g.name == "addmoves");
-			Assert.DoesNotContain(FacebookSdk.GetAppRequests(), r => r.data == "addmoves");
+			Assert.Equal("gift_extra_lives_icon", game.Find("GiftLine(Clone)#1/giftSprite").GetComponent<UISprite>().spriteName);
+			game.Type("click GiftLine(Clone)#1/button");
+			game.RunUntil(() => UserController.Instance.lives == 5);
+			Assert.Equal("5", Text(game, "UI Root/TopPanel/Lives/counter"));
+			Assert.DoesNotContain(GiftsController.Instance.gifts, g => g.name == "lives");
 			Assert.Equal("1", Text(game, "UI Root/TopPanel/Gifts/num"));
 			// After the tab switch the dialog still closes.
 			game.Type("click GiftsDialog(Clone)/Close");
@@ -127,49 +114,5 @@ public class SocialTests
 				Assert.True(GiftsController.Instance.giftsTimer[fid + "_addmoves"] > GameController.Instance.GetTime());
 			}
 		}
-	}
-
-	[Fact]
-	public void BuyingCoinsEndsUnpaidAndSaysSo()
-	{
-		using(GameSession game = new GameSession())
-		{
-			game.StartAsGuest();
-			game.Type("click UI Root/TopPanel/CoinsPlus", "click BuyCoinsDialog(Clone)/coins3");
-			game.RunUntil(() => game.IsOpen("SimpleMessageDialog"));
-
-			Assert.Equal("payment_error_title", Text(game, "SimpleMessageDialog(Clone)/title"));
-			Assert.False(game.IsOpen("BuyCoinsDialog"));
-			game.Type("wait 2");
-			Assert.Equal(500, UserController.Instance.Coins);
-			Assert.Equal("500", Text(game, "UI Root/TopPanel/Coins/label"));
-		}
-	}
-
-	[Fact]
-	public void APlayedLevelLogsItsStats()
-	{
-		TextWriter stderr = System.Console.Error;
-		StringWriter log = new StringWriter();
-		Environment.SetEnvironmentVariable("GAME_logLevel", "all");
-		System.Console.SetError(log);
-		try
-		{
-			using(GameSession game = new GameSession())
-			{
-				game.StartAsGuest();
-				game.Type("click " + Map, "click LevelDialogPhone(Clone)/Play");
-				game.RunUntil(() => Application.loadedLevelName == "LevelScene" && log.ToString().Contains("[Stats] level_start"));
-				game.Type("wait 3", "click LevelScene/LevelPanel/SettingsButton", "click LevelScene/LevelPanel/SettingsButton/SettingsPanel/ButtonClose", "click ExitDialog(Clone)/exit");
-				game.RunUntil(() => log.ToString().Contains("[Stats] level_fail"));
-			}
-		}
-		finally
-		{
-			System.Console.SetError(stderr);
-			Environment.SetEnvironmentVariable("GAME_logLevel", null);
-		}
-		Assert.Contains("[Stats] level_start level=1 boosters=", log.ToString());
-		Assert.Contains("[Stats] level_fail level=1 reason=endExit", log.ToString());
 	}
 }

@@ -1,10 +1,12 @@
 // Stand-in for the Facebook SDK: a plain sign-in stand-in with no network, holding only what
 // FacebookController calls. It signs in the one player of settings facebookUserId/facebookUserName,
 // knows the friends of setting facebookFriends ("id:name,..."), keeps app requests (gifts) per
-// recipient and feed posts in memory. On the first sign-in the player finds a "lives" gift and an
-// "addmoves" booster gift from the first friend.
+// recipient and feed posts in memory. On the first sign-in the player finds the gifts of setting
+// facebookGifts ("friend id:gift,..."), but for those the game deleted: their ids are kept in
+// facebook_deleted.txt in the data folder, so a deleted request stays deleted after a restart.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public class FacebookAppRequest
@@ -43,14 +45,25 @@ public static class FacebookSdk
 		if(isLoggedIn && !requests.ContainsKey(userId))
 		{
 			requests[userId] = new List<FacebookAppRequest>();
-			foreach(KeyValuePair<string, string> friend in GetFriends())
+			Dictionary<string, string> friends = GetFriends();
+			string[] gifts = StandInSettings.Get("facebookGifts", "").Split(',');
+			List<string> deleted = new List<string>(File.Exists(DeletedFile) ? File.ReadAllLines(DeletedFile) : new string[0]);
+			for(int i = 0; i < gifts.Length; i++)
 			{
-				Add(friend.Key, friend.Value, userId, friend.Value + " sent you a gift: lives", "lives");
-				Add(friend.Key, friend.Value, userId, friend.Value + " sent you a gift: addmoves", "addmoves");
-				break;
+				string[] gift = gifts[i].Split(':');
+				if(gift.Length != 2) continue;
+				string from = gift[0].Trim(), name = friends.ContainsKey(from) ? friends[from] : from, data = gift[1].Trim();
+				// The same id at every start: the gift's place in the setting and the recipient.
+				string id = "gift" + (i + 1) + "_" + userId;
+				if(!deleted.Contains(id)) requests[userId].Add(new FacebookAppRequest { id = id, fromId = from, fromName = name, toId = userId, message = name + " sent you a gift: " + data, data = data });
 			}
 		}
 		completion(isLoggedIn);
+	}
+
+	private static string DeletedFile
+	{
+		get { return Path.Combine(Application.persistentDataPath, "facebook_deleted.txt"); }
 	}
 
 	public static Dictionary<string, string> GetFriends()
@@ -81,6 +94,7 @@ public static class FacebookSdk
 	{
 		foreach(List<FacebookAppRequest> list in requests.Values)
 			list.RemoveAll(r => r.id == id);
+		File.AppendAllLines(DeletedFile, new string[] { id });
 	}
 
 	public static bool PostToFeed(string toId, string title, string message)

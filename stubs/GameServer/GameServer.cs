@@ -1,14 +1,16 @@
 // Stand-in for the game's server, which is not available: an HTTP listener on 127.0.0.1 that
 // answers the AMF remoting calls of ServerController at POST /gateway.php (read with the
 // project's AmfReader, answered with its AmfWriter) and the pictures under GET /resources/
-// (a blank placeholder PNG for any .jpg or .png). Players live in memory; the config, levels,
-// boosters, extras and friends' results come from gamedata.json beside this file.
+// (a blank placeholder PNG for any .jpg or .png; the story's pictures after storyDelay seconds).
+// Players live in memory; the config, levels, boosters, extras, friends' results and what a new
+// player starts with come from gamedata.json beside this file.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using Amf;
 
@@ -33,6 +35,7 @@ public class GameServer
 	private readonly string levelsPositions;
 	private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
 	private HttpListener listener;
+	private string resourcesUrl;
 
 	public GameServer()
 	{
@@ -72,17 +75,23 @@ public class GameServer
 			{
 				return;
 			}
-			try
-			{
-				Answer(context);
-			}
-			catch (Exception e)
-			{
-				System.Console.Error.WriteLine("[GameServer] " + e.Message);
-				context.Response.StatusCode = 500;
-			}
-			context.Response.Close();
+			// Each request on its own, so a held-back picture holds back nothing else.
+			Task.Run(() => Handle(context));
 		}
+	}
+
+	private void Handle(HttpListenerContext context)
+	{
+		try
+		{
+			Answer(context);
+		}
+		catch (Exception e)
+		{
+			System.Console.Error.WriteLine("[GameServer] " + e.Message);
+			context.Response.StatusCode = 500;
+		}
+		context.Response.Close();
 	}
 
 	private void Answer(HttpListenerContext context)
@@ -95,12 +104,17 @@ public class GameServer
 			context.Request.InputStream.CopyTo(body);
 			lock (players)
 			{
+				resourcesUrl = "http://" + context.Request.Url.Authority + "/resources/";
 				answer = Remoting(AmfReader.Deserialize(body.ToArray()));
 			}
 			context.Response.ContentType = "application/x-amf";
 		}
 		else if (path.StartsWith("/resources/") && (path.EndsWith(".jpg") || path.EndsWith(".png")))
 		{
+			if (path.StartsWith("/resources/story/"))
+			{
+				Thread.Sleep(UnityEngine.StandInSettings.GetInt("storyDelay", 0) * 1000);
+			}
 			answer = BlankPng(16, 16);
 			context.Response.ContentType = "image/png";
 		}
@@ -248,7 +262,7 @@ public class GameServer
 				}
 				friends.Add(new Dictionary<string, object> {
 					{ "fid", fid }, { "maxLevel", friend["maxLevel"] }, { "stars", friend["stars"] },
-					{ "highScores", string.Join(",", scores) } });
+					{ "highScores", string.Join(",", scores) }, { "avatarUrl", resourcesUrl + "avatars/" + fid + ".jpg" } });
 			}
 		}
 		result["friends"] = friends;
@@ -382,9 +396,11 @@ public class GameServer
 			player.lives = (int)start["lives"];
 			player.maxLevel = start.ContainsKey("maxLevel") ? (int)start["maxLevel"] : 1;
 			player.refillStart = DateTime.UtcNow;
+			Dictionary<string, object> owned = start.ContainsKey("boosters") ? (Dictionary<string, object>)start["boosters"] : new Dictionary<string, object>();
 			foreach (Dictionary<string, object> booster in (List<object>)data["boosters"])
 			{
-				player.boosters[(string)booster["name"]] = 0;
+				string name = (string)booster["name"];
+				player.boosters[name] = owned.ContainsKey(name) ? owned[name] : 0;
 			}
 			players[id] = player;
 		}

@@ -1,5 +1,6 @@
-// Stand-in for the debug log console component: it shows nothing, but keeps whether it would be
-// on screen (enabled and the "console_enabled" preference set).
+// Stand-in for the debug log console component: it is on screen while enabled and the
+// "console_enabled" preference is set, and then shows the last lines logged (the example's `show`
+// prints them).
 // Note for other code: with "using System;" write System.Console, as this global Console exists.
 using UnityEngine;
 
@@ -7,6 +8,16 @@ using UnityEngine;
 public class Console : MonoBehaviour
 {
 	public bool visible;
+
+	// The lines on screen.
+	public string[] Lines
+	{
+		get
+		{
+			if(!visible) return new string[0];
+			lock(Debug.lastLines) return Debug.lastLines.ToArray();
+		}
+	}
 
 	void OnEnable() { UpdateView(); }
 

@@ -32,6 +32,16 @@ namespace UnityEngine
 		private static List<Component> built;
 		private static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		private static Dictionary<string, Type> types = new Dictionary<string, Type>();
+		private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		private static double nextFrameAt;
+
+		// Setting realTimeFrames: 1 (default), frames follow the wall clock, 30 a second, as on a
+		// device, and a download takes the frames it takes; 0, frames run back to back and a frame
+		// waits for a download it yields to.
+		public static bool RealTime
+		{
+			get { return StandInSettings.Get("realTimeFrames", "1") == "1"; }
+		}
 
 		// The live roots of the loaded scenes (prefabs are not among them).
 		public static List<GameObject> Roots
@@ -86,6 +96,14 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			if(RealTime)
+			{
+				// A frame after an idle spell runs at once.
+				double now = clock.Elapsed.TotalSeconds;
+				if(nextFrameAt > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nextFrameAt - now));
+				else nextFrameAt = now;
+				nextFrameAt += FrameTime;
+			}
 			Time.Advance();
 			Action action;
 			while(posted.TryDequeue(out action)) Guard(action);

@@ -18,12 +18,21 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Write(2, "[Exception] ", exception); }
 
+		// Stand-in only: the last 20 lines logged at any level, which the debug console stand-in shows.
+		public static readonly Queue<string> lastLines = new Queue<string>();
+
 		// Setting logLevel: error, warning (default) or all.
 		private static void Write(int level, string prefix, object message)
 		{
+			string line = prefix + (message == null ? "Null" : message.ToString());
+			lock(lastLines)
+			{
+				lastLines.Enqueue(line);
+				if(lastLines.Count > 20) lastLines.Dequeue();
+			}
 			string setting = StandInSettings.Get("logLevel", "warning");
 			int min = setting == "all" ? 0 : (setting == "error" ? 2 : 1);
-			if(level >= min) System.Console.Error.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+			if(level >= min) System.Console.Error.WriteLine(line);
 		}
 	}
 

@@ -133,7 +133,11 @@ namespace UnityEngine
 			if(endOfFrame || Time.frameCount <= waitFrame) return false;
 			if(wait is WaitForSeconds) return Time.time >= waitUntil;
 			if(wait is Coroutine) return ((Coroutine)wait).done;
-			if(wait is WWW) ((WWW)wait).WaitDone();
+			if(wait is WWW)
+			{
+				if(!Engine.RealTime) ((WWW)wait).WaitDone();
+				return ((WWW)wait).isDone;
+			}
 			return true;
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for Unity's WWW: a real HTTP request (GET, or POST when data is given) through
-// HttpClient, started at once; file:// URLs are read at once. A coroutine that yields it waits
-// until the answer is in (20 s at most, then error is set).
+// HttpClient, started at once; file:// URLs are read at once. A coroutine that yields it resumes
+// once the answer is in (see Engine.RealTime); error and bytes wait for it (20 s at most, then
+// error is set).
 using System;
 using System.Collections;
 using System.Collections.Generic;
