@@ -13,7 +13,6 @@ namespace Example
 	{
 		private const string Help = "commands: click <path> | drag <path> <dx> <dy> | hold <path> <seconds> | wait <seconds> | show | quit";
 
-
 		public static int Main(string[] args)
 		{
 			if(args.Length > 0 && args[0] == "server")
