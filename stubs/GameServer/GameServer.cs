@@ -76,7 +76,7 @@ public class GameServer
 				return;
 			}
 			// Each request on its own, so a held-back picture holds back nothing else.
-			Task.Run(() => Handle(context));
+			_ = Task.Run(() => Handle(context));
 		}
 	}
 
