@@ -27,7 +27,6 @@ namespace Example
 			c.AddComponent<GameController>();
 			c.AddComponent<UserController>();
 			c.AddComponent<ServerController>().serverAMFURL = StandInSettings.Get("serverAMFURL", "http://127.0.0.1:8765/gateway.php");
-			c.AddComponent<WWWSingleton>();
 		}
 
 		/// <summary>
