@@ -346,7 +346,7 @@ namespace Example
 			d.description = Loc(d, "description");
 			d.extraBoxes = new ExtraBoxManager[5];
 			for(int i = 0; i < d.extraBoxes.Length; i++) d.extraBoxes[i] = Add<ExtraBoxManager>(d, "box" + i);
-			// The dialog's code reads six toggles (ExtraBoxManager picks the sixth for packs 15 and 16).
+			// The dialog's code reads six toggles (Buy maps coin packs 1-5 and 15 to them).
 			d.checkBoxes = new UIToggle[6];
 			for(int i = 0; i < d.checkBoxes.Length; i++) d.checkBoxes[i] = Add<UIToggle>(d, "check" + i);
 			d.button = Add<BuyExtraButtonManager>(d, "Buy");

@@ -103,8 +103,11 @@ public class DialogTests
 			Assert.False(game.IsOpen("SettingsDialog"));
 			game.Type("click UI Root/TopPanel/Cash");
 			Assert.Equal("$0.99", Text(game, "BuyExtraDialog(Clone)/box0/price"));
-			game.Type("click BuyExtraDialog(Clone)/Close");
+			// The box picked is the pack that goes to the store.
+			game.Type("click BuyExtraDialog(Clone)/box4", "click BuyExtraDialog(Clone)/Buy", "wait 1");
 			Assert.False(game.IsOpen("BuyExtraDialog"));
+			Assert.Contains("[Log] [GoogleIAB] purchase of com.norsalin.crystalisland.cash16 refused: " + GoogleIAB.Unpaid, Debug.lastLines);
+			game.Type("click SimpleMessageDialog(Clone)/ok");
 			Assert.Equal("MapScene", Application.loadedLevelName);
 		}
 	}

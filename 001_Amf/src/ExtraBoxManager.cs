@@ -67,8 +67,8 @@ public class ExtraBoxManager : MonoBehaviour
 		if(type == "lives") //lives
 		{
 			Debug.Log("[ExtraBoxManager] [OnClick] lives - checkbox id = " + (4 - id));
-			// Life checkboxes are zero-based, so life id 1 uses checkBoxes[0].
-			toggle = dialog.checkBoxes[id - 1];
+			// Life checkboxes run backwards, as BuyExtraDialog.Buy reads them: life id 4 uses checkBoxes[0].
+			toggle = dialog.checkBoxes[4 - id];
 		}
 		else // boosters
 		{
@@ -77,8 +77,9 @@ public class ExtraBoxManager : MonoBehaviour
 			{
 				id -= 1;
 			}
-			Debug.Log("[ExtraBoxManager] [OnClick] boosters - checkbox id = " + (4 - id));
-			toggle = dialog.checkBoxes[id];
+			Debug.Log("[ExtraBoxManager] [OnClick] boosters - checkbox id = " + (5 - id));
+			// Backwards too, so packs 15 and 16 use checkBoxes[0], as Buy reads them.
+			toggle = dialog.checkBoxes[5 - id];
 		}
 		
 		// Resetting first leaves exactly one checkbox selected.
