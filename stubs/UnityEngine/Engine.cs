@@ -72,7 +72,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			// A new game: the old scripts count as destroyed, so cached singletons look them up anew.
+			// A new game: the old game quits (its scripts get OnDisable and OnDestroy, as on quitting,
+			// and so leave the plug-ins' events), and the old scripts count as destroyed, so cached
+			// singletons look them up anew.
+			foreach(GameObject root in roots.ToArray()) Guard(root.DestroyTree);
 			foreach(MonoBehaviour mb in behaviours) mb.destroyed = true;
 			roots.Clear();
 			behaviours.Clear();
