@@ -4,11 +4,6 @@ using Xunit;
 
 public class DialogTests
 {
-	static string Text(GameSession game, string path)
-	{
-		return game.Find(path).GetComponent<UILabel>().text;
-	}
-
 	/// <summary>Clicks the opener, checks the dialog opened, clicks the closer, checks it closed.</summary>
 	static void OpenAndClose(GameSession game, string opener, string dialog, string closer)
 	{
@@ -69,40 +64,40 @@ public class DialogTests
 		{
 			game.StartAsGuest();
 			game.Type("click UI Root/TopPanel/Coins");
-			Assert.Equal("250", Text(game, "BuyCoinsDialog(Clone)/coins2/value"));
+			Assert.Equal("250", game.Text("BuyCoinsDialog(Clone)/coins2/value"));
 			game.Type("click BuyCoinsDialog(Clone)/Close");
 			Assert.False(game.IsOpen("BuyCoinsDialog"));
 
 			// At full lives the refill pack is greyed and takes no touch; another pack goes to the
 			// store, which never pays: the error message closes with ok and the coins stay.
 			game.Type("click UI Root/TopPanel/LivesPlus");
-			Assert.Equal("$0.99", Text(game, "BuyLivesDialog(Clone)/lives14/price"));
+			Assert.Equal("$0.99", game.Text("BuyLivesDialog(Clone)/lives14/price"));
 			game.Type("click BuyLivesDialog(Clone)/lives14", "wait 1");
 			Assert.True(game.IsOpen("BuyLivesDialog"));
 			Assert.False(game.IsOpen("SimpleMessageDialog"));
 			game.Type("click BuyLivesDialog(Clone)/lives13", "wait 1");
 			Assert.False(game.IsOpen("BuyLivesDialog"));
-			Assert.Equal("payment_error_title", Text(game, "SimpleMessageDialog(Clone)/title"));
+			Assert.Equal("payment_error_title", game.Text("SimpleMessageDialog(Clone)/title"));
 			game.Type("click SimpleMessageDialog(Clone)/ok");
 			Assert.False(game.IsOpen("SimpleMessageDialog"));
 			Assert.Equal(500, UserController.Instance.Coins);
-			Assert.Equal("500", Text(game, "UI Root/TopPanel/Coins/label"));
+			Assert.Equal("500", game.Text("UI Root/TopPanel/Coins/label"));
 
 			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)");
-			Assert.Equal("Level 1", Text(game, "LevelDialogPhone(Clone)/title"));
+			Assert.Equal("Level 1", game.Text("LevelDialogPhone(Clone)/title"));
 			game.Type("click LevelDialogPhone(Clone)/Close");
 			Assert.False(game.IsOpen("LevelDialogPhone"));
 			OpenAndClose(game, "UI Root/TopPanel/Gifts", "FBloginDialog", "Close");
 			// The settings open on the volumes set, and the bars move them from there.
 			game.Type("click UI Root/TopPanel/Settings");
-			Assert.Equal("100%", Text(game, "SettingsDialog(Clone)/musicVol"));
+			Assert.Equal("100%", game.Text("SettingsDialog(Clone)/musicVol"));
 			game.Type("drag SettingsDialog(Clone)/scrollBarMusic -60 0", "drag SettingsDialog(Clone)/scrollBarSound -30 0", "click SettingsDialog(Clone)/Close", "click UI Root/TopPanel/Settings");
-			Assert.Equal("40%", Text(game, "SettingsDialog(Clone)/musicVol"));
+			Assert.Equal("40%", game.Text("SettingsDialog(Clone)/musicVol"));
 			Assert.Equal(0.7f, PlayerPrefs.GetFloat("soundVol"), 3);
 			game.Type("click SettingsDialog(Clone)/Close");
 			Assert.False(game.IsOpen("SettingsDialog"));
 			game.Type("click UI Root/TopPanel/Cash");
-			Assert.Equal("$0.99", Text(game, "BuyExtraDialog(Clone)/box0/price"));
+			Assert.Equal("$0.99", game.Text("BuyExtraDialog(Clone)/box0/price"));
 			// The box picked is the pack that goes to the store.
 			game.Type("click BuyExtraDialog(Clone)/box4", "click BuyExtraDialog(Clone)/Buy", "wait 1");
 			Assert.False(game.IsOpen("BuyExtraDialog"));
@@ -168,7 +163,7 @@ public class DialogTests
 			Assert.Equal(0, GameController.Instance.boosters["steal"].userCount);
 			game.Type("wait 2");
 			int total = game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
-			Assert.Equal(total.ToString(), Text(game, "UI Root/TopPanel/Score/label"));
+			Assert.Equal(total.ToString(), game.Text("UI Root/TopPanel/Score/label"));
 			// Level 3 is open now, so the day's bonus follows the result.
 			game.Type("click LevelDialogPhone(Clone)/Close");
 			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
@@ -179,12 +174,12 @@ public class DialogTests
 			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#2");
 			Play(game);
 			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/steal", "click BuyBoosterDialog(Clone)/purchase", "wait 1");
-			Assert.Equal((coins - 100).ToString(), Text(game, "UI Root/TopPanel/Coins/label"));
+			Assert.Equal((coins - 100).ToString(), game.Text("UI Root/TopPanel/Coins/label"));
 			game.Type(ClickAmulet());
 			BackOnMap(game);
 			game.Type("wait 2");
 			total += game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
-			Assert.Equal(total.ToString(), Text(game, "UI Root/TopPanel/Score/label"));
+			Assert.Equal(total.ToString(), game.Text("UI Root/TopPanel/Score/label"));
 		}
 	}
 
@@ -219,8 +214,8 @@ public class DialogTests
 			game.RunUntil(() => game.IsOpen("PassFriendDialog"));
 			game.Type("wait 1");
 			// Anna's 1500 is the best score the player's 2500 passed on level 1.
-			Assert.Equal("Anna", Text(game, "PassFriendDialog(Clone)/name2"));
-			Assert.Equal("1500", Text(game, "PassFriendDialog(Clone)/scores2"));
+			Assert.Equal("Anna", game.Text("PassFriendDialog(Clone)/name2"));
+			Assert.Equal("1500", game.Text("PassFriendDialog(Clone)/scores2"));
 			game.Type("click PassFriendDialog(Clone)/Close");
 			Assert.Equal(0, DialogsController.Instance.OpenedDialogs);
 		}

@@ -89,6 +89,13 @@ public class GameSession : IDisposable
 		return Program.Resolve(path);
 	}
 
+	/// <summary>The text of the label at path; null while there is no such object.</summary>
+	public string Text(string path)
+	{
+		GameObject go = Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
 	public void RunUntil(Func<bool> done, float maxSeconds = 30f)
 	{
 		for(float t = 0; t < maxSeconds && !done(); t += 0.1f) Program.Frames(0.1f);

@@ -3,11 +3,6 @@ using Xunit;
 
 public class PlayerJobsTests
 {
-	static string Text(GameSession game, string path)
-	{
-		return game.Find(path).GetComponent<UILabel>().text;
-	}
-
 	static void PlayLevel1(GameSession game)
 	{
 		game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/Play");
@@ -20,10 +15,10 @@ public class PlayerJobsTests
 		using(GameSession game = GameSession.WithServerData("config.free_life_time", 3))
 		{
 			game.StartAsGuest();
-			Assert.Equal("5", Text(game, "UI Root/TopPanel/Lives/counter"));
+			Assert.Equal("5", game.Text("UI Root/TopPanel/Lives/counter"));
 			PlayLevel1(game);
 			game.RunUntil(() => UserController.Instance.lives == 4);
-			game.RunUntil(() => UserController.Instance.lives == 5 && Text(game, "UI Root/TopPanel/Lives/counter") == "5", 60f);
+			game.RunUntil(() => UserController.Instance.lives == 5 && game.Text("UI Root/TopPanel/Lives/counter") == "5", 60f);
 		}
 	}
 
@@ -33,8 +28,8 @@ public class PlayerJobsTests
 		using(GameSession game = GameSession.WithServerData("start.lives", 0))
 		{
 			game.StartAsGuest();
-			Assert.Equal("0", Text(game, "UI Root/TopPanel/Lives/counter"));
-			Assert.Contains(":", Text(game, "UI Root/TopPanel/Lives/timerCounterText"));
+			Assert.Equal("0", game.Text("UI Root/TopPanel/Lives/counter"));
+			Assert.Contains(":", game.Text("UI Root/TopPanel/Lives/timerCounterText"));
 			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)", "click LevelDialogPhone(Clone)/Play");
 			Assert.True(game.IsOpen("BuyLivesDialog"));
 			Assert.Equal("MapScene", Application.loadedLevelName);
@@ -98,7 +93,7 @@ public class PlayerJobsTests
 			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
 			// A long press shows the button's tooltip instead of the dialog.
 			game.Type("hold ButtonTrophies 1");
-			Assert.Equal("button_trophies", Text(game, "UI Root/Tooltip/text"));
+			Assert.Equal("button_trophies", game.Text("UI Root/Tooltip/text"));
 			Assert.False(game.IsOpen("TrophiesDialog"));
 			game.Type("click ButtonTrophies");
 			Assert.True(game.IsOpen("TrophiesDialog"));
@@ -142,7 +137,7 @@ public class PlayerJobsTests
 			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
 			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
 			Assert.False(game.IsOpen("DailyBonusDialog"));
-			Assert.Equal("550", Text(game, "UI Root/TopPanel/Coins/label"));
+			Assert.Equal("550", game.Text("UI Root/TopPanel/Coins/label"));
 			ServerController.Instance.UpdateProfile();
 			game.RunUntil(() => game.IsOpen("DailyBonusDialog") == false && UserController.Instance.Coins == 550);
 		}
@@ -158,7 +153,7 @@ public class PlayerJobsTests
 			game.RunUntil(() => game.IsOpen("FreeCoinsDialog"), 25f);
 			game.Type("click FreeCoinsDialog(Clone)/ok", "wait 2");
 			Assert.False(game.IsOpen("FreeCoinsDialog"));
-			game.RunUntil(() => Text(game, "UI Root/TopPanel/Coins/label") == "550");
+			game.RunUntil(() => game.Text("UI Root/TopPanel/Coins/label") == "550");
 		}
 	}
 
@@ -194,16 +189,16 @@ public class PlayerJobsTests
 			PlayLevel1(game);
 			TutorialPanelManager tutorial = game.Find("LevelScene/Board/TutorialPanel").GetComponent<TutorialPanelManager>();
 			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step2");
-			Assert.Equal("tut_lvl1", Text(game, "LevelScene/Board/TutorialPanel/GirlPanelPhone/description"));
+			Assert.Equal("tut_lvl1", game.Text("LevelScene/Board/TutorialPanel/GirlPanelPhone/description"));
 			Assert.Equal(31, tutorial.tutorial1Boxes.targetField);
 			game.Type("wait 1", "drag Tutorial1Boxes -80 0");
 			game.RunUntil(() => tutorial.tutorial1Boxes.actionStep == "Tutorial1Step3");
 			Assert.Equal(50, tutorial.tutorial1Boxes.targetField);
-			Assert.Equal("19", Text(game, "LevelScene/LevelPanel/Moves/counter"));
+			Assert.Equal("19", game.Text("LevelScene/LevelPanel/Moves/counter"));
 			game.RunUntil(() => JewelsController.Instance.allowPlayerSwap && !JewelsController.Instance.inReposition);
 			game.Type("drag Tutorial1Boxes -80 0");
 			game.RunUntil(() => tutorial.tutorialCircle.actionStep == "close");
-			Assert.Equal("18", Text(game, "LevelScene/LevelPanel/Moves/counter"));
+			Assert.Equal("18", game.Text("LevelScene/LevelPanel/Moves/counter"));
 			game.Type("click LevelScene/Board/TutorialPanel");
 			Assert.Null(game.Find("LevelScene/Board/TutorialPanel"));
 			while(Application.loadedLevelName == "LevelScene" && GameLevelController.Instance.keyPartsCollected == 0)

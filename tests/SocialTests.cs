@@ -13,12 +13,6 @@ public class SocialTests
 		game.Type("wait 2");
 	}
 
-	static string Text(GameSession game, string path)
-	{
-		GameObject go = game.Find(path);
-		return go == null ? null : go.GetComponent<UILabel>().text;
-	}
-
 	[Fact]
 	public void FacebookButtonOnTheMapTurnsAGuestIntoAFacebookPlayer()
 	{
@@ -48,11 +42,11 @@ public class SocialTests
 			Assert.False(game.Find("UI Root/TopPanel/Facebook").activeSelf);
 			game.Type("click " + Map);
 			string lines = "UI Root/DialogsPanel/LevelDialogPhone(Clone)/topPlayersPanel/";
-			game.RunUntil(() => Text(game, lines + "Player3/score") == "0");
-			Assert.Equal("Anna", Text(game, lines + "Player1/nameText"));
-			Assert.Equal("1 500", Text(game, lines + "Player1/score"));
-			Assert.Equal("Bob", Text(game, lines + "Player2/nameText"));
-			Assert.Equal("Player", Text(game, lines + "Player3/nameText"));
+			game.RunUntil(() => game.Text(lines + "Player3/score") == "0");
+			Assert.Equal("Anna", game.Text(lines + "Player1/nameText"));
+			Assert.Equal("1 500", game.Text(lines + "Player1/score"));
+			Assert.Equal("Bob", game.Text(lines + "Player2/nameText"));
+			Assert.Equal("Player", game.Text(lines + "Player3/nameText"));
 
 			// Further on, the friends' avatars sit by the levels they reached and the player's by level 6.
 			UserController.Instance.maxLevel = 6;
@@ -82,9 +76,9 @@ public class SocialTests
 			Assert.Equal("gift_extra_lives_icon", game.Find("GiftLine(Clone)#1/giftSprite").GetComponent<UISprite>().spriteName);
 			game.Type("click GiftLine(Clone)#1/button");
 			game.RunUntil(() => UserController.Instance.lives == 5);
-			Assert.Equal("5", Text(game, "UI Root/TopPanel/Lives/counter"));
+			Assert.Equal("5", game.Text("UI Root/TopPanel/Lives/counter"));
 			Assert.DoesNotContain(GiftsController.Instance.gifts, g => g.name == "lives");
-			Assert.Equal("1", Text(game, "UI Root/TopPanel/Gifts/num"));
+			Assert.Equal("1", game.Text("UI Root/TopPanel/Gifts/num"));
 			// After the tab switch the dialog still closes.
 			game.Type("click GiftsDialog(Clone)/Close");
 			Assert.False(game.IsOpen("GiftsDialog"));
