@@ -142,8 +142,8 @@ public class BoosterIconManager : MonoBehaviour
 			checkbox.value = false;
 
 			// A release after a long press only shows a tooltip, so the click that follows it must
-			// not toggle the selection.
-			if(longTouch)
+			// not toggle the selection. A type missing from the boosters table has no level to show.
+			if(longTouch || !GameController.Instance.boosters.ContainsKey(boosterType.ToString()))
 			{
 				return;
 			}

@@ -171,8 +171,12 @@ public class BoosterIngameIconManager:MonoBehaviour {
 		if (!GameLevelController.Instance.inited)
 			return;
 
+		// While a power-up's field mode is on, DoAction would refuse this one after it was paid.
+		if (JewelsController.Instance.boosterBombMode || JewelsController.Instance.boosterStealMode || JewelsController.Instance.boosterBreakMode || JewelsController.Instance.boosterUnlockMode || JewelsController.Instance.boosterSwapMode)
+			return;
+
 		// Cleared before every path below, and each path sets it again through a delayed
-		// AllowClick: the coin path only does so once BuySuccess reaches UseBooster.
+		// AllowClick.
 		clickAllowed = false;
 
 		if (GameController.Instance.boosters[boosterName.ToString()].userCount > 0 && startUserCount == GameController.Instance.boosters[boosterName.ToString()].userCount) {
@@ -231,9 +235,15 @@ public class BoosterIngameIconManager:MonoBehaviour {
 		// Coins are taken locally before the server request; the effect starts only when the
 		// server raises OnBusterBought.
 		UserController.Instance.Coins -= GameController.Instance.boosters[boosterName.ToString()].coinsPrice;;
+		// A buy the server refused never raised the event, so its handler is still attached.
+		if (callback != null)
+			ServerController.Instance.OnBusterBought -= callback;
 		callback = new EventHandler(BuySuccess);
 		ServerController.Instance.OnBusterBought += callback;
 		ServerController.Instance.BuyBooster(boosterName.ToString());
+		// Clicks come back whatever the answer; a refused buy's answer brings the server's
+		// balance, which gives back the coins taken above.
+		Invoke("AllowClick", 2f);
 	}
 
 	public void BuySuccess() {

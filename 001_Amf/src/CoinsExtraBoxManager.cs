@@ -55,7 +55,7 @@ public class CoinsExtraBoxManager : MonoBehaviour
 	private void Init()
 	{
 		// Price is stored in cents, e.g. 199 becomes "$1.99".
-		price.text = "$" + (_extra.price / 100.0f).ToString();
+		price.text = "$" + (_extra.price / 100.0f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		
 		if(type == "lives")
 		{

@@ -80,12 +80,12 @@ public class DialogsController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns the cached object only when the name is both in the open list and in the
-	/// prefab-keyed cache; otherwise returns null.
+	/// Takes the prefab name the cache is keyed by; the open list holds the clone's name.
+	/// Returns the cached object while that dialog is open; otherwise returns null.
 	/// </summary>
 	public GameObject GetOpenedDialogObject(string name)
 	{
-		if(IsDialogOpened(name) == false)
+		if(IsDialogOpened(name + "(Clone)") == false)
 		{
 			return null;	
 		}

@@ -89,7 +89,7 @@ public class ExtraBoxManager : MonoBehaviour
 	
 	private void Init()
 	{
-		price.text = "$" + (_extra.price / 100.0f).ToString();
+		price.text = "$" + (_extra.price / 100.0f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		
 		if(type == "lives")
 		{

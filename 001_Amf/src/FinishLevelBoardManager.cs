@@ -35,8 +35,7 @@ public class FinishLevelBoardManager : MonoBehaviour
 		Hashtable iTweenSettings = new Hashtable();
 		iTweenSettings.Add("position", toPosition);
 		iTweenSettings.Add("islocal", true);
-		// iTween expects "easetype"; this key is not that one.
-		iTweenSettings.Add("easytype", iTween.EaseType.linear);
+		iTweenSettings.Add("easetype", iTween.EaseType.linear);
 		iTweenSettings.Add("speed", 200);
 		iTweenSettings.Add("oncomplete", "AnimationFinished");
 		iTweenSettings.Add("oncompletetarget",gameObject);
@@ -75,7 +74,7 @@ public class FinishLevelBoardManager : MonoBehaviour
 		Hashtable iTweenSettings = new Hashtable();
 		iTweenSettings.Add("position", toPosition);
 		iTweenSettings.Add("islocal", true);
-		iTweenSettings.Add("easytype", iTween.EaseType.linear);
+		iTweenSettings.Add("easetype", iTween.EaseType.linear);
 		iTweenSettings.Add("speed", 300);
 		iTweenSettings.Add("oncomplete", "AnimationBoardFinished");
 		iTweenSettings.Add("oncompletetarget", gameObject);

@@ -23,6 +23,7 @@ public class FinishLevelDialog : MonoBehaviour
 	public Vector3 defaultLocalPosition;
 	
 	private bool	sizeInited = false;
+	private string	titleText;
 
 	private void InitPosition()
 	{
@@ -40,7 +41,9 @@ public class FinishLevelDialog : MonoBehaviour
 		Debug.Log("DialogOpened");
 		this.transform.localPosition = this.defaultLocalPosition;
 
-		this.title.text += " " + this.levelID;
+		// The prefab's title is kept, so a dialog shown again gets one level number.
+		if(this.titleText == null) this.titleText = this.title.text;
+		this.title.text = this.titleText + " " + this.levelID;
 		if(stars > 0) {
 			this.starsSprite.spriteName = "level_results_" + stars + "_stars";
 			

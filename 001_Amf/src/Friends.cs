@@ -373,7 +373,8 @@ public class Friend : MyNullable
 				if (GameController.Instance.levels[level].friendsOnLevel == null)
 					GameController.Instance.levels[level].friendsOnLevel = new List<Friend>();
 				
-				GameController.Instance.levels[level].friendsOnLevel.Add(GameController.Instance.friends[fid]);
+				if (!GameController.Instance.levels[level].friendsOnLevel.Contains(GameController.Instance.friends[fid]))
+					GameController.Instance.levels[level].friendsOnLevel.Add(GameController.Instance.friends[fid]);
 			}
 			else
 			{

@@ -235,6 +235,7 @@ public class GiftLineManager : MonoBehaviour {
 			button.alpha = 1f;
 		}
 		buttonTitle.Localize();
+		description.Localize();
 		UDebug.Log("this.mode = " + mode);
 	}
 

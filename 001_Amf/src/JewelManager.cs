@@ -185,7 +185,9 @@ public class JewelManager : MonoBehaviour
                 spriteUnderAnim.namePrefix = "fiery_jewel_";
                 spriteUnderAnim.loop = true;
                 spriteUnderAnim.Reset();
-                StartCoroutine(ZoomJewel());
+                // A bomb started its zoom above; a second one would double the growth.
+                if (!j.bomb)
+                    StartCoroutine(ZoomJewel());
             }
             // Frozen wins over locks: a frozen jewel never shows its lock overlay, even when locks
             // is above zero.
@@ -268,8 +270,8 @@ public class JewelManager : MonoBehaviour
             if (JewelsController.Instance.boosterStealMode)
             {
                 var j = JewelsController.Instance.levelMap.GetJewelById(jewelId);
-                // Unlike the bomb branch, this assumes the map still has a jewel for jewelId.
-                if (j.jewelType == JewelTypes.amulet)
+                // As in the bomb branch, a view whose id is no longer in the map takes no tap.
+                if (j != null && j.jewelType == JewelTypes.amulet)
                 {
                     JewelsController.Instance.UnMaskTheGameField(JewelTypes.amulet, Boosters.steal);
                     SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_use_hand);
@@ -286,7 +288,7 @@ public class JewelManager : MonoBehaviour
             if (JewelsController.Instance.boosterBreakMode)
             {
                 var j = JewelsController.Instance.levelMap.GetJewelById(jewelId);
-                if (j.jewelType == JewelTypes.standart
+                if (j != null && j.jewelType == JewelTypes.standart
                     && j.frozen)
                 {
                     JewelsController.Instance.UnMaskTheGameField(JewelTypes.standart, Boosters.breakice);
@@ -307,7 +309,7 @@ public class JewelManager : MonoBehaviour
             if (JewelsController.Instance.boosterUnlockMode)
             {
                 var j = JewelsController.Instance.levelMap.GetJewelById(jewelId);
-                if (j.jewelType == JewelTypes.standart
+                if (j != null && j.jewelType == JewelTypes.standart
                     && j.locks > 0)
                 {
                     JewelsController.Instance.UnMaskTheGameField(JewelTypes.standart, Boosters.unlock);

@@ -169,13 +169,15 @@ public class JewelsController : MonoBehaviour
 		Field field = levelMap.GetFieldById(toFieldId);
 		int hasToFieldId = field.JewelId();
 		int hasToFieldFieldId = jewel.fieldId;
-		// Restores the previous pairing. Only the field-to-piece ids are reset; the fieldId values
-		// stored on the pieces are left as they are.
-		field.SetJewelId(hasToFieldFieldId);
+		// Restores the previous pairing: the piece goes back to toFieldId and the piece there to
+		// the field it left, on the fields and on the pieces' own fieldId values.
+		field.SetJewelId(jewelId);
+		jewel.fieldId = toFieldId;
 		
 		Jewel jewelTo = levelMap.GetJewelById(hasToFieldId);
 		Field fieldTo = levelMap.GetFieldById(hasToFieldFieldId);
-		fieldTo.SetJewelId(jewelId);
+		jewelTo.fieldId = hasToFieldFieldId;
+		fieldTo.SetJewelId(hasToFieldId);
 	}
 
 	//_MoveFieldToField
@@ -369,8 +371,8 @@ public class JewelsController : MonoBehaviour
 	//_DoStarBombOnJewels
 	public void DoStarBombOnJewels (int fieldId, List<Field> doNotAffectFields = null)
 	{
-		// Held until KillJewelsWithDelay finishes, so no reposition starts while star bomb victims
-		// are still being removed.
+		// Held until KillJewelsWithDelay finishes (or, with no victims, until the search ends), so
+		// no reposition starts while star bomb victims are still being removed.
 		lockers.Add("startbomb");
 
 		Field fieldSrc = levelMap.GetFieldById(fieldId);
@@ -468,6 +470,11 @@ public class JewelsController : MonoBehaviour
 		if (neighbors.Count > 0)
 		{
 			StartCoroutine("KillJewelsWithDelay", neighbors);
+		}
+		else
+		{
+			// Nothing to remove, so the lock is released at once.
+			lockers.Remove("startbomb");
 		}
 	}
 
@@ -590,12 +597,21 @@ public class JewelsController : MonoBehaviour
 
 		//pick up jewels to kill
 		List<int> selectedFields = new List<int>();
-		// Picks random distinct fields holding plain pieces. Random.Range with int arguments
-		// excludes the maximum, so the last field is never picked. If there are fewer eligible
-		// pieces than totalJewelsToKill, this loop never ends.
+		// No more shots than there are plain pieces, so the picking below can end.
+		int plainPieces = 0;
+		foreach (Field plainField in levelMap.fields)
+		{
+			Jewel plainJewel = plainField.exists ? levelMap.GetJewelById(plainField.JewelId(), true) : null;
+			if (plainJewel != null && plainJewel.jewelType == JewelTypes.standart)
+			{
+				plainPieces++;
+			}
+		}
+		totalJewelsToKill = Mathf.Min(totalJewelsToKill, plainPieces);
+		// Picks random distinct fields holding plain pieces, any field of the map included.
 		while (selectedFields.Count < totalJewelsToKill)
 		{
-			Field field = levelMap.GetFieldById(Random.Range(0, levelMap.fields.Count - 1));
+			Field field = levelMap.GetFieldById(Random.Range(0, levelMap.fields.Count));
 			if (field != null && field.exists && field.JewelId() > -1 && !selectedFields.Contains(field.id))
 			{
 				Jewel jewel = levelMap.GetJewelById(field.JewelId());
@@ -654,7 +670,7 @@ public class JewelsController : MonoBehaviour
 		hashSettings.Add("position", newPos);
 		hashSettings.Add("islocal", true);
 		hashSettings.Add("speed", 300);
-		hashSettings.Add("easytype", iTween.EaseType.linear);
+		hashSettings.Add("easetype", iTween.EaseType.linear);
 		// iTween calls WeaponBombAnimFinished on this object with the projectile itself, so its
 		// target field and flags travel with it.
 		hashSettings.Add("oncomplete", "WeaponBombAnimFinished");

@@ -24,7 +24,8 @@ public class KillJewelManager : MonoBehaviour
         Jewel j = jewelManager.Jewel;
 
 
-        UDebug.Log("field = " + jewelManager.Jewel.fieldId + " j = " + j + " | j.jewelType = " + j.jewelType);
+        if (j != null)
+            UDebug.Log("field = " + j.fieldId + " j = " + j + " | j.jewelType = " + j.jewelType);
 
         if (killType == "byfinishweapon")
         {
@@ -341,7 +342,7 @@ public class KillJewelManager : MonoBehaviour
         jewelManager.spriteOver2.transform.localPosition += new Vector3(90, 150, 0) * GameController.Instance.dialogsMulty;
 
         // The fade runs as long as the lightning plays, so alpha can drop below zero on long
-        // animations; it is not reset to 1 here.
+        // animations; Init sets it back to 1 when the pooled gem is used again.
         do
         {
             jewelManager.sprite.alpha -= 0.07f;
@@ -354,6 +355,8 @@ public class KillJewelManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         jewelManager.spriteOver2.transform.localPosition = Vector3.zero;
+
+        jewelManager.spriteOver2.enabled = false;
 
         KillJewel();
 

@@ -102,8 +102,7 @@ public class LevelBackgroundInit : MonoBehaviour
 			if (File.Exists(pathFile)) {
 				// Load level background from persistentDataPath
 				texture2d_back = new Texture2D(256,256, TextureFormat.DXT1, false);
-				WWW www = new WWW("file://" + pathFile);
-				texture2d_back = www.textureNonReadable;
+				texture2d_back.LoadImage(File.ReadAllBytes(pathFile));
 			} else {
 				Debug.LogWarning ("[BackgroundImg] [SetBackground] Error. Cannot load level background from persistent data by link [" + pathFile + "]");
 				if (!downloadRequested) {

@@ -222,9 +222,7 @@ public class LevelDialog : DialogsParent {
 		}
 
 		if (mode == "prelevel") {
-			if(levelID == 8 || levelID == 17 || levelID == 26) {
-				isLevelTutorial = true;
-			}
+			isLevelTutorial = levelID == 8 || levelID == 17 || levelID == 26;
 		}
 
 
@@ -491,7 +489,7 @@ public class LevelDialog : DialogsParent {
 		{
 			ServerController.Instance.AddCoins(GameController.Instance.levelFinishedCoins);
 			
-			UserController.Instance.Coins -= GameController.Instance.levelFinishedCoins;
+			UserController.Instance.Coins += GameController.Instance.levelFinishedCoins;
 			GameController.Instance.levelFinishedCoins = 0;
 			LoadNoDelay();
 		}
@@ -519,7 +517,7 @@ public class LevelDialog : DialogsParent {
 		// cleared so it is not applied again.
 		ServerController.Instance.AddCoins(GameController.Instance.levelFinishedCoins);
 
-		UserController.Instance.Coins -= GameController.Instance.levelFinishedCoins;
+		UserController.Instance.Coins += GameController.Instance.levelFinishedCoins;
 		GameController.Instance.levelFinishedCoins = 0;
 
 		ServerController.Instance.RemoveLive();	// Less one live
@@ -863,9 +861,10 @@ public class LevelDialog : DialogsParent {
 					Debug.LogError("[LevelDialog] [GetLevelData] 'i' is greater then this.playersLines.Length. playersLines.Length = " + playersLines.Length);
 				}
 				
-				// Stops once every line but one is filled. Each pass through the loop fills at
-				// most two lines, so the check runs after each fill.
-				if (inited >= playersLines.Length - 1)
+				// Stops once every line but one is filled and the player has a line; else the block
+				// below gives the player the last line. Each pass through the loop fills at most
+				// two lines, so the check runs after each fill.
+				if (inited >= playersLines.Length - 1 && meShowed)
 				{
 					break;
 				}

@@ -16,6 +16,7 @@ public class LevelIconManager : MonoBehaviour {
     public GameObject leveliconFriendPrefab;
     public string avatarPosition;
     private bool inited = false;
+    private GameObject avatar;
 
     BoxCollider bc;
 
@@ -41,12 +42,13 @@ public class LevelIconManager : MonoBehaviour {
     
     private void Init()
     {
-        // Child positions are scaled only once, because scaling again on a later call would grow
-        // them each time.
+        // Child positions and the number's height are scaled only once, because scaling again on
+        // a later call would grow them each time.
         if (inited == false)
         {
             inited = true;
             InitPositionsToScreen();
+            num.height = Mathf.RoundToInt(num.height * GameController.Instance.dialogsMulty);
         }
 
         if (GameController.Instance.GetLevel(levelID) != null && levelID <= UserController.Instance.maxLevel)
@@ -84,8 +86,6 @@ public class LevelIconManager : MonoBehaviour {
     private void InitData()
     {
         num.text = levelID.ToString();
-        // The label height is multiplied each time this runs, so calling it twice scales it twice.
-        num.height = Mathf.RoundToInt(num.height * GameController.Instance.dialogsMulty);
 
         if (GameController.Instance.GetLevel(levelID) != null && GameController.Instance.GetLevel(levelID).isOpen == true && GameController.Instance.GetLevel(levelID).userStars > 0)
         {
@@ -121,6 +121,12 @@ public class LevelIconManager : MonoBehaviour {
             }
         }
 
+        // An icon set up again drops the avatar of its last setup first; the avatar moves itself
+        // onto the map, so it is kept here rather than found among the children.
+        if (avatar != null)
+        {
+            Destroy(avatar);
+        }
         GameObject instance = null;
         int mx = UserController.Instance.maxLevel;
         // In finished mode, the player's avatar marks the finished level instead of the max level.
@@ -153,6 +159,7 @@ public class LevelIconManager : MonoBehaviour {
                                   
         if (instance != null)
         {
+            avatar = instance;
             float avatarShiftK = GameController.Instance.dialogsMulty;
             // At a scale factor of exactly 1 the offset is shrunk to 0.9, so the avatar sits at y
             // = -58.5 instead of -65.

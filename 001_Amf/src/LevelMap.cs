@@ -113,9 +113,9 @@ public class LevelMap
             // If no jewel meets the conditions, this do-while loop never ends.
             do
             {
-                // Random.Range with int arguments excludes its upper bound, so the last jewel id
-                // can never be picked. The loop also assumes the jewel ids run from 0 to Count-1.
-                int k = Random.Range(0, jewels.Count - 1);
+                // Random.Range with int arguments excludes its upper bound, so Count lets the last
+                // jewel id be picked. The loop assumes the jewel ids run from 0 to Count-1.
+                int k = Random.Range(0, jewels.Count);
                 // For these level ids the boosted jewel is fixed or limited to a range of ids
                 // instead of being picked at random.
                 if (GameLevelController.Instance.levelId == 8)
@@ -137,10 +137,10 @@ public class LevelMap
             int n = 0;
             do
             {
-                int k = Random.Range(0, jewels.Count - 1);
+                int k = Random.Range(0, jewels.Count);
                 if (GameLevelController.Instance.levelId == 26)
                 {
-                    k = Random.Range(30, jewels.Count - 1);
+                    k = Random.Range(30, jewels.Count);
                 }
                 Jewel jj = GetJewelById(k);
                 if (jj != null && jj.jewelType == JewelTypes.standart && jj.locks < 1 && !jj.frozen && !jj.fiery && !jj.blocked && !jj.bomb && !toBoostersList.ContainsKey(k))
@@ -394,10 +394,10 @@ public class LevelMap
             // amulet
             if (fields[i].finisher)
             {
-                // Finisher fields are only checked after the clean-up above, but GetJewelById can
-                // still return null here and the following line would then fail.
+                // Finisher fields are only checked after the clean-up above, so GetJewelById can
+                // return null here for a field that was just cleared.
                 Jewel j = GetJewelById(fields[i].JewelId());
-                if (j.jewelType == JewelTypes.amulet)
+                if (j != null && j.jewelType == JewelTypes.amulet)
                 {
                     amuletToFree.Add(j);
                 }

@@ -62,7 +62,7 @@ public class LivesExtraBoxManager : MonoBehaviour
     void Init()
     {
         // Price is held in cents: 199 shows as "$1.99".
-        price.text = "$" + (_extra.price / 100.0f).ToString();
+        price.text = "$" + (_extra.price / 100.0f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 
         if (type == "lives")
         {

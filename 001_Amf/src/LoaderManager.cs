@@ -186,7 +186,7 @@ public class LoaderManager : MonoBehaviour
 			iTweenSettings["position"] = defLeafsPositions[j];
 			iTweenSettings["islocal"] = true;
 			iTweenSettings["time"] = 0.9f;
-			iTweenSettings["easytype"] = iTween.EaseType.linear;
+			iTweenSettings["easetype"] = iTween.EaseType.linear;
 			iTween.MoveTo(leafs[j].gameObject, iTweenSettings);
 		}
 	}
@@ -207,25 +207,25 @@ public class LoaderManager : MonoBehaviour
 		iTweenSettings["position"] = leafs[0].transform.localPosition + new Vector3(-560f, 580f, 0f) * GameController.Instance.dialogsMulty;
 		iTweenSettings["islocal"] = true;
 		iTweenSettings["time"] = 0.9f;
-		iTweenSettings["easytype"] = iTween.EaseType.linear;
+		iTweenSettings["easetype"] = iTween.EaseType.linear;
 		iTween.MoveTo(leafs[0].gameObject, iTweenSettings);
 		iTweenSettings = new Hashtable();
 		iTweenSettings["position"] = leafs[1].transform.localPosition + new Vector3(300f, 300f, 0f) * GameController.Instance.dialogsMulty;
 		iTweenSettings["islocal"] = true;
 		iTweenSettings["time"] = 0.9f;
-		iTweenSettings["easytype"] = iTween.EaseType.linear;
+		iTweenSettings["easetype"] = iTween.EaseType.linear;
 		iTween.MoveTo(leafs[1].gameObject, iTweenSettings);
 		iTweenSettings = new Hashtable();
 		iTweenSettings["position"] = leafs[2].transform.localPosition + new Vector3(-420f, -420f, 0f) * GameController.Instance.dialogsMulty;
 		iTweenSettings["islocal"] = true;
 		iTweenSettings["time"] = 0.9f;
-		iTweenSettings["easytype"] = iTween.EaseType.linear;
+		iTweenSettings["easetype"] = iTween.EaseType.linear;
 		iTween.MoveTo(leafs[2].gameObject, iTweenSettings);
 		iTweenSettings = new Hashtable();
 		iTweenSettings["position"] = leafs[3].transform.localPosition + new Vector3(400f, -400f, 0f) * GameController.Instance.dialogsMulty;
 		iTweenSettings["islocal"] = true;
 		iTweenSettings["time"] = 0.9f;
-		iTweenSettings["easytype"] = iTween.EaseType.linear;
+		iTweenSettings["easetype"] = iTween.EaseType.linear;
 		iTween.MoveTo(leafs[3].gameObject, iTweenSettings);
 		backtone.alpha = 1f;
 		while (backtone.alpha > 0f)
@@ -351,9 +351,10 @@ public class LoaderManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator DoFlash(UISprite fl)
 	{
-		yield return new WaitForEndOfFrame();
-		yield return new WaitForEndOfFrame();
+		// Set before the wait, so Update sees the flash running and starts no second one.
 		fl.alpha = 1f;
+		yield return new WaitForEndOfFrame();
+		yield return new WaitForEndOfFrame();
 		for (int i = 1; i < 20; i++)
 		{
 			yield return new WaitForEndOfFrame();

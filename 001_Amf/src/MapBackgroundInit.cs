@@ -665,7 +665,8 @@ public class MapBackgroundInit : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends every icon back to the pool and lays the map out again for the current screen.
+    /// Sends every icon back to the pool, removes the slices and lays the map out again for the
+    /// current screen.
     /// </summary>
     public void UpdateMap()
     {
@@ -676,6 +677,12 @@ public class MapBackgroundInit : MonoBehaviour
                 iconsManager.Value.Recycle();
             }
         }
+        foreach (UITexture slice in _map_backgrounds.Values)
+        {
+            Destroy(slice.gameObject);
+        }
+        _map_backgrounds.Clear();
+        _map_backgrounds_tr.Clear();
         StartCoroutine(InitPositionsToScreen());
     }
 
@@ -801,10 +808,8 @@ public class MapBackgroundInit : MonoBehaviour
             else
             {
                 result = new Texture2D(256, 256, TextureFormat.DXT1, false);
-                // Reads the downloaded file through the file URL scheme and takes a non-readable
-                // texture from it.
-                WWW request = new WWW("file://" + path);
-                result = request.textureNonReadable;
+                // Reads the downloaded file at once into this texture.
+                result.LoadImage(System.IO.File.ReadAllBytes(path));
             }
         }
         return result;

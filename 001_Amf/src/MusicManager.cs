@@ -5,6 +5,9 @@ public class MusicManager : MonoBehaviour
 {
 	public AudioSource musicSource;
 	
+	// True while a fade-out runs: the source still plays, but that fade will stop it.
+	private bool fadingOut;
+	
 	private void Awake()
 	{
 		// Registers itself as the current music so other code can pause or stop it.
@@ -14,8 +17,9 @@ public class MusicManager : MonoBehaviour
 	
 	public void Play()
 	{
-		if(!musicSource.isPlaying)
+		if(!musicSource.isPlaying || fadingOut)
 		{
+			StopAllCoroutines();
 			StartCoroutine(FadeIn());
 		}
 	}
@@ -32,6 +36,7 @@ public class MusicManager : MonoBehaviour
 	
 	private IEnumerator FadeOut(bool pause = false)
 	{
+		fadingOut = true;
 		float toVolume = 0;
 		int steps = 3;
 		
@@ -57,6 +62,7 @@ public class MusicManager : MonoBehaviour
 	
 	private IEnumerator FadeIn()
 	{
+		fadingOut = false;
 		//1 кадр на init
 		yield return new WaitForSeconds(0.1f);
 		

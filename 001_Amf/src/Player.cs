@@ -138,7 +138,7 @@ public class Player : MonoBehaviour
 			UDebug.Log(Common.StringMaxLength(friend.friend.firstName, 11)); 
 			nameText.text = Common.StringMaxLength(friend.friend.firstName, 11);
 		}
-		else
+		else if(nameText)
 		{
 			nameText.text = string.Empty;
 		}
@@ -208,6 +208,12 @@ public class Player : MonoBehaviour
 		avatar.material = newMaterial;
 		avatar.material.mainTexture = defTexture;
 		
+		// The last friend's picture may still be on its way: its handler is detached so it
+		// cannot land on this row once the row shows another friend.
+		if(avatarCallback != null && friend != null && friend.friend != null)
+		{
+			friend.friend.RemoveListener(avatarCallback);
+		}
 		//говорим что обработчик не нужен
 		avatarCallback = null;
 

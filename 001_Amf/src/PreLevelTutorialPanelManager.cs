@@ -499,7 +499,8 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
         pos.z = -10f;
         // The panel's own collider is turned off, so only the circle takes clicks in this step.
         // OnClick on the panel cannot fire, and Tutorial2mapStep1Action2 is only reached if the
-        // collider is turned back on elsewhere.
+        // collider is turned back on elsewhere. The step's cleanup turns it back on for the next
+        // tutorial.
         base.gameObject.GetComponent<BoxCollider>().enabled = false;
         this.tutorialCircle.transform.localPosition = pos;
         this.tutorialCircle.transform.localScale = new Vector3(1f, 1f, 1f) * GameController.Instance.dialogsMulty;
@@ -548,6 +549,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
         this.tutorial1Boxes.EnableBoxRenderers();
         NGUITools.SetActive(this.tutorial1Boxes.gameObject, false);
         NGUITools.SetActive(this.background.gameObject, true);
+        base.gameObject.GetComponent<BoxCollider>().enabled = true;
         NGUITools.SetActive(this.gameObject, false);
     }
 
@@ -560,6 +562,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
         this.tutorial1Boxes.EnableBoxRenderers();
         NGUITools.SetActive(this.tutorial1Boxes.gameObject, false);
         NGUITools.SetActive(this.background.gameObject, true);
+        base.gameObject.GetComponent<BoxCollider>().enabled = true;
         NGUITools.SetActive(this.gameObject, false);
     }
 

@@ -50,6 +50,7 @@ public class RemoteManager : MonoBehaviour
 		{
 	        request.parseResponse(caller.bytes, null);
 	    }
+	    caller.Dispose();
 	    
 	    //посылаем сигнал на удаление менеджера
 	    gameObject.SendMessage("OnRemoteComplete", null, SendMessageOptions.DontRequireReceiver);

@@ -7,6 +7,9 @@ public class ScoreManager : MonoBehaviour
 
 	private int _counter;
 
+	// The label's own scale, taken before the first animation shrinks it.
+	private Vector3 baseSize = Vector3.zero;
+
 	public int Counter
 	{
 		get
@@ -17,6 +20,8 @@ public class ScoreManager : MonoBehaviour
 		{
 			if (value != _counter)
 			{
+				// One animation at a time: a new value takes over from the one still running.
+				StopAllCoroutines();
 				StartCoroutine(UpdateCountTo(value));
 			}
 		}
@@ -41,7 +46,10 @@ public class ScoreManager : MonoBehaviour
 		// 100 per second.
 		float delta = (float)(newValue - _counter) / effectTime;
 		float timeStart = Time.time;
-		Vector3 baseSize = label.transform.localScale;
+		if (baseSize == Vector3.zero)
+		{
+			baseSize = label.transform.localScale;
+		}
 		label.transform.localScale *= 0.2f;
 		Hashtable iTweenSettings = new Hashtable();
 		iTweenSettings.Add("scale", baseSize);

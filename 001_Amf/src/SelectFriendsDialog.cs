@@ -5,7 +5,7 @@
  * to FacebookController as one comma-joined list. Search mode opens the touch keyboard, and Update
  * polls it every frame, rebuilding the list whenever the text changes. Every rebuild goes through
  * CleanFriendsList first, because ShowFriends replaces friendsBoxes without destroying the old
- * boxes.
+ * boxes; it also stops a rebuild still running, so boxes of an earlier search are not added.
  */
 using UnityEngine;
 using System.Collections;
@@ -72,7 +72,7 @@ public class SelectFriendsDialog : DialogsParent {
 				CleanFriendsList();
 			}
 
-			StartCoroutine(ShowFriends());
+			StartCoroutine("ShowFriends");
 		}
 	}
 
@@ -304,7 +304,7 @@ public class SelectFriendsDialog : DialogsParent {
 		if (string.IsNullOrEmpty(searchText)) {
 			InitFriendsToShow();
 			CleanFriendsList();
-			StartCoroutine(ShowFriends());
+			StartCoroutine("ShowFriends");
 		} else {
 
 			bool isForInstalled = true;
@@ -338,7 +338,7 @@ public class SelectFriendsDialog : DialogsParent {
 			}
 			
 			CleanFriendsList();
-			StartCoroutine(ShowFriends());
+			StartCoroutine("ShowFriends");
 		}
 	}
 
@@ -348,6 +348,7 @@ public class SelectFriendsDialog : DialogsParent {
 	/// </summary>
 	private void CleanFriendsList() {
 	
+		StopCoroutine("ShowFriends");
 		if (friendsBoxes == null) {
 			friendsBoxes = new List<FriendBoxManager>();
 		}

@@ -15,7 +15,8 @@ public class StoryBackgroundScript : MonoBehaviour {
 		
 		UDebug.Log("delta = " + delta + " | currentSlide = " + sManager .currentSlide + " | this.dragTotal.x = " + sManager .dragTotal.x);	
 		
-		if(!collider.enabled) {
+		// The manager's collider is the one a slide change turns off until the slide is shown.
+		if(!sManager .collider.enabled) {
 			return;
 		}
 		

@@ -135,7 +135,8 @@ public class StoryManager : MonoBehaviour {
 			string pathTofile = Path.Combine(path, "story_backgrounds");			
 			pathTofile = Path.Combine(pathTofile, device);
 			pathTofile = Path.Combine(pathTofile, "story_" + num.ToString() + ".jpg");						
-			byte[] b = File.ReadAllBytes (pathTofile);			
+			// A slide not on disk reads as empty, so it is downloaded again below.
+			byte[] b = File.Exists(pathTofile) ? File.ReadAllBytes (pathTofile) : new byte[0];			
 			if(b.Length == 0) {
 				Debug.LogError("[StoryManager] [StartStory] Error. Cannot read file [pathTofile]");
 				

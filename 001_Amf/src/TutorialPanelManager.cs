@@ -81,6 +81,8 @@ public class TutorialPanelManager : MonoBehaviour
 			break;
 		case "close":
 			// The whole overlay is destroyed, including the highlights and girl panel under it.
+			// Time scale goes back to 1, as in BoxClicked, since the lesson 91 step sets it to 0.
+			Time.timeScale = 1f;
 			Destroy (gameObject);
 			break;
 		case "Tutorial34Step1Help":
@@ -1343,9 +1345,7 @@ public class TutorialPanelManager : MonoBehaviour
 		Vector3 playAreaPosition = GameLevelController.Instance.playArea.transform.localPosition;
 		Vector3 tutorialCircleLocalPosition = playAreaPosition + JewelsController.Instance.levelMap.GetFieldPosition (field);
 		this.tutorialCircle.transform.localPosition = tutorialCircleLocalPosition;
-		// This scale is not multiplied by dialogsMulty, unlike the scale set when the lesson
-		// starts.
-		this.tutorialCircle.transform.localScale = new Vector3 (0.55f, 0.55f, 1f);
+		this.tutorialCircle.transform.localScale = new Vector3 (0.55f, 0.55f, 1f) * GameController.Instance.dialogsMulty;
 		this.tutorialCircle.actionStep = "Tutorial10Step2Action";
 		this.tutorialCircle.targetField = -1;
 		this.tutorialCircle.targetType = string.Empty;
@@ -2564,8 +2564,8 @@ public class TutorialPanelManager : MonoBehaviour
 		this.background.gameObject.GetComponent<BoxCollider> ().enabled = false;
 		GameLevelController.Instance.ResetTutorial (this.gameObject);
 		// The freeze must come after every WaitForSeconds here, because those waits use scaled
-		// time and would never end at time scale 0. Closing through BoxClicked "close" sets the
-		// time scale back to 1.
+		// time and would never end at time scale 0. Closing through BoxClicked or OnClick "close"
+		// sets the time scale back to 1.
 		yield return new WaitForSeconds(1f);
 		Time.timeScale = 0.0f;
 	}

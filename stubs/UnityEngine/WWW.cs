@@ -91,6 +91,9 @@ namespace UnityEngine
 
 		public Texture2D textureNonReadable { get { return texture; } }
 
+		// Lets go of the answer; the request is over by then.
+		public void Dispose() { mBytes = null; mTexture = null; }
+
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
 	}
 }
