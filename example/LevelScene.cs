@@ -70,6 +70,9 @@ namespace Example
 			area.fieldPrefab = SceneKit.Prefab("Field").AddComponent<FieldManager>();
 			area.jewelPrefab = SceneKit.Prefab("Jewel").AddComponent<JewelManager>();
 			area.jewelPrefab.jCollider = area.jewelPrefab.gameObject.AddComponent<BoxCollider>();
+			// The lightning overlay is off until a colour box lights it.
+			area.jewelPrefab.spriteOver2 = SceneKit.Obj<UISprite>("spriteOver2", area.jewelPrefab.gameObject);
+			area.jewelPrefab.spriteOver2.enabled = false;
 			area.scorePrefab = SceneKit.Prefab("FlyScore").AddComponent<FlyScoreManager>();
 			area.weaponBombPrefab = SceneKit.Prefab("WeaponBomb").AddComponent<WeaponBombManager>();
 			area.starBombPartManager = SceneKit.Prefab("StarBombPart").AddComponent<StarBombPartManager>();

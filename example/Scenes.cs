@@ -162,6 +162,10 @@ namespace Example
 			StoryManager story = SceneKit.Obj<StoryManager>("Story", root);
 			story.description = SceneKit.Obj<UILabel>("description", story.gameObject);
 			story.description.gameObject.AddComponent<UILocalize>();
+			// The slide's picture takes swipes too.
+			story.background = SceneKit.Obj<UITexture>("background", story.gameObject);
+			story.background.gameObject.AddComponent<BoxCollider>();
+			story.background.gameObject.AddComponent<StoryBackgroundScript>().sManager = story;
 			story.leftButton = SlideButton("leftButton", story, -1);
 			story.rightButton = SlideButton("rightButton", story, 1);
 			SceneKit.Obj<CloseStoryButtonManager>("CloseStory", story.gameObject).storyManager = story;

@@ -157,7 +157,9 @@ public class DialogTests
 		using(GameSession game = StealSession(2))
 		{
 			game.StartAsGuest();
-			// The steal the player starts with wins level 2, and the server counts it used.
+			// The steal the player starts with wins level 2, and the server counts it used. The
+			// moves left outnumber the pieces the finish shoots at.
+			GameController.Instance.levels[2].moves = 500;
 			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#2");
 			WinWithSteal(game);
 			Assert.Equal(0, GameController.Instance.boosters["steal"].userCount);
@@ -180,6 +182,69 @@ public class DialogTests
 			game.Type("wait 2");
 			total += game.Find("LevelDialogPhone(Clone)").GetComponent<LevelDialog>().points;
 			Assert.Equal(total.ToString(), game.Text("UI Root/TopPanel/Score/label"));
+
+			// Raised again while its count runs, the score ends at its own size.
+			Transform score = game.Find("UI Root/TopPanel/Score/label").transform;
+			Vector3 size = score.localScale;
+			GameController.Instance.scores += 50;
+			game.Type("wait 0.3");
+			GameController.Instance.scores += 50;
+			game.Type("wait 2");
+			Assert.Equal((total + 100).ToString(), game.Text("UI Root/TopPanel/Score/label"));
+			Assert.Equal(size, score.localScale);
+		}
+	}
+
+	[Fact]
+	public void InLevelBoostersWaitWhileOneIsOnAndComeBackAfterARefusedBuy()
+	{
+		using(GameSession game = GameSession.WithServerData("start.coins", 50, "start.boosters.bomb", 1, "boosters.bomb.level", 1, "boosters.swap.level", 1, "boosters.steal.level", 1))
+		{
+			game.StartAsGuest();
+			PlayLevel(game, 2);
+			// The first tap offers the swap; after that a tap buys it at once. The balance shown is
+			// ahead of the server's, which refuses: its balance comes back and the icon takes taps.
+			game.Type("wait 2", "click LevelScene/Boosters/OnDemandBoosters/swap", "click BuyBoosterDialog(Clone)/cancel", "wait 1");
+			UserController.Instance.Coins = 500;
+			game.Type("click LevelScene/Boosters/OnDemandBoosters/swap", "wait 1");
+			Assert.False(game.IsOpen("BuyBoosterDialog"));
+			Assert.Equal(50, UserController.Instance.Coins);
+			game.Type("click LevelScene/Boosters/OnDemandBoosters/swap");
+			Assert.True(game.IsOpen("BuyBoosterDialog"));
+			game.Type("click BuyBoosterDialog(Clone)/cancel");
+
+			// While the steal waits for its amulet, the bomb the player owns is not spent.
+			game.Type("click LevelScene/Boosters/OnDemandBoosters/steal", "click LevelScene/Boosters/OnDemandBoosters/bomb");
+			Assert.True(JewelsController.Instance.boosterStealMode);
+			Assert.Equal(1, GameController.Instance.boosters["bomb"].userCount);
+		}
+	}
+
+	[Fact]
+	public void APreLevelBoosterIsPaidAfterATutorialLevelAndItsColourBoxLeavesPlainPieces()
+	{
+		using(GameSession game = GameSession.WithServerData("start.maxLevel", 9))
+		{
+			game.StartAsGuest();
+			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
+			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+			int coins = UserController.Instance.Coins;
+			// Level 8's dialog gives its boosters free; level 9's, the same dialog, charges them.
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#8", "wait 1", "click LevelDialogPhone(Clone)/Close", "wait 1");
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#9", "click LevelDialogPhone(Clone)/boosterHolder2/colorboxBooster");
+			Play(game);
+			game.RunUntil(() => UserController.Instance.Coins == coins - 150);
+
+			// The colour box swapped with a piece takes that colour away; the pieces that refill
+			// the board show no lightning.
+			LevelMap map = JewelsController.Instance.levelMap;
+			Field box = null;
+			game.RunUntil(() => (box = map.fields.Find(f => f.JewelId() >= 0 && map.GetJewelById(f.JewelId()).jewelType == JewelTypes.colorbox)) != null);
+			Field next = map.GetFieldByCoordinates(box.x + 1, box.y) ?? map.GetFieldByCoordinates(box.x - 1, box.y);
+			game.Type("drag LevelScene/Board/PlayArea/Jewel" + box.JewelId() + " " + (next.x > box.x ? 80 : -80) + " 0");
+			game.RunUntil(() => JewelsController.Instance.allowPlayerSwap && !JewelsController.Instance.inReposition);
+			Assert.DoesNotContain(map.jewels.Values, j => j.jewelType == JewelTypes.colorbox);
+			foreach(JewelManager piece in game.Find("LevelScene/Board/PlayArea").GetComponentsInChildren<JewelManager>()) Assert.False(piece.spriteOver2.enabled);
 		}
 	}
 

@@ -45,7 +45,7 @@ public class GameSession : IDisposable
 	/// <summary>
 	/// A session whose server reads a copy of gamedata.json with changes: path, value, ... A path
 	/// goes down by member names ("start.maxLevel"); in an array it takes the entry of that name
-	/// ("boosters.steal.level").
+	/// ("boosters.steal.level"). A value is a number, or a string of JSON.
 	/// </summary>
 	public static GameSession WithServerData(params object[] changes)
 	{
@@ -57,7 +57,7 @@ public class GameSession : IDisposable
 			string[] keys = ((string)changes[i]).Split('.');
 			JsonNode node = data;
 			for(int k = 0; k < keys.Length - 1; k++) node = node is JsonArray ? node.AsArray().First(n => (string)n["name"] == keys[k]) : node[keys[k]];
-			node[keys[keys.Length - 1]] = (int)changes[i + 1];
+			node[keys[keys.Length - 1]] = changes[i + 1] is string json ? JsonNode.Parse(json) : (int)changes[i + 1];
 		}
 		string path = Path.Combine(Path.GetTempPath(), "gamedata-" + Guid.NewGuid().ToString("N") + ".json");
 		File.WriteAllText(path, data.ToJsonString());

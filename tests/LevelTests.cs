@@ -144,6 +144,11 @@ public class LevelTests
 			Assert.Equal(before, map.fields.ConvertAll(f => f.JewelId()).ToArray());
 			Assert.Equal("20", Moves(game));
 			Assert.Equal(0, Points(game));
+
+			// A star bomb with no piece it may hit on its lines holds no lock on the refill.
+			JewelsController.Instance.DoStarBombOnJewels(map.GetFieldIdWithAmulet(), map.fields);
+			game.Type("wait 1");
+			Assert.Empty(JewelsController.Instance.lockers);
 		}
 	}
 

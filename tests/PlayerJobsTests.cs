@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -117,12 +118,23 @@ public class PlayerJobsTests
 		using(GameSession game = GameSession.WithServerData())
 		{
 			game.StartAsGuest();
+			// As if an earlier download had stopped after the first slide.
+			string slides = Path.Combine(Application.persistentDataPath, "story_backgrounds", retinaProAtlasController.realDeviceName);
+			Directory.CreateDirectory(slides);
+			File.WriteAllBytes(Path.Combine(slides, "story_1.jpg"), new byte[] { 1 });
 			game.Type("click ButtonStory");
 			StoryManager story = game.Find("MapScene/Story").GetComponent<StoryManager>();
 			game.RunUntil(() => story.currentSlide == 1 && story.background.gameObject.activeSelf);
+			// The second slide isn't there: the slides are downloaded again and the story starts over.
+			game.Type("click MapScene/Story/rightButton");
+			game.RunUntil(() => File.Exists(Path.Combine(slides, "story_5.jpg")) && story.currentSlide == 1 && story.background.gameObject.activeSelf);
 			Assert.NotNull(story.background.mainTexture);
 			game.Type("click MapScene/Story/rightButton", "wait 2");
 			Assert.Equal(2, story.currentSlide);
+			// A swipe on the picture whose every step is long enough turns a slide on every other
+			// step: while a slide is put up, the picture takes no swipe.
+			game.Type("click MapScene/Story/leftButton", "wait 2", "drag MapScene/Story/background -800 0", "wait 1");
+			Assert.Equal(4, story.currentSlide);
 			game.Type("click MapScene/Story/CloseStory");
 			Assert.False(story.gameObject.activeSelf);
 		}
@@ -211,6 +223,11 @@ public class PlayerJobsTests
 			game.Type("wait 2", "click LevelDialogPhone(Clone)/Close");
 			game.RunUntil(() => mapTutorial.gameObject.activeSelf && mapTutorial.tutorialCircle.actionStep == "Tutorial2mapStep1Action");
 			Assert.Equal(2, UserController.Instance.maxLevel);
+			// The circle opens level 2; the panel leaves its collider on for the next tutorial's taps.
+			game.Type("click UI Root/DialogsPanel/PrelevelTutorial/tutorialCircle");
+			Assert.True(game.IsOpen("LevelDialogPhone"));
+			Assert.False(mapTutorial.gameObject.activeSelf);
+			Assert.True(mapTutorial.GetComponent<BoxCollider>().enabled);
 		}
 	}
 }
