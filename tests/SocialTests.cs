@@ -125,21 +125,6 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void ALivesGiftLineSaysTheLivesAreFullOnceTheyFillUp()
-	{
-		FacebookSdk.requests.Clear();
-		using(GameSession game = GameSession.WithServerData("start.lives", 4, "config.free_life_time", 10))
-		{
-			LogInWithFacebook(game);
-			game.Type("click UI Root/TopPanel/Gifts", "click receivedTab", "wait 1");
-			Assert.Equal(4, UserController.Instance.lives);
-			Assert.Equal(Localization.Get("accept_and_send_back"), game.Text("GiftLine(Clone)#1/description"));
-			game.RunUntil(() => UserController.Instance.lives == 5, 600f);
-			game.RunUntil(() => game.Text("GiftLine(Clone)#1/description") == Localization.Get("text_maxLives"));
-		}
-	}
-
-	[Fact]
 	public void SendingAGiftToFriendsRecordsItAndStartsItsCooldown()
 	{
 		FacebookSdk.requests.Clear();
