@@ -225,9 +225,7 @@ public class DialogTests
 	{
 		using(GameSession game = GameSession.WithServerData("start.maxLevel", 9))
 		{
-			game.StartAsGuest();
-			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
-			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+			game.StartAsGuestTakingTheDailyBonus();
 			int coins = UserController.Instance.Coins;
 			// Level 8's dialog gives its boosters free; level 9's, the same dialog, charges them.
 			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#8", "wait 1", "click LevelDialogPhone(Clone)/Close", "wait 1");
@@ -253,9 +251,8 @@ public class DialogTests
 	{
 		using(GameSession game = StealSession(9))
 		{
-			game.StartAsGuest();
-			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
-			game.Type("click DailyBonusDialog(Clone)/take", "wait 1", "click MapScene/Map/Levels/Area1/Levelicon(Clone)#9");
+			game.StartAsGuestTakingTheDailyBonus();
+			game.Type("click MapScene/Map/Levels/Area1/Levelicon(Clone)#9");
 			WinWithSteal(game);
 			game.Type("wait 1", "click LevelDialogPhone(Clone)/Close");
 			game.RunUntil(() => game.IsOpen("UnlockedItemDialog"));

@@ -110,6 +110,14 @@ public class GameSession : IDisposable
 		Program.Frames(2f);
 	}
 
+	/// <summary>Plays as a guest past level 2 up to the map, and takes the day's bonus it shows.</summary>
+	public void StartAsGuestTakingTheDailyBonus()
+	{
+		StartAsGuest();
+		RunUntil(() => IsOpen("DailyBonusDialog"));
+		Type("click DailyBonusDialog(Clone)/take", "wait 1");
+	}
+
 	public bool IsOpen(string dialog)
 	{
 		return DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");

@@ -89,9 +89,7 @@ public class PlayerJobsTests
 	{
 		using(GameSession game = GameSession.WithServerData("start.maxLevel", 12))
 		{
-			game.StartAsGuest();
-			game.RunUntil(() => game.IsOpen("DailyBonusDialog"));
-			game.Type("click DailyBonusDialog(Clone)/take", "wait 1");
+			game.StartAsGuestTakingTheDailyBonus();
 			// A long press shows the button's tooltip instead of the dialog.
 			game.Type("hold ButtonTrophies 1");
 			Assert.Equal("button_trophies", game.Text("UI Root/Tooltip/text"));
