@@ -103,7 +103,7 @@ public class GiftsIconManager : MonoBehaviour {
 
         if (UserController.Instance.isFB)
         {
-            GiftsDialog dialog = (GiftsDialog)DialogsController.Instance.GetGiftsDialog();
+            GiftsDialog dialog = DialogsController.Instance.GetGiftsDialog();
             dialog.tabMode = 1;
             DialogsController.Instance.Show(dialog.gameObject, false, true);
         }
