@@ -24,12 +24,12 @@ public class SoundEffectsController : MonoBehaviour {
 				// Config.allAudioClips.
 				Config.LoadSoundEffects();
 				
-				GameObject tmp = new GameObject();
-				instance = tmp.AddComponent("SoundEffectsController") as SoundEffectsController;
+				GameObject container = new GameObject();
+				instance = container.AddComponent("SoundEffectsController") as SoundEffectsController;
 				instance.name = "SoundEffectsContainer";
 				GameObject controllersHolder = GameObject.Find("Controllers");
 				if (controllersHolder != null) {
-					 tmp.transform.parent = controllersHolder.transform;
+					 container.transform.parent = controllersHolder.transform;
 				}
 				 
 				
@@ -91,8 +91,8 @@ public class SoundEffectsController : MonoBehaviour {
 		// object.
 		for (int i = 0; i < effectsInstantiated[effect].Count; i++) {
 			if (effectsInstantiated[effect][i] != null) {
-				AudioSource tmpSAudioSource = (AudioSource) effectsInstantiated[effect][i];
-				if (!tmpSAudioSource.isPlaying) {
+				AudioSource source = (AudioSource) effectsInstantiated[effect][i];
+				if (!source.isPlaying) {
 					foundIndex = i;
 					break;
 				}
@@ -112,7 +112,7 @@ public class SoundEffectsController : MonoBehaviour {
 		}
 		
 		if (foundIndex != -1) {
-			AudioSource tmpAudio = (AudioSource) effectsInstantiated[effect][foundIndex];
+			AudioSource source = (AudioSource) effectsInstantiated[effect][foundIndex];
 			bool playSound = true;
  
 			
@@ -122,7 +122,7 @@ public class SoundEffectsController : MonoBehaviour {
 			}
 			
 			if (playSound) {
-				tmpAudio.loop = loop;
+				source.loop = loop;
 				
 				float currentVolume = 1f;
 				if (PlayerPrefs.HasKey("sound")) {
@@ -130,8 +130,8 @@ public class SoundEffectsController : MonoBehaviour {
 				} 
 				
 				// This overwrites any per-type volume set when the source was created.
-				tmpAudio.volume = currentVolume;
-				tmpAudio.Play();
+				source.volume = currentVolume;
+				source.Play();
 			}
 		}
 		
@@ -140,9 +140,9 @@ public class SoundEffectsController : MonoBehaviour {
 	public void StopEffect(soundEffectsTypes effect) {
 		// Only the first source of the type is stopped; other copies keep playing.
 		if (effectsInstantiated.ContainsKey(effect) && effectsInstantiated[effect][0] != null) {
-			AudioSource tmpAudio = (AudioSource) effectsInstantiated[effect][0];
-			if (tmpAudio.isPlaying) {
-				tmpAudio.Stop();
+			AudioSource source = (AudioSource) effectsInstantiated[effect][0];
+			if (source.isPlaying) {
+				source.Stop();
 			} else {
 			}
 		} else {
@@ -158,19 +158,19 @@ public class SoundEffectsController : MonoBehaviour {
 		if (effectsInstantiated.ContainsKey(effect) && effectsInstantiated[effect].Count >= maxCount) {
 			return -1;
 		} else {
-			GameObject tmpObject = new GameObject();
+			GameObject sourceObject = new GameObject();
 			
-			tmpObject.name = effect.ToString();
+			sourceObject.name = effect.ToString();
 			
-			tmpObject.transform.parent = transform;
-			AudioSource tmpObjAudioSource = (AudioSource)tmpObject.AddComponent("AudioSource");
-			tmpObjAudioSource.clip = GetAudioClip(effect);
+			sourceObject.transform.parent = transform;
+			AudioSource source = (AudioSource)sourceObject.AddComponent("AudioSource");
+			source.clip = GetAudioClip(effect);
 			if (effectsVolume.ContainsKey(effect)) {
-				tmpObjAudioSource.volume = effectsVolume[effect];
+				source.volume = effectsVolume[effect];
 			}
 			
 			
-			effectsInstantiated[effect].Add(tmpObjAudioSource);
+			effectsInstantiated[effect].Add(source);
 			// Sources are never removed, so the returned index stays valid for the life of the
 			// pool.
 			return effectsInstantiated[effect].Count - 1;
@@ -183,16 +183,16 @@ public class SoundEffectsController : MonoBehaviour {
 	
 	private void CreateNewAudioSourceMusic(string name) {
 		
-		GameObject tmpObject = new GameObject();
+		GameObject sourceObject = new GameObject();
 			
-		tmpObject.name = name;
+		sourceObject.name = name;
 		
-		tmpObject.transform.parent = transform;
-		AudioSource tmpObjAudioSource = (AudioSource)tmpObject.AddComponent("AudioSource");
-		tmpObjAudioSource.clip = Config.audioClips[name];
+		sourceObject.transform.parent = transform;
+		AudioSource source = (AudioSource)sourceObject.AddComponent("AudioSource");
+		source.clip = Config.audioClips[name];
 		
 		
-		musicInstantiated[name] = tmpObjAudioSource;
+		musicInstantiated[name] = source;
 		 
 		
 	}
