@@ -1303,8 +1303,8 @@ public class TutorialPanelManager : MonoBehaviour
 
 		// The booster's world position is copied, then read back as a local position, so that only
 		// z can be changed to -10.
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters [2].gameObject.transform.position;
-		this.tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters [2].gameObject.transform.position;
+		this.tutorialCircle.transform.position = boosterPos;
 		Vector3 pos = tutorialCircle.transform.localPosition;
 		pos.z = -10;
 		tutorialCircle.transform.localPosition = pos;
@@ -1468,8 +1468,8 @@ public class TutorialPanelManager : MonoBehaviour
 		yield return new WaitForSeconds (0.1f);
 		this.OnClickAction = "none";
 
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters [4].gameObject.transform.position;
-		this.tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters [4].gameObject.transform.position;
+		this.tutorialCircle.transform.position = boosterPos;
 		Vector3 pos = this.tutorialCircle.transform.localPosition;
 		pos.z = -10;
 		this.tutorialCircle.transform.localPosition = pos;
@@ -1630,8 +1630,8 @@ public class TutorialPanelManager : MonoBehaviour
 		yield return new WaitForSeconds (0.1f);
 		this.OnClickAction = "none";
 
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters [0].gameObject.transform.position;
-		this.tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters [0].gameObject.transform.position;
+		this.tutorialCircle.transform.position = boosterPos;
 		Vector3 pos = this.tutorialCircle.transform.localPosition;
 		pos.z = -10;
 		this.tutorialCircle.transform.localPosition = pos;
@@ -1786,8 +1786,8 @@ public class TutorialPanelManager : MonoBehaviour
 		yield return new WaitForSeconds (0.1f);
 		this.OnClickAction = "none";
 
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters [1].gameObject.transform.position;
-		this.tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters [1].gameObject.transform.position;
+		this.tutorialCircle.transform.position = boosterPos;
 		Vector3 pos = this.tutorialCircle.transform.localPosition;
 		pos.z = -10;
 		this.tutorialCircle.transform.localPosition = pos;
@@ -1895,8 +1895,8 @@ public class TutorialPanelManager : MonoBehaviour
 		yield return new WaitForSeconds (0.1f);
 		this.OnClickAction = "none";
 
-		Vector3 stealPos = GameLevelController.Instance.onDemandBoosters.boosters [3].gameObject.transform.position;
-		this.tutorialCircle.transform.position = stealPos;
+		Vector3 boosterPos = GameLevelController.Instance.onDemandBoosters.boosters [3].gameObject.transform.position;
+		this.tutorialCircle.transform.position = boosterPos;
 		Vector3 pos = this.tutorialCircle.transform.localPosition;
 		pos.z = -10;
 		this.tutorialCircle.transform.localPosition = pos;
