@@ -1335,9 +1335,9 @@ public class TutorialPanelManager : MonoBehaviour
 
 		// Stops any running scale tween and restores the stored scale, so a punch left
 		// mid-animation doesn't change the circle's size.
-		iTween ita = tutorialCircle.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorialCircle.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorialCircle.transform.localScale = this.tutorialCircleSize;
 		}
 
@@ -1493,9 +1493,9 @@ public class TutorialPanelManager : MonoBehaviour
 	private void Tutorial13Step1Action ()
 	{
 		OnClickAction = "none";
-		iTween ita = tutorialCircle.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorialCircle.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorialCircle.transform.localScale = this.tutorialCircleSize;
 		}
 
@@ -1655,9 +1655,9 @@ public class TutorialPanelManager : MonoBehaviour
 	private void Tutorial19Step1Action ()
 	{
 		OnClickAction = "none";
-		iTween ita = tutorialCircle.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorialCircle.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorialCircle.transform.localScale = this.tutorialCircleSize;
 		}
 
@@ -1811,9 +1811,9 @@ public class TutorialPanelManager : MonoBehaviour
 	private void Tutorial23Step1Action ()
 	{
 		OnClickAction = "none";
-		iTween ita = tutorialCircle.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorialCircle.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorialCircle.transform.localScale = this.tutorialCircleSize;
 		}
 
@@ -1866,10 +1866,10 @@ public class TutorialPanelManager : MonoBehaviour
 			GameObject newCirc = NGUITools.AddChild (this.gameObject, tutorialCircle.gameObject);
 			newCirc.transform.localPosition = targetFieldPosition;
 			newCirc.transform.localScale = new Vector3 (0.55f, 0.55f, 1f) * GameController.Instance.dialogsMulty;
-			TutorialCircleManager tcm = newCirc.GetComponent<TutorialCircleManager>();
-			tcm.actionStep = "close";
-			tcm.targetField = -1;
-			tcm.targetType = string.Empty;
+			TutorialCircleManager circleManager = newCirc.GetComponent<TutorialCircleManager>();
+			circleManager.actionStep = "close";
+			circleManager.targetField = -1;
+			circleManager.targetType = string.Empty;
 			NGUITools.SetActive (newCirc, true);
 		}
 
@@ -2078,9 +2078,9 @@ public class TutorialPanelManager : MonoBehaviour
 	/// </summary>
 	private void Tutorial34Step1Help ()
 	{
-		iTween ita = tutorialCircle.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorialCircle.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorialCircle.transform.localScale = this.tutorialCircleSize;
 		}
 		this.tutorialCircleSize = this.tutorialCircle.transform.localScale;
@@ -2181,9 +2181,9 @@ public class TutorialPanelManager : MonoBehaviour
 	private void Tutorial41Step1Help ()
 	{
 		
-		iTween ita = tutorial2Boxes.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorial2Boxes.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorial2Boxes.transform.localScale = this.tutorial2BoxesSize;
 		}
 		this.tutorial2BoxesSize = this.tutorial2Boxes.transform.localScale;
@@ -2282,9 +2282,9 @@ public class TutorialPanelManager : MonoBehaviour
 
 	private void Tutorial46Step1Help ()
 	{
-		iTween ita = tutorialCircle.gameObject.GetComponent<iTween> ();
-		if (ita != null) {
-			Destroy (ita);
+		iTween tween = tutorialCircle.gameObject.GetComponent<iTween> ();
+		if (tween != null) {
+			Destroy (tween);
 			this.tutorialCircle.transform.localScale = this.tutorialCircleSize;
 		}
 		this.tutorialCircleSize = this.tutorialCircle.transform.localScale;
