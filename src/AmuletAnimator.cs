@@ -12,10 +12,10 @@ public class AmuletAnimator : MonoBehaviour {
 	/// </summary>
 	public void AnimateAmulet (Vector3 startPosition) {
 		sprite.transform.position = startPosition; // put outside amulet frame
-		Vector3 sp = sprite.transform.localPosition;
+		Vector3 localPos = sprite.transform.localPosition;
 		// z is zeroed so the sprite stays in the UI plane after being placed by world position.
-		sp.z = 0.0f;
-		sprite.transform.localPosition = sp;
+		localPos.z = 0.0f;
+		sprite.transform.localPosition = localPos;
 		Vector3 fScale = sprite.transform.localScale;
 		sprite.transform.localScale = sprite.transform.localScale*0.2f; // make very small
 		finalScale = fScale;
@@ -24,12 +24,12 @@ public class AmuletAnimator : MonoBehaviour {
 		TweenScale.Begin(sprite.gameObject, 1.0f, fScale*1.6f); // scale bigger
 		// The first leg pushes 25 units (scaled by dialogsMulty) further out horizontally and
 		// halves the height. For example, a local x of 100 at multy 1 targets 125.
-		if (sp.x > 0.0f) {
-			sp.x = sp.x+25.0f*GameController.Instance.dialogsMulty;
+		if (localPos.x > 0.0f) {
+			localPos.x = localPos.x+25.0f*GameController.Instance.dialogsMulty;
 		} else {
-			sp.x = sp.x-25.0f*GameController.Instance.dialogsMulty;
+			localPos.x = localPos.x-25.0f*GameController.Instance.dialogsMulty;
 		}
-		sp.y = sp.y*0.5f;
+		localPos.y = localPos.y*0.5f;
 		// iTween "speed" means units per second, so the duration grows with the distance. The
 		// slower 250 applies only to iPhone@2x at a width of 640 or 750.
 		int speedMove = 350;
@@ -38,14 +38,14 @@ public class AmuletAnimator : MonoBehaviour {
 				speedMove = 250;
 			}
 		}
-		Hashtable anim1 = new Hashtable();
-		anim1.Add("position", sp);
-		anim1.Add("islocal",true);
-		anim1.Add("easetype",iTween.EaseType.linear);//linear
-		anim1.Add("speed",speedMove);
-		anim1.Add("oncomplete","AmuletAnimateStep2");
-		anim1.Add("oncompletetarget",this.gameObject);
-		iTween.MoveTo(sprite.gameObject,anim1);
+		Hashtable moveArgs = new Hashtable();
+		moveArgs.Add("position", localPos);
+		moveArgs.Add("islocal",true);
+		moveArgs.Add("easetype",iTween.EaseType.linear);//linear
+		moveArgs.Add("speed",speedMove);
+		moveArgs.Add("oncomplete","AmuletAnimateStep2");
+		moveArgs.Add("oncompletetarget",this.gameObject);
+		iTween.MoveTo(sprite.gameObject,moveArgs);
 	}
 
 	void AmuletAnimateStep2 () {
@@ -56,14 +56,14 @@ public class AmuletAnimator : MonoBehaviour {
 				speedMove = 250;
 			}
 		}
-		Hashtable anim1 = new Hashtable();
-		anim1.Add("position", Vector3.zero);
-		anim1.Add("islocal",true);
-		anim1.Add("easetype",iTween.EaseType.linear);//linear
-		anim1.Add("speed",speedMove);
-		anim1.Add("oncomplete","AmuletAnimateFinished");
-		anim1.Add("oncompletetarget",this.gameObject);
-		iTween.MoveTo(sprite.gameObject,anim1);
+		Hashtable moveArgs = new Hashtable();
+		moveArgs.Add("position", Vector3.zero);
+		moveArgs.Add("islocal",true);
+		moveArgs.Add("easetype",iTween.EaseType.linear);//linear
+		moveArgs.Add("speed",speedMove);
+		moveArgs.Add("oncomplete","AmuletAnimateFinished");
+		moveArgs.Add("oncompletetarget",this.gameObject);
+		iTween.MoveTo(sprite.gameObject,moveArgs);
 	}
 
 	void AmuletAnimateFinished () {
