@@ -280,65 +280,65 @@ public class LoaderManager : MonoBehaviour
 		// Pointer angle in whole degrees, 0 to 359. Each flash owns a window of about 20 degrees.
 		// The flashes go from index 0 down to 1 as the angle rises, and each fires only while its
 		// alpha is exactly zero.
-		int val = (int)pointer.transform.localRotation.eulerAngles.z;
-		if ((val >= 1 && val <= 20) && (flashes[0].alpha == 0f))
+		int pointerAngle = (int)pointer.transform.localRotation.eulerAngles.z;
+		if ((pointerAngle >= 1 && pointerAngle <= 20) && (flashes[0].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[0]));
 		}
-		if ((val >= 29 && val <= 48) && (flashes[11].alpha == 0f))
+		if ((pointerAngle >= 29 && pointerAngle <= 48) && (flashes[11].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[11]));
 		}
-		if ((val >= 57 && val <= 76) && (flashes[10].alpha == 0f))
+		if ((pointerAngle >= 57 && pointerAngle <= 76) && (flashes[10].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[10]));
 		}
-		if ((val >= 88 && val <= 107) && (flashes[9].alpha == 0f))
+		if ((pointerAngle >= 88 && pointerAngle <= 107) && (flashes[9].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[9]));
 		}
-		if ((val >= 116 && val <= 135) && (flashes[8].alpha == 0f))
+		if ((pointerAngle >= 116 && pointerAngle <= 135) && (flashes[8].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[8]));
 		}
-		if ((val >= 148 && val <= 167) && (flashes[7].alpha == 0f))
+		if ((pointerAngle >= 148 && pointerAngle <= 167) && (flashes[7].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[7]));
 		}
-		if ((val >= 180 && val <= 197) && (flashes[6].alpha == 0f))
+		if ((pointerAngle >= 180 && pointerAngle <= 197) && (flashes[6].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[6]));
 		}
-		if ((val >= 209 && val <= 228) && (flashes[5].alpha == 0f))
+		if ((pointerAngle >= 209 && pointerAngle <= 228) && (flashes[5].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[5]));
 		}
-		if ((val >= 240 && val <= 259) && (flashes[4].alpha == 0f))
+		if ((pointerAngle >= 240 && pointerAngle <= 259) && (flashes[4].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[4]));
 		}
-		if ((val >= 270 && val <= 289) && (flashes[3].alpha == 0f))
+		if ((pointerAngle >= 270 && pointerAngle <= 289) && (flashes[3].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[3]));
 		}
-		if ((val >= 300 && val <= 319) && (flashes[2].alpha == 0f))
+		if ((pointerAngle >= 300 && pointerAngle <= 319) && (flashes[2].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[2]));
 		}
-		if ((val >= 332 && val <= 351) && (flashes[1].alpha == 0f))
+		if ((pointerAngle >= 332 && pointerAngle <= 351) && (flashes[1].alpha == 0f))
 		{
 			StartCoroutine(DoFlash(flashes[1]));
 		}
 		ticker.Rotate(new Vector3(0f, 0f, tickDelta * -40f * Time.deltaTime));
-		int val2 = (int)ticker.transform.localRotation.eulerAngles.z;
+		int tickerAngle = (int)ticker.transform.localRotation.eulerAngles.z;
 		// Keeps the ticker between roughly 350 and 16 degrees. When it crosses either bound, the
 		// direction flips and it steps back.
-		if (val2 >= 16 && val2 < 300)
+		if (tickerAngle >= 16 && tickerAngle < 300)
 		{
 			tickDelta *= -1f;
 			ticker.Rotate(new Vector3(0f, 0f, tickDelta * -30f * Time.deltaTime));
 		}
-		if (val2 <= 350 && val2 > 300)
+		if (tickerAngle <= 350 && tickerAngle > 300)
 		{
 			tickDelta *= -1f;
 			ticker.Rotate(new Vector3(0f, 0f, tickDelta * -30f * Time.deltaTime));
