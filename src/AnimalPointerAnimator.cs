@@ -24,23 +24,23 @@ public class AnimalPointerAnimator : MonoBehaviour
 	{
 		if (basePosition != Vector3.zero)
 		{
-			Vector3 newOtherDialogArrowPosition = transform.localPosition; 
+			Vector3 newPosition = transform.localPosition; 
 			// The pointer moves up and down between basePosition.y and basePosition.y plus 5 times
 			// the multiplier, at 10 units per second times the multiplier. The value is clamped to
 			// the bound before the direction flips, so a long frame cannot carry it past either
 			// bound.
-			if (newOtherDialogArrowPosition.y > basePosition.y + animationDistance * GameController.Instance.dialogsMulty)
+			if (newPosition.y > basePosition.y + animationDistance * GameController.Instance.dialogsMulty)
 			{
 				currentDirection *= -1;
-				newOtherDialogArrowPosition.y = basePosition.y + animationDistance * GameController.Instance.dialogsMulty;
+				newPosition.y = basePosition.y + animationDistance * GameController.Instance.dialogsMulty;
 			}
-			if (newOtherDialogArrowPosition.y < basePosition.y)
+			if (newPosition.y < basePosition.y)
 			{
 				currentDirection *= -1;
-				newOtherDialogArrowPosition.y = basePosition.y;
+				newPosition.y = basePosition.y;
 			}
-			newOtherDialogArrowPosition.y += Time.deltaTime * animationSpeed * GameController.Instance.dialogsMulty * currentDirection;
-			transform.localPosition = newOtherDialogArrowPosition;
+			newPosition.y += Time.deltaTime * animationSpeed * GameController.Instance.dialogsMulty * currentDirection;
+			transform.localPosition = newPosition;
 		}
 	}
 }
