@@ -83,8 +83,7 @@ public class TrophiesDialog : DialogsParent
     /// </summary>
     public void OnItemClick(int id, Vector3 pos)
     {
-        string[] ss = new string[0];
-        tooltip.SetText("trophy_" + id.ToString() + "_post", ss, string.Empty, string.Empty);
+        tooltip.SetText("trophy_" + id.ToString() + "_post", new string[0], string.Empty, string.Empty);
         // Raises the tooltip 30 units above the tap point, scaled like the rest of the dialog; at
         // dialogsMulty 2 it sits 60 units higher.
         tooltip.Show(pos + new Vector3(0, 30, 0) * GameController.Instance.dialogsMulty, "top", 2.5f);
