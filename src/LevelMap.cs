@@ -1034,8 +1034,8 @@ public class LevelMap
                 scanned = GetFieldById(matchFields[2].id); // or 1 index 
             }
 
-            Jewel oold = GetJewelByFieldId(scanned.id);
-            int visTypeFix = oold.visualType;
+            Jewel oldJewel = GetJewelByFieldId(scanned.id);
+            int visTypeFix = oldJewel.visualType;
             // else last one already replaced
             for (int i = 0; i < matchFields.Count; i++)
             {
@@ -1102,8 +1102,8 @@ public class LevelMap
             {
                 SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_create_star_bomb);
                 Field scanned = GetFieldById(matchFields[2].id); // or 1 index 
-                Jewel oold = GetJewelByFieldId(scanned.id);
-                int visTypeFix = oold.visualType;
+                Jewel oldJewel = GetJewelByFieldId(scanned.id);
+                int visTypeFix = oldJewel.visualType;
                 // else last one already replaced
                 for (int i = 0; i < matchFields.Count; i++)
                 {
