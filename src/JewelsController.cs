@@ -107,7 +107,7 @@ public class JewelsController : MonoBehaviour
 	//_IsJewelDraggable
 	public bool IsJewelDraggable (Jewel jewel)
 	{
-		bool raggable = true;
+		bool draggable = true;
 		if (jewel == null)
 		{
 			UDebug.LogError("jewel is null");
@@ -115,18 +115,18 @@ public class JewelsController : MonoBehaviour
 		}
 		if (jewel.locks > 0)
 		{
-			raggable = false;
+			draggable = false;
 		}
 		if (jewel.frozen)
 		{
-			raggable = false;
+			draggable = false;
 		}
 		if (jewel.blocked)
 		{
-			raggable = false;
+			draggable = false;
 		}
 
-		return raggable;
+		return draggable;
 	}
 
 	//_SwapJewelWithAnim
@@ -151,15 +151,15 @@ public class JewelsController : MonoBehaviour
 		Field field = levelMap.GetFieldById(toFieldId);
 		// Swaps the two occupants in both directions. This assumes both fields hold a piece;
 		// jewelTo is used without a null check.
-		int hasToFieldId = field.JewelId();
-		int hasToFieldFieldId = jewel.fieldId;
+		int jewelToId = field.JewelId();
+		int fieldToId = jewel.fieldId;
 		field.SetJewelId(jewelId);
 		jewel.fieldId = toFieldId;
 		
-		Jewel jewelTo = levelMap.GetJewelById(hasToFieldId);
-		Field fieldTo = levelMap.GetFieldById(hasToFieldFieldId);
-		jewelTo.fieldId = hasToFieldFieldId;
-		fieldTo.SetJewelId(hasToFieldId);
+		Jewel jewelTo = levelMap.GetJewelById(jewelToId);
+		Field fieldTo = levelMap.GetFieldById(fieldToId);
+		jewelTo.fieldId = fieldToId;
+		fieldTo.SetJewelId(jewelToId);
 	}
 
 	//_ResetJewelDrop
@@ -167,17 +167,17 @@ public class JewelsController : MonoBehaviour
 	{
 		Jewel jewel = levelMap.GetJewelById(jewelId);
 		Field field = levelMap.GetFieldById(toFieldId);
-		int hasToFieldId = field.JewelId();
-		int hasToFieldFieldId = jewel.fieldId;
+		int jewelToId = field.JewelId();
+		int fieldToId = jewel.fieldId;
 		// Restores the previous pairing: the piece goes back to toFieldId and the piece there to
 		// the field it left, on the fields and on the pieces' own fieldId values.
 		field.SetJewelId(jewelId);
 		jewel.fieldId = toFieldId;
 		
-		Jewel jewelTo = levelMap.GetJewelById(hasToFieldId);
-		Field fieldTo = levelMap.GetFieldById(hasToFieldFieldId);
-		jewelTo.fieldId = hasToFieldFieldId;
-		fieldTo.SetJewelId(hasToFieldId);
+		Jewel jewelTo = levelMap.GetJewelById(jewelToId);
+		Field fieldTo = levelMap.GetFieldById(fieldToId);
+		jewelTo.fieldId = fieldToId;
+		fieldTo.SetJewelId(jewelToId);
 	}
 
 	//_MoveFieldToField
@@ -323,10 +323,10 @@ public class JewelsController : MonoBehaviour
 	//_DoBombOnJewels
 	public void DoBombOnJewels (Jewel jewel, List<Field> doNotAffectField = null)
 	{
-		Field fieldId = levelMap.GetFieldById(jewel.fieldId);
-		if (fieldId != null)
+		Field bombField = levelMap.GetFieldById(jewel.fieldId);
+		if (bombField != null)
 		{
-			List<int> neighbors = levelMap.GetAllowedNeigborsBomb(fieldId);
+			List<int> neighbors = levelMap.GetAllowedNeigborsBomb(bombField);
 			if (neighbors.Count > 0)
 			{
 				for (int i = 0; i < neighbors.Count; ++i)
@@ -683,8 +683,8 @@ public class JewelsController : MonoBehaviour
 	{
 		wbm.Kill();
 
-		int fromFieldId = wbm.toFieldId;
-		Jewel jewel = levelMap.GetJewelByFieldId(fromFieldId);
+		int toFieldId = wbm.toFieldId;
+		Jewel jewel = levelMap.GetJewelByFieldId(toFieldId);
 		if (jewel != null && jewel.jManager != null)
 		{
 			if (wbm.finishWeapon)
@@ -692,7 +692,7 @@ public class JewelsController : MonoBehaviour
 				GameLevelController.Instance.movesCounter.MinusMoveVisual();
 				jewel.jManager.KillByFinishWeapon();
 				
-				Field field = levelMap.GetFieldById(fromFieldId);
+				Field field = levelMap.GetFieldById(toFieldId);
 				if (field != null)
 				{
 					field.SetJewelId(-1);
@@ -704,7 +704,7 @@ public class JewelsController : MonoBehaviour
 				{
 					jewel.jManager.KillByBomb();
 				
-					Field field = levelMap.GetFieldById(fromFieldId);
+					Field field = levelMap.GetFieldById(toFieldId);
 					if (field != null)
 					{
 						field.SetJewelId(-1);
@@ -838,18 +838,18 @@ public class JewelsController : MonoBehaviour
 			listOfManagers.Add(entry.Key, entry.Value);
 		}
 		
-		bool sinitized = false;
+		bool sanitized = false;
 		foreach (var entry in listOfManagers)
 		{
 			if (entry.Value.Sanitize(entry.Key))
 			{
-				sinitized = true;
+				sanitized = true;
 			}
 		}
 		
 		// If any manager corrected itself, the grid may have new gaps, so the whole reposition
 		// runs again. inReposition stays true across the restart.
-		if (sinitized)
+		if (sanitized)
 		{
 			RepositionJewels(0);
 			yield break;
@@ -1203,38 +1203,38 @@ public class JewelsController : MonoBehaviour
 	{
 		Instance.allowPlayerSwap = false;
 		
-		List<Field> s = new List<Field>();
+		List<Field> movableFields = new List<Field>();
 		foreach (var entry in levelMap.jewels)
 		{
 			if (entry.Value.jManager != null && entry.Value.jewelType == JewelTypes.standart && entry.Value.locks == 0 && !entry.Value.fiery && !entry.Value.frozen && !entry.Value.bomb)
 			{
-				s.Add(levelMap.GetFieldById(entry.Value.fieldId));
+				movableFields.Add(levelMap.GetFieldById(entry.Value.fieldId));
 			}
 		}
 		
 		// Fewer than three movable plain pieces cannot be usefully shuffled, so the board is left
 		// as it is.
-		if (s.Count < 3)
+		if (movableFields.Count < 3)
 		{
 			Instance.allowPlayerSwap = true;
 			return;
 		}
 		
-		s.Shuffle<Field>();
+		movableFields.Shuffle<Field>();
 
-		int firstStoreId = s[0].id;
-		int firstStoreJewelId = s[0].JewelId(); 
+		int firstStoreId = movableFields[0].id;
+		int firstStoreJewelId = movableFields[0].JewelId(); 
 		int lastFieldId = -1;
 		// Rotates the pieces along the shuffled list: each field's piece moves to the field before
 		// it in the list, and the first piece is stored so it can fill the last field afterwards.
 		// For example, with A, B and C, A gets B's piece, B gets C's, and C gets A's.
-		for (int i = 0; i < s.Count - 1; ++i)
+		for (int i = 0; i < movableFields.Count - 1; ++i)
 		{
-			Field fromField = s[i];
-			Field toField = s[i + 1];
-			lastFieldId = s[i + 1].id;
+			Field toField = movableFields[i];
+			Field fromField = movableFields[i + 1];
+			lastFieldId = movableFields[i + 1].id;
 
-			Instance.MoveFieldToFieldReshuffle(toField, fromField);
+			Instance.MoveFieldToFieldReshuffle(fromField, toField);
 		}
 
 		Field lastField = levelMap.GetFieldById(lastFieldId);
