@@ -140,12 +140,12 @@ public class TrophiesHolder : MonoBehaviour {
 		icon.enabled = true;
 		icon.spriteName = "trophies_"+item.ToString();
 		icon.MakePixelPerfect();
-		float allow1 = background.width*0.55f;
-		float allow2 = background.height*0.55f;
-		float value1 = icon.width;
-		float value2 = icon.height;
-		float allow = Mathf.Max(allow1, allow2);
-		float value = Mathf.Max(value1, value2);
+		float allowWidth = background.width*0.55f;
+		float allowHeight = background.height*0.55f;
+		float iconWidth = icon.width;
+		float iconHeight = icon.height;
+		float allow = Mathf.Max(allowWidth, allowHeight);
+		float value = Mathf.Max(iconWidth, iconHeight);
 		float rate = allow/value;
 		icon.width = Mathf.RoundToInt(icon.width*rate);
 		icon.height = Mathf.RoundToInt(icon.height*rate);
