@@ -8,10 +8,10 @@ public class ReloadButtonManager : MonoBehaviour
 		// from scratch.
 		GameController.Instance.levelFinishedStatus = string.Empty;
 		GameController.Instance.controllerInited = false;
-		GameObject gameObject = GameObject.Find("Controllers");
-		if (gameObject != null)
+		GameObject controllers = GameObject.Find("Controllers");
+		if (controllers != null)
 		{
-			Destroy(gameObject);
+			Destroy(controllers);
 		}
 		Application.LoadLevel("StartScene");
 	}
