@@ -213,7 +213,7 @@ public class SelectFriendsDialog : DialogsParent {
 		// gets none.
 		if (counter > 8 && counter % 4 > 0) {
 			int startCounter = counter;
-			int finishCounter = ((int)(counter / 4) + 1) * 4;
+			int finishCounter = ((counter / 4) + 1) * 4;
 			for (int i = startCounter; i < finishCounter; i++) {
 				
 				GameObject go = Instantiate(fakeFriendBox.gameObject) as GameObject;
