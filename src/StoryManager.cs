@@ -171,7 +171,7 @@ public class StoryManager : MonoBehaviour {
 		background.mainTexture = storyTextures[tNum];		
 		// Scales the image to the full screen width while keeping its aspect ratio. For example, a
 		// 1024x768 image on a 2048-wide screen becomes 2048x1536.
-		corrector = (float)GameController.Instance.screenWidth / storyTextures[tNum].width; 	
+		corrector = GameController.Instance.screenWidth / storyTextures[tNum].width; 	
 		background.width = Mathf.RoundToInt(storyTextures[tNum].width * corrector);
 		background.height = Mathf.RoundToInt(storyTextures[tNum].height * corrector);		
 		
