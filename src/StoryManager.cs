@@ -122,11 +122,11 @@ public class StoryManager : MonoBehaviour {
 		NGUITools.SetActive(background.gameObject, false);
 	}
 	
-	private IEnumerator ShowSlide(int num) {
+	private IEnumerator ShowSlide(int slideNumber) {
 		
-		// num is 1-based and storyTextures is 0-based, so tNum is num minus 1.
-		currentSlide = num;		
-		int tNum = num - 1;
+		// slideNumber is 1-based and storyTextures is 0-based, so textureIndex is slideNumber minus 1.
+		currentSlide = slideNumber;		
+		int textureIndex = slideNumber - 1;
 		
 		// If resource was never set, nothing is loaded from disk, and a texture that is still null
 		// fails at the width access below.
@@ -134,10 +134,10 @@ public class StoryManager : MonoBehaviour {
 			string path = Application.persistentDataPath;
 			string pathTofile = Path.Combine(path, "story_backgrounds");			
 			pathTofile = Path.Combine(pathTofile, device);
-			pathTofile = Path.Combine(pathTofile, "story_" + num.ToString() + ".jpg");						
+			pathTofile = Path.Combine(pathTofile, "story_" + slideNumber.ToString() + ".jpg");						
 			// A slide not on disk reads as empty, so it is downloaded again below.
-			byte[] b = File.Exists(pathTofile) ? File.ReadAllBytes (pathTofile) : new byte[0];			
-			if(b.Length == 0) {
+			byte[] imageBytes = File.Exists(pathTofile) ? File.ReadAllBytes (pathTofile) : new byte[0];			
+			if(imageBytes.Length == 0) {
 				Debug.LogError("[StoryManager] [StartStory] Error. Cannot read file [pathTofile]");
 				
 				DialogsController.Instance.ShowLoader("withcanceltimeout");
@@ -147,11 +147,11 @@ public class StoryManager : MonoBehaviour {
 			
 			// Each texture is decoded once and cached, so a slide shown again is not read from
 			// disk a second time. The 256x256 size is replaced by LoadImage.
-			if(storyTextures[tNum] == null) {
-				storyTextures[tNum] = new Texture2D (256, 256, TextureFormat.RGB565, false);
-				storyTextures[tNum].filterMode = FilterMode.Bilinear;
-				storyTextures[tNum].LoadImage(b);		
-				storyTextures[tNum].Apply();
+			if(storyTextures[textureIndex] == null) {
+				storyTextures[textureIndex] = new Texture2D (256, 256, TextureFormat.RGB565, false);
+				storyTextures[textureIndex].filterMode = FilterMode.Bilinear;
+				storyTextures[textureIndex].LoadImage(imageBytes);		
+				storyTextures[textureIndex].Apply();
 			} 
 		} 
 		
@@ -168,12 +168,12 @@ public class StoryManager : MonoBehaviour {
 			NGUITools.SetActive(rightButton, true);						
 		}
 		
-		background.mainTexture = storyTextures[tNum];		
+		background.mainTexture = storyTextures[textureIndex];		
 		// Scales the image to the full screen width while keeping its aspect ratio. For example, a
 		// 1024x768 image on a 2048-wide screen becomes 2048x1536.
-		corrector = GameController.Instance.screenWidth / storyTextures[tNum].width; 	
-		background.width = Mathf.RoundToInt(storyTextures[tNum].width * corrector);
-		background.height = Mathf.RoundToInt(storyTextures[tNum].height * corrector);		
+		corrector = GameController.Instance.screenWidth / storyTextures[textureIndex].width; 	
+		background.width = Mathf.RoundToInt(storyTextures[textureIndex].width * corrector);
+		background.height = Mathf.RoundToInt(storyTextures[textureIndex].height * corrector);		
 		
 		NGUITools.SetActive(background.gameObject, true);		
 		
@@ -183,10 +183,10 @@ public class StoryManager : MonoBehaviour {
 		yield return new WaitForEndOfFrame();
 				
 		NGUITools.SetActive(description.gameObject, true);		
-		UILocalize texto = description.gameObject.GetComponent<UILocalize>();		
-		if(texto != null) {
-			texto.key = "sl" + num.ToString() + "_bottom_caption";
-			texto.Localize();
+		UILocalize localize = description.gameObject.GetComponent<UILocalize>();		
+		if(localize != null) {
+			localize.key = "sl" + slideNumber.ToString() + "_bottom_caption";
+			localize.Localize();
 		} else {
 			Debug.LogError("[StoryManager] [ShowSlide] UILocalize not found on GameObject [" + description.gameObject.name + "]");
 		}
@@ -292,7 +292,7 @@ public class StoryManager : MonoBehaviour {
 	/// Writes PNG-encoded bytes under a .jpg name. LoadImage reads either format, and ShowSlide
 	/// reads the same path back.
 	/// </summary>
-	private void SavePicture(int num, Texture2D texture) {
+	private void SavePicture(int slideNumber, Texture2D texture) {
 						
 		string path = Application.persistentDataPath;
 		string pathTofile = Path.Combine(path, "story_backgrounds");
@@ -303,7 +303,7 @@ public class StoryManager : MonoBehaviour {
 		if (!Directory.Exists(pathTofile)) {
  			Directory.CreateDirectory(pathTofile);
 		}		
-		pathTofile = Path.Combine(pathTofile, "story_" + num.ToString() + ".jpg");					
+		pathTofile = Path.Combine(pathTofile, "story_" + slideNumber.ToString() + ".jpg");					
 		
 		File.WriteAllBytes (pathTofile, texture.EncodeToPNG ());
 		
