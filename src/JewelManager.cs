@@ -806,51 +806,51 @@ public class JewelManager : MonoBehaviour
         else
             dragX = 0;
 
-        int i = 0;
-        int j = 0;
+        int stepX = 0;
+        int stepY = 0;
 
         if (dragX > 0)
-            i = 1;
+            stepX = 1;
         if (dragX < 0)
-            i = -1;
+            stepX = -1;
         // Screen y points up while board rows grow downward, so a positive drag moves to the row
         // above.
         if (dragY > 0)
-            j = -1;
+            stepY = -1;
         if (dragY < 0)
-            j = 1;
+            stepY = 1;
 
-        var Jewel = JewelsController.Instance.levelMap.GetJewelById(jewelId);
-        if (Jewel == null)
+        var jewel = JewelsController.Instance.levelMap.GetJewelById(jewelId);
+        if (jewel == null)
         {
             UDebug.LogError("Jewel is NULL by this.jewelId = " + jewelId);
             return;
         }
-        var f = JewelsController.Instance.levelMap.GetFieldById(Jewel.fieldId);
+        var f = JewelsController.Instance.levelMap.GetFieldById(jewel.fieldId);
         if (f == null)
         {
-            UDebug.LogError("Field is NULL by j.fieldId = " + Jewel.fieldId);
+            UDebug.LogError("Field is NULL by j.fieldId = " + jewel.fieldId);
             return;
         }
-        int newX = f.x + i;
-        int newY = f.y + j;
+        int newX = f.x + stepX;
+        int newY = f.y + stepY;
 
         var targetField = JewelsController.Instance.levelMap.GetFieldByCoordinates(newX, newY);
 
         // Without the swap booster the target must exist, must not be blocked, and its jewel must
         // be draggable.
-        bool checkFrozen = true;
+        bool canSwapTarget = true;
         if (!JewelsController.Instance.boosterSwapMode)
         {
             if (targetField != null && !targetField.blocked)
-                checkFrozen = JewelsController.Instance.IsJewelDraggable(
+                canSwapTarget = JewelsController.Instance.IsJewelDraggable(
                 JewelsController.Instance.levelMap.GetJewelById(targetField.JewelId()));
             else
-                checkFrozen = false;
+                canSwapTarget = false;
         }
 
 
-        if (targetField != null && targetField.JewelId() >= 0 && checkFrozen)
+        if (targetField != null && targetField.JewelId() >= 0 && canSwapTarget)
         {
             // If a swap with a different neighbour is still pending, that neighbour is sent back
             // to its cell first.
@@ -865,7 +865,7 @@ public class JewelManager : MonoBehaviour
             {
                 AnimateTo(targetField.fManager.tr.localPosition);
 
-                JewelsController.Instance.SwapJewelWithAnim(targetField.JewelId(), Jewel.fieldId);
+                JewelsController.Instance.SwapJewelWithAnim(targetField.JewelId(), jewel.fieldId);
                 // The partner's id is stored so JevelDropped can check or undo the swap.
                 changedWithJewelId = targetField.JewelId();
 
@@ -1011,22 +1011,22 @@ public class JewelManager : MonoBehaviour
 
     public void DisableFromBoosterVisual()
     {
-        var a = 0.4f;
-        sprite.alpha = a;
-        spriteTyped.alpha = a;
-        spriteOver.alpha = a;
-        spriteOver2.alpha = a;
-        spriteUnder.alpha = a;
+        var alpha = 0.4f;
+        sprite.alpha = alpha;
+        spriteTyped.alpha = alpha;
+        spriteOver.alpha = alpha;
+        spriteOver2.alpha = alpha;
+        spriteUnder.alpha = alpha;
     }
 
     public void EnableFromBoosterVisual()
     {
-        var a = 1;
-        sprite.alpha = a;
-        spriteTyped.alpha = a;
-        spriteOver.alpha = a;
-        spriteOver2.alpha = a;
-        spriteUnder.alpha = a;
+        var alpha = 1;
+        sprite.alpha = alpha;
+        spriteTyped.alpha = alpha;
+        spriteOver.alpha = alpha;
+        spriteOver2.alpha = alpha;
+        spriteUnder.alpha = alpha;
     }
 
     public void StartHintAnimation()
