@@ -149,7 +149,7 @@ public class Player : MonoBehaviour
 			{
 				// A friend who already has the game, other than the player and not an invite row,
 				// gets the send life button.
-				bool already = !friend.me && friend.friend.installed && !inviteIt;
+				bool alreadyPlaying = !friend.me && friend.friend.installed && !inviteIt;
 				
 				if(!string.IsNullOrEmpty(friend.friend.fid))
 				{
@@ -165,12 +165,12 @@ public class Player : MonoBehaviour
 				}
 				
 				
-				if(already && !friend.friend.me)
+				if(alreadyPlaying && !friend.friend.me)
 				{
 					button.SetType("life");
 				}
 				
-				if(already)
+				if(alreadyPlaying)
 				{
 					button.transform.localPosition = new Vector3(25, -20, 0) * GameController.Instance.dialogsMulty;
 				}
@@ -328,9 +328,9 @@ public class Player : MonoBehaviour
 					// Keeps the size just above zero so the avatar never has a zero width at the
 					// start.
 					if(p < 0.01f) p = 0.01f;
-					float mk = GameController.Instance.multy / GameController.Instance.dialogsResolution * GameController.Instance.pixelSize;
-					avatar.width = Mathf.RoundToInt(avatarSize.x * mk * p); 
-					avatar.height = Mathf.RoundToInt(avatarSize.y * mk * p);
+					float sizeFactor = GameController.Instance.multy / GameController.Instance.dialogsResolution * GameController.Instance.pixelSize;
+					avatar.width = Mathf.RoundToInt(avatarSize.x * sizeFactor * p); 
+					avatar.height = Mathf.RoundToInt(avatarSize.y * sizeFactor * p);
 					
 					if(dialog.isForPhone)
 					{
