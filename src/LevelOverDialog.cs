@@ -87,24 +87,24 @@ public class LevelOverDialog : DialogsParent
 	{
 		float multy = GameController.Instance.dialogsMulty;
 		Vector3 zeroPos = new Vector3(0f, 0f, 0f);
-		foreach (Transform transform in base.gameObject.GetComponentsInChildren<Transform>())
+		foreach (Transform child in base.gameObject.GetComponentsInChildren<Transform>())
 		{
 			// Magnitudes are compared, so only children sitting exactly at the local origin are
 			// skipped. Example: x 41 with multy 1.5 gives 61.5, which Mathf.Round makes 62, and
 			// the widget is then made pixel perfect.
-			if (transform.transform.localPosition.magnitude != zeroPos.magnitude)
+			if (child.transform.localPosition.magnitude != zeroPos.magnitude)
 			{
-				Vector3 pos = transform.transform.localPosition;
+				Vector3 pos = child.transform.localPosition;
 				pos.x = Mathf.Round(pos.x * multy);
 				pos.y = Mathf.Round(pos.y * multy);
-				transform.transform.localPosition = pos;
-				NGUITools.MakePixelPerfect(transform.transform);
+				child.transform.localPosition = pos;
+				NGUITools.MakePixelPerfect(child.transform);
 			}
 			// Any child named "Background" is stretched to the screen's pixel size, whether or not
 			// it was moved.
-			if (transform.gameObject.name == "Background")
+			if (child.gameObject.name == "Background")
 			{
-				transform.transform.localScale = new Vector3((float)Screen.width, (float)Screen.height, 1f);
+				child.transform.localScale = new Vector3((float)Screen.width, (float)Screen.height, 1f);
 			}
 		}
 	}
