@@ -195,13 +195,13 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 
         this.tutorial1BoxesSize = this.tutorial1Boxes.transform.localScale;
 
-        Hashtable h = new Hashtable();
+        Hashtable punchSettings = new Hashtable();
         // Punch strength is half the current scale. For example, a scale of (1.33, 0.76, 1)
         // punches by (0.665, 0.38, 0.5).
-        h.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
-        h.Add("islocal", true);
-        h.Add("time", 0.5f);
-        iTween.PunchScale(this.tutorial1Boxes.gameObject, h);
+        punchSettings.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
+        punchSettings.Add("islocal", true);
+        punchSettings.Add("time", 0.5f);
+        iTween.PunchScale(this.tutorial1Boxes.gameObject, punchSettings);
     }
 
     /// <summary>
@@ -317,11 +317,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 
         this.tutorial1BoxesSize = this.tutorial1Boxes.transform.localScale;
 
-        Hashtable h = new Hashtable();
-        h.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
-        h.Add("islocal", true);
-        h.Add("time", 0.5f);
-        iTween.PunchScale(this.tutorial1Boxes.gameObject, h);
+        Hashtable punchSettings = new Hashtable();
+        punchSettings.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
+        punchSettings.Add("islocal", true);
+        punchSettings.Add("time", 0.5f);
+        iTween.PunchScale(this.tutorial1Boxes.gameObject, punchSettings);
     }
 
     private IEnumerator Tutorial17Step1Action() {
@@ -422,11 +422,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 
         this.tutorial1BoxesSize = this.tutorial1Boxes.transform.localScale;
 
-        Hashtable h = new Hashtable();
-        h.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
-        h.Add("islocal", true);
-        h.Add("time", 0.5f);
-        iTween.PunchScale(this.tutorial1Boxes.gameObject, h);
+        Hashtable punchSettings = new Hashtable();
+        punchSettings.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
+        punchSettings.Add("islocal", true);
+        punchSettings.Add("time", 0.5f);
+        iTween.PunchScale(this.tutorial1Boxes.gameObject, punchSettings);
     }
 
     private IEnumerator Tutorial26Step1Action() {
