@@ -281,8 +281,8 @@ public class GiftsDialog : DialogsParent {
 				lineGO.transform.localPosition = new Vector3(0, 100, 0);
 				NGUITools.SetActive(lineGO, true);
 				
-				UIDragScrollView dpc = lineGO.GetComponent<UIDragScrollView>();
-				dpc.scrollView = giftsListArea.GetComponent<UIScrollView>();
+				UIDragScrollView dragScrollView = lineGO.GetComponent<UIDragScrollView>();
+				dragScrollView.scrollView = giftsListArea.GetComponent<UIScrollView>();
 				
 				GiftLineManager man = lineGO.GetComponent<GiftLineManager>();
 				man.num = counter;
