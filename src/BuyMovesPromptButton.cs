@@ -57,8 +57,8 @@ public class BuyMovesPromptButton : MonoBehaviour
 		}
 		else
 		{
-			BuyCoinsDialog dialog = DialogsController.Instance.GetBuyExtraDialog();
-			DialogsController.Instance.Show(dialog.gameObject, false, true);
+			BuyCoinsDialog coinsDialog = DialogsController.Instance.GetBuyExtraDialog();
+			DialogsController.Instance.Show(coinsDialog.gameObject, false, true);
 		}
 			
 	}
