@@ -112,10 +112,10 @@ public class BoosterIngameIconManager:MonoBehaviour {
 		
 		// Zero is treated like 1, so an unset corrector does not shrink the sprites to nothing.
 		if (corrector != 0f && corrector != 1f) {
-			sprite.width = Mathf.RoundToInt((float)(sprite.width*corrector));
-			sprite.height = Mathf.RoundToInt((float)(sprite.height*corrector));
-			spriteAnimBack.width = Mathf.RoundToInt((float)(spriteAnimBack.width*corrector));
-			spriteAnimBack.height = Mathf.RoundToInt((float)(spriteAnimBack.height*corrector));
+			sprite.width = Mathf.RoundToInt(sprite.width*corrector);
+			sprite.height = Mathf.RoundToInt(sprite.height*corrector);
+			spriteAnimBack.width = Mathf.RoundToInt(spriteAnimBack.width*corrector);
+			spriteAnimBack.height = Mathf.RoundToInt(spriteAnimBack.height*corrector);
 		}
 
 		Invoke("AllowClick", 2f);
