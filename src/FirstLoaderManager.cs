@@ -64,19 +64,19 @@ public class FirstLoaderManager : MonoBehaviour
 			background.mainTexture = android640;
 			// Android fits the texture to screen width keeping its aspect, e.g. an 800x1280
 			// texture on a 640-wide screen gives 640x1024.
-			scale = (float)GameController.Instance.screenWidth / (float)background.mainTexture.width;
+			scale = GameController.Instance.screenWidth / (float)background.mainTexture.width;
 			background.width = Mathf.RoundToInt(background.mainTexture.width * scale);
 			background.height = Mathf.RoundToInt(background.mainTexture.height * scale);
 			break;
 			case "android800":
 			background.mainTexture = android800;
-			scale = (float)GameController.Instance.screenWidth / (float)background.mainTexture.width;
+			scale = GameController.Instance.screenWidth / (float)background.mainTexture.width;
 			background.width = Mathf.RoundToInt(background.mainTexture.width * scale);
 			background.height = Mathf.RoundToInt(background.mainTexture.height * scale);
 			break;
 			case "android1200":
 			background.mainTexture = android1200;
-			scale = (float)GameController.Instance.screenWidth / (float)background.mainTexture.width;
+			scale = GameController.Instance.screenWidth / (float)background.mainTexture.width;
 			background.width = Mathf.RoundToInt(background.mainTexture.width * scale);
 			background.height = Mathf.RoundToInt(background.mainTexture.height * scale);
 			break;
