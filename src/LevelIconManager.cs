@@ -144,7 +144,7 @@ public class LevelIconManager : MonoBehaviour {
             // friendData is left unset.
             if (GameController.Instance.friends != null && GameController.Instance.friends.ContainsKey(UserController.Instance.fbID))
             {                
-                leveliconFriend = (Friend)GameController.Instance.friends[UserController.Instance.fbID];
+                leveliconFriend = GameController.Instance.friends[UserController.Instance.fbID];
                 manager.friendData = leveliconFriend;
             }
         }
