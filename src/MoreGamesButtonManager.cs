@@ -55,7 +55,7 @@ public class MoreGamesButtonManager : MonoBehaviour
 	{
 		// Shows the tooltip once the press is held longer than touchTime (0.4 s), and only while
 		// it is not already visible.
-		if ((double)touchStarted > 0.0 && !tooltip.panel.enabled && !(Time.time - touchStarted <= touchTime))
+		if (touchStarted > 0.0 && !tooltip.panel.enabled && !(Time.time - touchStarted <= touchTime))
 		{
 			tooltip.SetText("promo_more_games", new string[0], string.Empty, string.Empty);
 			tooltip.Show(base.transform.localPosition + new Vector3(-30f, 90f, 0f) * GameController.Instance.dialogsMulty, "right", 2.5f);
