@@ -128,13 +128,13 @@ public class LevelIconManager : MonoBehaviour {
             Destroy(avatar);
         }
         GameObject instance = null;
-        int mx = UserController.Instance.maxLevel;
+        int playerLevel = UserController.Instance.maxLevel;
         // In finished mode, the player's avatar marks the finished level instead of the max level.
         if (GameController.Instance.mapBackground.leveFinishedMode == true)
         {
-            mx = UserController.Instance.finishedLevel;
+            playerLevel = UserController.Instance.finishedLevel;
         }
-        if (UserController.Instance.isFB && mx == levelID)
+        if (UserController.Instance.isFB && playerLevel == levelID)
         {            
             instance = Instantiate(leveliconFriendPrefab) as GameObject;            
             instance.transform.parent = this.transform;
