@@ -67,9 +67,9 @@ public class LeveliconFriendManager : MonoBehaviour
         transform.localScale = new Vector3(1.5f, 1.5f, 1);
 
         // Z is zeroed after reparenting onto the map background.
-        Vector3 sp = button.transform.localPosition;
-        sp.z = 0;
-        button.transform.localPosition = sp;
+        Vector3 buttonPosition = button.transform.localPosition;
+        buttonPosition.z = 0;
+        button.transform.localPosition = buttonPosition;
     }
 
     /// <summary>
