@@ -31,13 +31,13 @@ public class CoinsExtraBoxManager : MonoBehaviour
 	
 	public void Disable()
 	{
-		float a = 0.4f;
-		price.alpha = a;
-		value.alpha = a;
-		extraIcon.alpha = a;
-		background.alpha = a;
-		buttonTitle.alpha = a;
-		buttonBackground.alpha = a;
+		float alpha = 0.4f;
+		price.alpha = alpha;
+		value.alpha = alpha;
+		extraIcon.alpha = alpha;
+		background.alpha = alpha;
+		buttonTitle.alpha = alpha;
+		buttonBackground.alpha = alpha;
 		
 		// Disabling the collider is what makes the tile unclickable; alpha alone is only visual.
 		gameObject.GetComponent<BoxCollider>().enabled = false;
