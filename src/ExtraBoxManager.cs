@@ -26,11 +26,11 @@ public class ExtraBoxManager : MonoBehaviour
 	
 	public void Disable()
 	{
-		float a = 0.4f;
-		price.alpha = a;
-		value.alpha = a;
-		extraIcon.alpha = a;
-		background.alpha = a;
+		float alpha = 0.4f;
+		price.alpha = alpha;
+		value.alpha = alpha;
+		extraIcon.alpha = alpha;
+		background.alpha = alpha;
 	}
 	
 	void OnClick()
