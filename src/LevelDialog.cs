@@ -88,14 +88,14 @@ public class LevelDialog : DialogsParent {
 		topPlayersPanel.enabled = true;
 		topPlayersPanel.alpha = 1;
 		Hashtable args = new Hashtable();
-		Vector3 v = new Vector3(-269, 26, 0)*GameController.Instance.dialogsMulty;
+		Vector3 panelTarget = new Vector3(-269, 26, 0)*GameController.Instance.dialogsMulty;
 
 		// The leaderboard panel slides in from the side on larger screens and from below on
 		// phones. Both use positions scaled by dialogsMulty.
 		if(!isForPhone)
 		{
 			topPlayersPanel.transform.localPosition = new Vector3(0, 26, 0);
-			args.Add("position", v);
+			args.Add("position", panelTarget);
 			args.Add("islocal", true);
 			args.Add("time", 1.0f);
 			args.Add("easetype", iTween.EaseType.easeInOutCubic);
@@ -103,10 +103,10 @@ public class LevelDialog : DialogsParent {
 		}
 		else
 		{
-			v = new Vector3(0, -270*GameController.Instance.dialogsMulty, 5);
+			panelTarget = new Vector3(0, -270*GameController.Instance.dialogsMulty, 5);
 			topPlayersPanel.transform.localPosition = new Vector3(0, -Screen.height*0.5f, 0);
 			
-			args.Add("position", v);
+			args.Add("position", panelTarget);
 			args.Add("islocal", true);
 			args.Add("time", 0.7f);
 			args.Add("easetype", iTween.EaseType.easeInOutCubic);
@@ -921,10 +921,10 @@ public class LevelDialog : DialogsParent {
 				}
 				else
 				{
-					Friend frFoInvite = Friend.GetFriendForInvite(idsInFriendsList);
-					if (frFoInvite != null && UserController.Instance.isFB)
+					Friend friendForInvite = Friend.GetFriendForInvite(idsInFriendsList);
+					if (friendForInvite != null && UserController.Instance.isFB)
 					{
-						playersLines[i].friend = new FriendPoints(frFoInvite, inited+1, 0, false);
+						playersLines[i].friend = new FriendPoints(friendForInvite, inited+1, 0, false);
 						playersLines[i].inviteIt = true;
 						playersLines[i].Init();
 						inited++;
