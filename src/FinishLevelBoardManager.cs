@@ -55,14 +55,14 @@ public class FinishLevelBoardManager : MonoBehaviour
 		// Waits a frame so sizes set on creation are in place before scaling; the lines grow
 		// taller (1.55) than the back (1.35).
 		yield return new WaitForEndOfFrame();
-		boardBackSprite.width = (int)Mathf.RoundToInt(boardBackSprite.width * 1.35f);
-		boardBackSprite.height = (int)Mathf.RoundToInt(boardBackSprite.height * 1.35f);
+		boardBackSprite.width = Mathf.RoundToInt(boardBackSprite.width * 1.35f);
+		boardBackSprite.height = Mathf.RoundToInt(boardBackSprite.height * 1.35f);
 		
-		leftLine.width = (int)Mathf.RoundToInt(leftLine.width * 1.35f);
-		leftLine.height = (int)Mathf.RoundToInt(leftLine.height * 1.55f);
+		leftLine.width = Mathf.RoundToInt(leftLine.width * 1.35f);
+		leftLine.height = Mathf.RoundToInt(leftLine.height * 1.55f);
 		
-		rightLine.width = (int)Mathf.RoundToInt(rightLine.width * 1.35f);
-		rightLine.height = (int)Mathf.RoundToInt(rightLine.height * 1.55f);
+		rightLine.width = Mathf.RoundToInt(rightLine.width * 1.35f);
+		rightLine.height = Mathf.RoundToInt(rightLine.height * 1.55f);
 	}
 	
 	private void AnimationFinished()
