@@ -28,7 +28,7 @@ public class MovesCounterManager : MonoBehaviour {
 		if (GameController.Instance.addMovesBoost) {
 			startMoves = GameLevelController.Instance.movesLeft;
 			finishMoves = (int)(startMoves + Config.extra_moves_booster);
-			GameLevelController.Instance.movesLeft += (int)Config.extra_moves_booster;
+			GameLevelController.Instance.movesLeft += Config.extra_moves_booster;
 			// Init waits an extra 2.5 s so the animation plays after the level has appeared.
 			StartCoroutine(ShowAdditionalMoves(true, 2.5f));
 			GameController.Instance.addMovesBoost = false;
@@ -41,7 +41,7 @@ public class MovesCounterManager : MonoBehaviour {
 		if (GameController.Instance.addMovesBoost) {
 			startMoves = GameLevelController.Instance.movesLeft;
 			finishMoves = (int)(startMoves + Config.extra_moves_booster);
-			GameLevelController.Instance.movesLeft += (int)Config.extra_moves_booster;
+			GameLevelController.Instance.movesLeft += Config.extra_moves_booster;
 			StartCoroutine(ShowAdditionalMoves(true));
 			GameController.Instance.addMovesBoost = false;
 		}
@@ -122,7 +122,7 @@ public class MovesCounterManager : MonoBehaviour {
 			movesIcon.enabled = false;
 		}
 		
-		float effectTime = (float)0.7f;
+		float effectTime = 0.7f;
 		float delta = (finishMoves - startMoves)/effectTime;
 		float timeStart = Time.time;
 		Vector3 baseSize = transform.localScale;
