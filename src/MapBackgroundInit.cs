@@ -400,8 +400,8 @@ public class MapBackgroundInit : MonoBehaviour
         {
             secondCorrector = fixedScreenHeight / map_tex_height;
         }
-        map_tex_width = (int)((float)map_tex_width * corrector * secondCorrector);
-        map_tex_height = (int)((float)map_tex_height * corrector * secondCorrector);
+        map_tex_width = (int)(map_tex_width * corrector * secondCorrector);
+        map_tex_height = (int)(map_tex_height * corrector * secondCorrector);
         // Each slice overlaps the previous one by one unit, so the width loses one unit per slice.
         mapWidth = _background_parts_quantity * map_tex_width - _background_parts_quantity;
         mapWidthReal = mapWidth;
@@ -707,8 +707,8 @@ public class MapBackgroundInit : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
         Vector3 icon = levelIcon.transform.localPosition;
         // Puts the icon in the centre of the screen horizontally; deltaY is not used.
-        float deltaX = icon.x - (float)GameController.Instance.screenWidth * GameController.Instance.pixelSize * 0.5f;
-        float deltaY = (float)GameController.Instance.screenHeight * GameController.Instance.pixelSize * 0.5f - icon.y;
+        float deltaX = icon.x - GameController.Instance.screenWidth * GameController.Instance.pixelSize * 0.5f;
+        float deltaY = GameController.Instance.screenHeight * GameController.Instance.pixelSize * 0.5f - icon.y;
         Vector3 map_pos = tr.localPosition;
         map_pos.x = 0f - deltaX;
         tr.localPosition = map_pos;
