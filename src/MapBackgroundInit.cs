@@ -451,8 +451,8 @@ public class MapBackgroundInit : MonoBehaviour
                         AddMapBackground(assetPics[j - 1], j);
                         continue;
                     }
-                    Texture2D asset2 = GetMapBackground(j, start_slices_loaded_index);
-                    AddMapBackground(asset2, j);
+                    Texture2D asset = GetMapBackground(j, start_slices_loaded_index);
+                    AddMapBackground(asset, j);
                 }
             }
         }
@@ -606,25 +606,25 @@ public class MapBackgroundInit : MonoBehaviour
         // Levels missing from the position data are skipped without an icon.
         if (GameController.Instance.levelsPositions["levels"] != null && GameController.Instance.levelsPositions["levels"].list.Count > i - 1)
         {
-            JSONObject obj = GameController.Instance.levelsPositions["levels"].list[i - 1] as JSONObject;
-            int levelNum = (int)obj["num"].n;
-            float levelX = (float)obj["x"].n;
-            float levelY = (float)obj["y"].n;
+            JSONObject levelEntry = GameController.Instance.levelsPositions["levels"].list[i - 1] as JSONObject;
+            int levelNum = (int)levelEntry["num"].n;
+            float levelX = (float)levelEntry["x"].n;
+            float levelY = (float)levelEntry["y"].n;
             string avatarPosition = "b";
-            if (obj.HasField("a") && obj["a"].type == JSONObject.Type.STRING)
+            if (levelEntry.HasField("a") && levelEntry["a"].type == JSONObject.Type.STRING)
             {
-                avatarPosition = obj["a"].str;
+                avatarPosition = levelEntry["a"].str;
             }
             Vector3 position = Vector3.zero;
             // Only levels the player has reached get an icon.
             if (levelNum <= UserController.Instance.maxLevel)
             {
                 LevelIconManager levelIconManager = levelIconPrefab.Spawn();
-                Transform transform = levelIconManager.transform;
+                Transform iconTransform = levelIconManager.transform;
                 // Twenty levels per area: level 41 goes into levelsAreas[2].
                 int areaIndex = Mathf.RoundToInt(Mathf.Ceil((float)levelNum / 20f)) - 1;
-                transform.parent = levelsAreas[areaIndex].transform;
-                transform.localScale = Vector3.one;
+                iconTransform.parent = levelsAreas[areaIndex].transform;
+                iconTransform.localScale = Vector3.one;
                 // Levels 461 to 800 use positions scaled down to 0.7.
                 float positionScale = (levelNum < 461 || levelNum > 800) ? 1f : 0.7f;
                 position = new Vector3(levelX, levelY, 0f) * mapMulty * positionScale;
@@ -638,16 +638,16 @@ public class MapBackgroundInit : MonoBehaviour
                     position.x -= (float)areaIndex * 0.61f;
                     position.y -= 8f;
                 }
-                transform.localPosition = position;
+                iconTransform.localPosition = position;
                 if (levelNum > endActiveZoneLevel)
                 {
-                    transform.localPosition += positionAdd * positionMulty;
+                    iconTransform.localPosition += positionAdd * positionMulty;
                 }
                 if (levelNum > 620 && levelNum <= 800)
                 {
-                    transform.localPosition += new Vector3(-15f, 35f, 0f) * GameController.Instance.dialogsMulty;
+                    iconTransform.localPosition += new Vector3(-15f, 35f, 0f) * GameController.Instance.dialogsMulty;
                 }
-                transform.localPosition += positionStart;
+                iconTransform.localPosition += positionStart;
                 // The location id is the ten-level zone; level 21 is in location 3.
                 levelIconManager.locationID = Mathf.RoundToInt(Mathf.Ceil((float)levelNum / 10f));
                 levelIconManager.levelID = levelNum;
@@ -657,7 +657,7 @@ public class MapBackgroundInit : MonoBehaviour
                 // Levels from 1000 up also show the more-levels sign above that icon.
                 if (levelNum >= 1000)
                 {
-                    moreLevels.transform.localPosition = transform.localPosition + new Vector3(0f, 240f, 0f) * GameController.Instance.dialogsMulty;
+                    moreLevels.transform.localPosition = iconTransform.localPosition + new Vector3(0f, 240f, 0f) * GameController.Instance.dialogsMulty;
                     moreLevels.enabled = true;
                 }
             }
@@ -755,10 +755,10 @@ public class MapBackgroundInit : MonoBehaviour
         {
             if (!(_map_backgrounds[i].mainTexture != null))
             {
-                Texture mapBackground2 = GetMapBackground(i, start_slices_loaded_index, ignore_limits: true);
-                if (mapBackground2 != null)
+                Texture mapBackground = GetMapBackground(i, start_slices_loaded_index, ignore_limits: true);
+                if (mapBackground != null)
                 {
-                    _map_backgrounds[i].mainTexture = mapBackground2;
+                    _map_backgrounds[i].mainTexture = mapBackground;
                     loadedCount++;
                     if (loadedCount >= 2)
                     {
