@@ -138,13 +138,11 @@ public class Friend : MyNullable
 		if (GameController.Instance.friends == null)
 			return null;
 		
-		List<string> excludeRequest = excludeList;
-		
 		List<string> valid = new List<string>();
 		
 		foreach (KeyValuePair<string, Friend> pair in GameController.Instance.friends)
 		{
-			if (!excludeRequest.Contains(pair.Key) && !pair.Value.installed)
+			if (!excludeList.Contains(pair.Key) && !pair.Value.installed)
 				valid.Add(pair.Key);
 		}
 		
