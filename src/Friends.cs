@@ -347,14 +347,14 @@ public class Friend : MyNullable
 				continue;
 			}
 			
-			string[] parts2 = parts[i].Split('-');
-			if (parts2.Length < 2) 
+			string[] entryParts = parts[i].Split('-');
+			if (entryParts.Length < 2) 
 			{
 				Debug.LogError("[Friend] [ParseHighScores] scores data error. Part[" + i + "] = [" + parts[i] + "]" );
 				continue;
 			}
 			
-			int scorePerLevel = int.Parse(parts2[0]);
+			int scorePerLevel = int.Parse(entryParts[0]);
 			
 			if (!score.ContainsKey(level))
 				score.Add(level, scorePerLevel);
