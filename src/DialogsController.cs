@@ -124,10 +124,10 @@ public class DialogsController : MonoBehaviour
 		{
 			if(this.dialogs.dialogsWindows[i].name == name)
 			{
-				GameObject gameObject = Instantiate(this.dialogs.dialogsWindows[i]) as GameObject;
-				gameObject.transform.parent = this.dialogs.transform;
-				gameObject.transform.localScale = Vector3.one;
-				this.dialogsList.Add(name, gameObject);
+				GameObject dialogObject = Instantiate(this.dialogs.dialogsWindows[i]) as GameObject;
+				dialogObject.transform.parent = this.dialogs.transform;
+				dialogObject.transform.localScale = Vector3.one;
+				this.dialogsList.Add(name, dialogObject);
 				return;
 			}
 		}
