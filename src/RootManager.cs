@@ -13,10 +13,10 @@ public class RootManager : MonoBehaviour
 		// frame later.
 		DontDestroyOnLoad(gameObject);
 		
-		StartCoroutine(EnablePanel());
+		StartCoroutine(EnableCamera());
 	}
 	
-	private IEnumerator EnablePanel()
+	private IEnumerator EnableCamera()
 	{
 		// Turns the camera on a frame later, after the scene has finished setting up.
 		yield return new WaitForEndOfFrame();
