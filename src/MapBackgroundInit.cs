@@ -25,9 +25,6 @@ public class MapBackgroundInit : MonoBehaviour
 
     public UISprite moreLevels;
 
-    /// <summary>
-    /// Unused in the shown code.
-    /// </summary>
     private int[] backgroundZones;
 
     private bool allowSlide;
