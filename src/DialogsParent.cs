@@ -12,8 +12,6 @@ public class DialogsParent : MonoBehaviour
 {
 	public bool dialogClickAllowed;
 	
-	public retinaProDevice retinaProAtlasController = new retinaProDevice();
-	
 	private bool sizeInited;
 	
 	public virtual void InitPosition()
@@ -51,22 +49,5 @@ public class DialogsParent : MonoBehaviour
 		this.dialogClickAllowed = false;
 		NGUITools.SetActive(this.gameObject, false);
 		this.ResetDialog();
-	}
-}
-
-/// <summary>
-/// What a dialog reads through its retinaProAtlasController member: the device names of the
-/// atlas controller.
-/// </summary>
-public class retinaProDevice
-{
-	public string realDeviceName
-	{
-		get { return global::retinaProAtlasController.realDeviceName; }
-	}
-	
-	public string currentDeviceName
-	{
-		get { return global::retinaProAtlasController.currentDeviceName; }
 	}
 }

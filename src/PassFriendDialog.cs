@@ -67,7 +67,7 @@ public class PassFriendDialog : DialogsParent
 		yield return new WaitForEndOfFrame();
 		// Avatar sizes are scaled by pixelSize only for this device name. Example: width 74 with
 		// pixelSize 2 becomes 148.
-		if (this.retinaProAtlasController.realDeviceName == "iPhone@2x")
+		if (retinaProAtlasController.realDeviceName == "iPhone@2x")
 		{
 			this.avatar1.width = Mathf.RoundToInt((float)this.avatar1.width * GameController.Instance.pixelSize);
 			this.avatar1.height = Mathf.RoundToInt((float)this.avatar1.height * GameController.Instance.pixelSize);
