@@ -162,8 +162,8 @@ public class LivesManager : MonoBehaviour
                     else
                     {
                         ShowUnlimCounter();
-                        // Forces the next frame to tick again, but line 533 then overwrites this
-                        // with the current time.
+                        // Forces the next frame to tick again, but counterLastUpdate = Time.time below the
+                        // block then overwrites this with the current time.
                         counterLastUpdate = Time.time - counterUpdateDelta;
                     }
                 }
