@@ -350,7 +350,7 @@ public class LevelMap
         {
             return null;
         }
-        // Shuffle is an extension method from the plugin namespaces. The random order decides
+        // Shuffle is the list extension method in Extensions. The random order decides
         // which valid hint is returned.
         pairs.Shuffle();
         for (int i = 0; i < pairs.Count; i++)
